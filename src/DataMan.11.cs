@@ -9,18 +9,12 @@ using System.Net.NetworkInformation;
 using CommonLib;
 using CommonLib.Channels;
 using CommonLib.IManager;
-using CommonLib.MQProtocol;
 using CommonLib.Control;
-using CommonLib.console;
 
-using MQClient;
-using XmlLib.Management;
 using LogLib;
 
-using IDecoderClient;
 
 using WebServiceStubDll;
-using CommonMessageForms.forms;
 using System.Collections.Concurrent;
 
 namespace DllDataMan

@@ -11,15 +11,13 @@ using System.Threading.Tasks;
 
 using CommonLib;
 using CommonLib.Channels;
-using CommonLib.Channels.Entities;
 
-using MQClient;
 using WebServiceStubDll;
 
 
 namespace DllDataMan
 {
-    public partial class DataMan : IManager.BaseMan
+    public partial class DataMan : CommonLib.IManager.BaseMan
     {
         /// <summary>
         /// Builds the full object list for the client: management server, client config, GIS info

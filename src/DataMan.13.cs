@@ -11,17 +11,11 @@ using System.Security.Cryptography;
 using System.Windows.Forms;
 using CommonLib;
 using CommonLib.Channels;
-using CommonLib.Channels.Entities;
 using CommonLib.IManager;
-using CommonLib.Message.Req;
-using CommonLib.Message.Res;
-using CommonLib.util;
 using CommonMessageForms;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using CommonLib.Control;
-using CommonLib.Util;
-using CommonLib.Event.NotificationObject;
 using LogLib;
 
 /**

@@ -5,9 +5,6 @@ using CommonLib;
 using CommonLib.IManager;
 using CommonLib.Channels;
 using CommonLib.Control;
-using CommonLib.Log;
-using XmlLib.XmlBase;
-using XmlLib.Schema;
 using Newtonsoft.Json;
 
 

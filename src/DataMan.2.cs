@@ -3,24 +3,15 @@ using System.Collections.Generic;
 using System.Runtime.Remoting.Messaging;
 using System.Timers;
 using CommonLib;
-using CommonLib.BaseService;
 using CommonLib.Control;
 using LogLib;
 using CommonLib.IManager;
-using WebServiceStub;
-using CommonLib.License;
 using System.Security.Cryptography;
 using CommonLib.Channels;
 
-using CommonLib.Control.Multimedia;
-using CommonLib.Media;
-using XmlLib;
-using CommonMessageForms.Mass_Control;
 using CommonMessageForms;
-using MQClient;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
-using CommonMessageForms.FailoverBackup;
 
 namespace DllDataMan
 {

@@ -5,8 +5,6 @@ using System.Collections.Generic;
 using CommonLib;
 using CommonLib.Control;
 using CommonLib.Channels;
-using WebServiceStub;
-using MQClient;
 
 namespace DllDataMan
 {

@@ -6,16 +6,13 @@ using LogLib;
 using CommonLib;
 using CommonLib.IManager;
 using CommonLib.Channels;
-using CommonLib.Messageform;
 using System.Runtime.Serialization.Json;
 using System.Runtime.Serialization.Formatters.Binary;
 using WebServiceStubDll;
 using CommonLib.Control;
-using Com.Melvivia.MQClient;
 using System.Net.Configuration;
 using System.Xml.Serialization;
 
-using MelviVia.Json;
 
 namespace DllDataMan
 {

@@ -5,11 +5,8 @@ using System.Net.Sockets;
 using CommonLib;
 using CommonLib.Channels;
 using CommonLib.Control;
-using CommonLib.Dispatcher;
 using CommonLib.IManager;
-using CommonLib.SVM;
 using WebServiceStubDll;
-using CommonLib.NetVwrServerLib;
 using LogLib;
 
 namespace DllDataMan

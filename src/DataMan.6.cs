@@ -1,12 +1,8 @@
 using CommonLib;
 using CommonLib.Channels;
-using CommonLib.Channels.Entities;
-using CommonLib.Channels.Setup;
-using CommonLib.Channels.System;
 using CommonLib.Control;
 using CommonLib.IManager;
 using LogLib;
-using MQServiceImplementation;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -6,11 +6,7 @@ using LogLib;
 using CommonLib;
 using CommonLib.Channels;
 using CommonLib.Control;
-using CommonLib.Control.LiveTableInfo;
-using CommonLib.Control.RecTableInfo;
-using CommonLib.Security;
 using CommonLib.IManager;
-using MQServiceImplementation;
 using WebServiceStubDll;
 
 namespace DllDataMan

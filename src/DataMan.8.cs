@@ -1,31 +1,19 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Runtime.Remoting;
 using LogLib;
 using CommonLib;
 using CommonLib.IManager;
-using CommonLib.MsgObj;
-using CommonLib.SysObj;
 using CommonLib.Channels;
-using CommonLib.Channels.Entities;
 using CommonLib.Control;
-using CommonLib.Extensions;
 using System.Net.NetworkInformation;
 using System.Windows.Forms;
 using System.Security.Cryptography.X509Certificates;
-using CommonLib.IDC;
-using CommonLib.FDS.MsgObj;
-using CommonLib.SysObj.Extensions;
-using CommonLib.NmsObj.Extensions;
-using CommonLib.NmsObj;
-using DllCommonMessageForm;
 using System.Threading;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using WebServiceStubDll;
-using DllMQClient;
 
 namespace DllDataMan {
     public partial class DataMan : BaseMan {

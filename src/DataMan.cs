@@ -2,7 +2,6 @@ using CommonLib;
 using CommonLib.Channels;
 using CommonLib.Control;
 using CommonLib.IManager;
-using CommonLib.Language;
 using CommonLib.XMLManagerImpls;
 using CommonMessageForms;
 using LogLib;
@@ -10,7 +9,6 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Threading;
-using WebSrvInterface;
 
 namespace DllDataMan
 {

@@ -4,13 +4,10 @@ using System.Text;
 using System.Net.Sockets;
 using System.Xml.Serialization;
 using System.Windows;using System.Drawing;
-using DataDefine;
 using CommonLib;
 using CommonLib.Control;
 using CommonLib.Channels;
-using CommonLib.Monitors;
 using LogLib;
-using XmlLib;
 using WebServiceStubDll;
 using Newtonsoft.Json;
 
