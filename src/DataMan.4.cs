@@ -654,7 +654,7 @@ namespace DllDataMan
                         {
                             foreach (ComponentStubModel cs in ComponentStubModelDecoderServers)
                             {
-                                if (cs.type == CHANNEL_TYPE.VIDEOWALL)
+                                if (cs.type == (int)CHANNEL_TYPE.VIDEOWALL)
                                 {
                                     VideoWall videoWall = ObjConverter.ConvertStubModelToVideoWall(cs);
                                     videoWall.ParentUuid = server.Uuid;
@@ -672,7 +672,7 @@ namespace DllDataMan
 
                                     lstCurrDataBaseObj.Add(videoWall);
                                 }
-                                else if (cs.type == CHANNEL_TYPE.DECODERSERVER)
+                                else if (cs.type == (int)CHANNEL_TYPE.DECODERSERVER)
                                 {
                                     DecoderServer decoderServer = ObjConverter.ConvertDecoderServer(cs);
                                     decoderServer.ParentUuid = server.Uuid;

@@ -59,7 +59,7 @@ namespace DllDataMan
         {
             // Only the first item of m_lstData is read, and it must be a LogQuery.
             LogQuery query = (LogQuery)ReqObj.m_lstData[0];
-            int nRes = m_WebSrvManager.FileDownload(query.m_strLogBackupFilePath, query.m_strLogBackupFileName, FILE_TYPE.Log_FILE);
+            int nRes = m_WebSrvManager.FileDownload(query.m_strLogBackupFilePath, query.m_strLogBackupFileName, FILE_TYPE.Log_FILE, "");
             ReqObj.m_nResCode = (RES_CODE)nRes;
 
             return OnResponse(ReqObj);
@@ -637,7 +637,7 @@ namespace DllDataMan
             // strFileUUID goes in as the current Uuid and may come back changed by the server. It
             // is parsed back into MapInfo.Uuid even when the upload fails, and it must still be a
             // valid Guid string then.
-            int nRes = m_WebSrvManager.FileUpload(MapInfo.m_strMapFilePath, "", FILE_TYPE.PANORAMA_MAP_FILE, ref strFileUUID);
+            int nRes = m_WebSrvManager.FileUpload(MapInfo.m_strMapFilePath, "", FILE_TYPE.PANORAMA_MAP_FILE, ref strFileUUID, "");
             MapInfo.Uuid = new Guid(strFileUUID);
             ReqObj.m_nResCode = (RES_CODE)nRes;
             return OnResponse(ReqObj);

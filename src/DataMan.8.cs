@@ -1117,7 +1117,7 @@ namespace DllDataMan {
                 if( CommUtil.GetModelType() == MODEL_TYPE.VMD && m_VMDInfo.ParentUuid == new Guid(pDBUpdateInfo.uid)) {
                     ComponentStubModel stubModel = new ComponentStubModel();
                     int res = m_WebSrvManager.GET_SERVER(DEFAULT_SM_KEY, new Guid( pDBUpdateInfo.uid), ref stubModel);
-                    Vmg vmgInfo = ObjConverter.ConvertStubModelToVMG(stubModel);
+                    Vmg vmgInfo = ObjConverter.ConvertStubModelToVmg(stubModel);
                     evt_obj.m_nResCode = (res == (int)HTTP_STATUS_CODE.OK) ? RES_CODE.SUCCESS : RES_CODE.MM_SERVICE_PORT_INVALID;
                     evt_obj.m_lstData.Add(vmgInfo);
                     evt_obj.m_nCommand = EVENT_TYPE.ON_UPDATE;

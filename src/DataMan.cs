@@ -19,6 +19,16 @@ namespace DllDataMan
             OnEvent(EvtObj);
         }
 
+        public const int INVALID_SERVER = -1;
+
+        /// <summary>
+        /// Entry handed to LoginFunc as a DeleRequestEx: runs a request through Request.
+        /// </summary>
+        public int RequestEx(ref RequestObj ReqObj)
+        {
+            return Request(ref ReqObj);
+        }
+
         public const int SITE_DEVICE_MAPPING = 1024;
         public const int USERGROUP_DEVICE_MAPPING = 1025;
         public const int USERGROUP_LAYOUT_MAPPING = 1026;

@@ -40,7 +40,7 @@ namespace DllDataMan
                 WebServiceStubDll.SpotListStubModel WSStubModel = new WebServiceStubDll.SpotListStubModel();
 
                 // In list mode Uuid is the device id and ParentUuid is ignored.
-                nResponseCode = (int)m_WebServiceStub.GET_SPOT_LIST(Uuid.ToString(), "wall", "", "deep", ref WSStubModel);
+                nResponseCode = (int)m_WebServiceStub.GET_SPOT_LIST(Uuid.ToString(), "wall", "", "deep", out WSStubModel);
 
                 if (nResponseCode == 200)
                 {
@@ -64,7 +64,7 @@ namespace DllDataMan
                 List<BaseObj> lstSpot = new List<BaseObj>();
                 WebServiceStubDll.SpotStubModel WSStubModel = new WebServiceStubDll.SpotStubModel();
                 
-                nResponseCode = (int)m_WebServiceStub.GET_SPOT(ParentUuid.ToString(), Uuid.ToString(), "deep", ref WSStubModel);
+                nResponseCode = (int)m_WebServiceStub.GET_SPOT(ParentUuid.ToString(), Uuid.ToString(), "deep", out WSStubModel);
 
                 if (nResponseCode == 200 && WSStubModel != null)
                 {
@@ -96,7 +96,7 @@ namespace DllDataMan
 
                 WebServiceStubDll.SpotListStubModel WSStubModel = new WebServiceStubDll.SpotListStubModel();
 
-                nResponseCode = (int)m_WebServiceStub.GET_SPOT_LIST(Uuid.ToString(), "tile", "", "deep", ref WSStubModel);
+                nResponseCode = (int)m_WebServiceStub.GET_SPOT_LIST(Uuid.ToString(), "tile", "", "deep", out WSStubModel);
 
                 if (nResponseCode == 200)
                 {
@@ -120,7 +120,7 @@ namespace DllDataMan
                 List<BaseObj> lstSpot = new List<BaseObj>();
                 WebServiceStubDll.SpotStubModel WSStubModel = new WebServiceStubDll.SpotStubModel();
 
-                nResponseCode = (int)m_WebServiceStub.GET_SPOT(ParentuUuid.ToString(), Uuid.ToString(), "deep", ref WSStubModel);
+                nResponseCode = (int)m_WebServiceStub.GET_SPOT(ParentuUuid.ToString(), Uuid.ToString(), "deep", out WSStubModel);
 
                 if (nResponseCode == 200 && WSStubModel != null)
                 {
@@ -152,7 +152,7 @@ namespace DllDataMan
 
                 WebServiceStubDll.SequenceListStubModel WSStubModel = new WebServiceStubDll.SequenceListStubModel();
 
-                nResponseCode = (int)m_WebServiceStub.GET_SEQUENCE_LIST(Uuid.ToString(), "monitor", "", "deep", ref WSStubModel);
+                nResponseCode = (int)m_WebServiceStub.GET_SEQUENCE_LIST(Uuid.ToString(), "monitor", "", "deep", out WSStubModel);
 
                 if (nResponseCode == 200)
                 {
@@ -177,7 +177,7 @@ namespace DllDataMan
                 List<BaseObj> lstSpot = new List<BaseObj>();
                 WebServiceStubDll.SequenceStubModel WSStubModel = new WebServiceStubDll.SequenceStubModel();
 
-                nResponseCode = (int)m_WebServiceStub.GET_SEQUENCE(ParentUuid.ToString(), Uuid.ToString(), "deep", ref WSStubModel);
+                nResponseCode = (int)m_WebServiceStub.GET_SEQUENCE(ParentUuid.ToString(), Uuid.ToString(), "deep", out WSStubModel);
 
                 if (nResponseCode == 200 && WSStubModel != null)
                 {
@@ -397,17 +397,17 @@ namespace DllDataMan
         /// </summary>
         public int GET_SEQUENCE_LIST(string device_id, string sequence_type, string usergroup, string depth, ref WebServiceStubDll.SequenceListStubModel sequenceList)
         {
-            return (int)m_WebServiceStub.GET_SEQUENCE_LIST(device_id, sequence_type, usergroup, depth, ref sequenceList);
+            return (int)m_WebServiceStub.GET_SEQUENCE_LIST(device_id, sequence_type, usergroup, depth, out sequenceList);
         }
 
         public int GET_WALL_LAYOUT_LIST(string device_id, string usergroup_id, string depth, ref WebServiceStubDll.WallLayoutListStubModel layoutList)
         {
-            return (int)m_WebServiceStub.GET_WALL_LAYOUT_LIST(device_id, usergroup_id, depth, ref layoutList);
+            return (int)m_WebServiceStub.GET_WALL_LAYOUT_LIST(device_id, usergroup_id, depth, out layoutList);
         }
 
         public int GET_SPOT_LIST(string device_id, string spot_type, string usergroup, string depth, ref WebServiceStubDll.SpotListStubModel spotList)
         {
-            return (int)m_WebServiceStub.GET_SPOT_LIST(device_id, spot_type, usergroup, depth, ref spotList);
+            return (int)m_WebServiceStub.GET_SPOT_LIST(device_id, spot_type, usergroup, depth, out spotList);
         }
 
 

@@ -517,7 +517,7 @@ namespace DllDataMan
             oHttpRequest.Credentials = CredentialCache.DefaultCredentials;
             oHttpRequest.ContentType = "application/json;charset=UTF-8";
             oHttpRequest.Accept = "application/json";
-            oHttpRequest.ContentLength = strContent.Length;
+            oHttpRequest.ContentLength = strContent == null ? 0 : strContent.Length;
             // As in the device login, no earlier cookies are sent and the connection is not
             // reused.
             oHttpRequest.CookieContainer = new CookieContainer();
@@ -537,7 +537,7 @@ namespace DllDataMan
 
             try
             {
-                if (strContent.Length > 0)
+                if (strContent != null && strContent.Length > 0)
                 {
                     Stream oRequestStream = oHttpRequest.GetRequestStream();
                     oRequestStream.Write(strContent, 0, strContent.Length);

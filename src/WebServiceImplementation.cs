@@ -60,7 +60,7 @@ namespace DllDataMan
 
             JasonData = JsonConvert.SerializeObject(announcement);
             Data = Encoding.UTF8.GetBytes(JasonData);
-            nRes = WebServerRequest_JSON(m_strHttp + m_WebServerURL + ":" + m_nV1Port + "/V1/Domain/Announcement/" + obj.m_nAnnouncementID, out JasonData, Data, true);
+            nRes = WebServerRequest_JSON(m_strHttp + m_WebServerURL + ":" + m_nV1Port + "/V1/Domain/Announcement/" + obj.m_nAnnouncementID, ref JasonData, Data, true);
             // Transport success alone is not enough; the response body still decides the result
             // through GetResult. A transport failure returns the raw request code instead of an
             // adaptor error.
@@ -76,7 +76,7 @@ namespace DllDataMan
 
             // Deletion sends no body. Any transport failure is reduced to a network error before
             // the body is checked.
-            int err = WebServerRequest_JSON(strCmd, out strRes, true);
+            int err = WebServerRequest_JSON(strCmd, ref strRes, true);
             if (err != 0)
                 return AdaptorErrors.ERR_ADAPTOR_NETWORK_ERROR;
             return GetResult(strRes);
@@ -325,7 +325,7 @@ namespace DllDataMan
             string strCmd = m_strHttp + m_WebServerURL + ":" + m_nV1Port + "/V1/Domain/certificate/status";
             string jsonString = null;
 
-            int err = WebServerRequest(strCmd, out jsonString, false);
+            int err = WebServerRequest(strCmd, ref jsonString, false);
             if (err == 0)
             {
                 if (jsonString != null)
@@ -360,7 +360,7 @@ namespace DllDataMan
             byte[] Data = Encoding.UTF8.GetBytes(JasonData);
             string strRes = null;
             int err = 0;
-            err = WebServerRequest_SSLOption(strCmd, out strRes, Data, true);
+            err = WebServerRequest_SSLOption(strCmd, ref strRes, Data, true);
             return (uint)err;
         }
 
@@ -400,7 +400,7 @@ namespace DllDataMan
 
             // The request is posted to the new media gateway's component path. The mapping body
             // carries which devices move to it.
-            nRes = WebServerRequest(m_strHttp + m_WebServerURL + ":" + m_nV1Port + "/v2/components/" + changeMediagatewayInfo.m_NewMediagatewayUuid.ToString() + "/assign_device", out JsonData, Data, false);
+            nRes = WebServerRequest(m_strHttp + m_WebServerURL + ":" + m_nV1Port + "/v2/components/" + changeMediagatewayInfo.m_NewMediagatewayUuid.ToString() + "/assign_device", ref JsonData, Data, false);
             if (nRes == 0)
             {
                 nRes = AdaptorErrors.ERR_ADAPTOR_SUCCESS;
@@ -442,7 +442,7 @@ namespace DllDataMan
             string JsonData = null;
             int nRes = 0;
 
-            nRes = WebServerRequest(m_strHttp + m_WebServerURL + ":" + m_nV1Port + "/v2/components/" + cameraMaskInfo.ParentUuid + "/channels/"+cameraMaskInfo.Uuid +"/mask", out JsonData, Data,true);
+            nRes = WebServerRequest(m_strHttp + m_WebServerURL + ":" + m_nV1Port + "/v2/components/" + cameraMaskInfo.ParentUuid + "/channels/"+cameraMaskInfo.Uuid +"/mask", ref JsonData, Data,true);
             // The raw request code is returned. The response body is not checked.
             return nRes;
         }
@@ -451,7 +451,7 @@ namespace DllDataMan
         {
             string strCmd = m_strHttp + m_WebServerURL + ":" + m_nV1Port + "/v2/components/" + cameraMaskInfo.ParentUuid + "/channels/" + cameraMaskInfo.Uuid + "/mask";
             string JsonData = null;
-            int nRes = WebServerRequest(strCmd, out JsonData, false);
+            int nRes = WebServerRequest(strCmd, ref JsonData, false);
             if (nRes != 0)
             {
                 return nRes;
@@ -547,8 +547,8 @@ namespace DllDataMan
                 // No body is sent here; the credentials are not placed in this payload.
                 byte[] strJson = null;
 
-                string retJsonData;
-                err = WebServerLogInRequest(m_strHttp + m_WebServerURL + ":" + m_nV1Port + "/V1/Session/approval", out retJsonData, strJson, false, out nAccount);
+                string retJsonData = "";
+                err = WebServerLogInRequest(m_strHttp + m_WebServerURL + ":" + m_nV1Port + "/V1/Session/approval", ref retJsonData, strJson, false, ref nAccount);
             }
             catch (Exception ex)
             {
