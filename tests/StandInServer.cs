@@ -27,7 +27,9 @@ namespace Tests
             ProcessStartInfo info = new ProcessStartInfo("mono", string.Format("\"{0}\" {1} {2} {3}", strExe, Port, ADMIN_ID, ADMIN_PW));
             info.UseShellExecute = false;
             info.RedirectStandardInput = true;
+            info.RedirectStandardOutput = true;
             m_Process = Process.Start(info);
+            m_Process.BeginOutputReadLine();
             for (int i = 0; i < 100; i++)
             {
                 try

@@ -28,6 +28,7 @@ namespace ManagementServer
         public static readonly Guid ADMIN_USER_UID = new Guid("a0000000-0000-0000-0000-000000000001");
         public static readonly Guid ADMIN_USERGROUP_UID = new Guid("a0000000-0000-0000-0000-000000000002");
         public static readonly Guid ROOT_SITE_UID = new Guid("a0000000-0000-0000-0000-000000000003");
+        public static readonly Guid MGMT_UID = new Guid("a0000000-0000-0000-0000-000000000004");
 
         // Collection names (last path segment) that answer [] when nothing is stored under them;
         // besides these every /V1/Domain/{type} and /V1/Federation/{kind} but the single records below.
@@ -70,7 +71,8 @@ namespace ManagementServer
 
         /// <summary>
         /// The administrator's user record (under its user group) and user group record, as the
-        /// client's own objects' JSON at /V1/Domain/User/{uid} and /V1/Domain/UserGroup/{uid}.
+        /// client's own objects' JSON at /V1/Domain/User/{uid} and /V1/Domain/UserGroup/{uid}, and the
+        /// server's own record with its top site, the one site whose parent is the server.
         /// </summary>
         private void SeedAdmin()
         {
@@ -85,6 +87,18 @@ namespace ManagementServer
                 { "Uuid", ADMIN_USER_UID },
                 { "ParentUuid", ADMIN_USERGROUP_UID },
                 { "Name", m_strAdminID },
+            }));
+            m_Store.Seed("/v1/domain/managementserver", JsonConvert.SerializeObject(new Dictionary<string, object>
+            {
+                { "Uuid", MGMT_UID },
+                { "ParentUuid", Guid.Empty },
+                { "Name", "ManagementServer" },
+            }));
+            m_Store.Seed("/v1/domain/site/" + ROOT_SITE_UID, JsonConvert.SerializeObject(new Dictionary<string, object>
+            {
+                { "Uuid", ROOT_SITE_UID },
+                { "ParentUuid", MGMT_UID },
+                { "Name", "Root" },
             }));
         }
 

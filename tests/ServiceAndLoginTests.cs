@@ -1,0 +1,44 @@
+using System;
+using System.Linq;
+using CommonLib;
+using CommonLib.Channels;
+using CommonLib.Control;
+using DllDataMan;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>Jobs 1-3: the service, login, the full load, logout, heartbeat.</summary>
+    public class ServiceAndLoginTests
+    {
+        [Fact]
+        public void RequestThroughTheSystemSinkComesBackToTheRequestor()
+        {
+            DataMan man = new DataMan(new DataCenter());
+            ClientInput input = new ClientInput();
+            Assert.Equal(0, man.AcceptInput(input));
+
+            RequestObj res = input.Send(REQ_TYPE.CMD_SERVICE_START, 0);
+
+            Assert.NotNull(res);
+            Assert.Equal(RES_CODE.RES_OK, res.m_nResCode);
+            Assert.NotNull(input.Send(REQ_TYPE.CMD_SERVICE_STOP, 0));
+            Assert.Equal(-1, man.AcceptInput(new CommonLib.IManager.IManInput(MAN_TYPE.CUI_INTERFACE)));
+            man.Release();
+        }
+
+        [Fact]
+        public void LoginLoadsTheUserGroupAndObjectsAndLogsOut()
+        {
+            using (Session s = new Session())
+            {
+                Assert.NotNull(s.Center.GetChannel(s.Center.GetAllSiteTable().First().Uuid));
+                RequestObj res = s.Reload();
+                Assert.Contains(res.m_lstData, o => o is User && o.Name == StandInServer.ADMIN_ID);
+                Assert.Contains(res.m_lstData, o => o is UserGroup);
+                Assert.Contains(res.m_lstData, o => o is Site);
+                Assert.Contains(res.m_lstData, o => o is ManagementServer);
+            }
+        }
+    }
+}
