@@ -1317,14 +1317,21 @@ namespace DllDataMan
         #region Decoder registration (IP video wall)
 
         /// <summary>
-        /// Registers the decoder before it logs in (PUT /v2/components/{uid}, no session). 0 on
-        /// success, else the HTTP status or 1091.
+        /// Registers the decoder before it logs in (PUT /v2/components/{uid}, no session), with its
+        /// OID as the property "oid": DeviceLogin later finds the registration by that OID and logs
+        /// in with the uid and the OID. 0 on success, else the HTTP status or 1091.
         /// </summary>
         public int PreRegisterDecoder(BaseObj Obj)
         {
             NewUuid(Obj);
+            DecoderServer decoder = (DecoderServer)Obj;
+            ComponentStubModel stub = ObjConverter.convert(decoder);
+            string strOID = "";
+            CommUtil.ConvertbyteOIDTostrOID(ref strOID, CommUtil.GetOIDFromBaseUnit(decoder));
+            stub.properties = new Dictionary<string, string>();
+            stub.properties["oid"] = strOID;
             string strRes = null;
-            return WebServerVMDPreRegRequest(Url("/v2/components/" + Obj.Uuid), ref strRes, ToBytes(ObjConverter.convert((DecoderServer)Obj)), true);
+            return WebServerVMDPreRegRequest(Url("/v2/components/" + Obj.Uuid), ref strRes, ToBytes(stub), true);
         }
 
         /// <summary>

@@ -40,5 +40,38 @@ namespace Tests
                 Assert.Contains(res.m_lstData, o => o is ManagementServer);
             }
         }
+        [Fact]
+        public void WrongPasswordIsRefusedAndTheSavedLoginInfoLogsInAgain()
+        {
+            using (Session s = new Session())
+            {
+                Assert.Equal(RES_CODE.RES_OK, s.Input.Send(REQ_TYPE.CMD_LOGOUT, 0).m_nResCode);
+                Assert.Equal(RES_CODE.RES_CODE_INVALID_PASSWORD, s.Input.Send(REQ_TYPE.CMD_LOGIN, 0, s.LogIn("wrong")).m_nResCode);
+
+                DataMan next = new DataMan(new DataCenter());
+                ClientInput input = new ClientInput();
+                next.AcceptInput(input);
+                input.Send(REQ_TYPE.CMD_SERVICE_START, 0);
+                input.Send(REQ_TYPE.CMD_GET_OBJECT, SUB_REQ_TYPE.SUB_VMC_SYSTEM_INFO);
+                RequestObj res = input.Send(REQ_TYPE.CMD_LOGIN, 0);
+                Assert.Equal(RES_CODE.RES_CODE_SUCCESS, res.m_nResCode);
+                Assert.Contains(res.m_lstData, o => o is User && o.Name == StandInServer.ADMIN_ID);
+                input.Send(REQ_TYPE.CMD_LOGOUT, 0);
+                next.Release();
+            }
+        }
+
+        [Fact]
+        public void HeartbeatsKeepTheSessionAndAnEndedSessionLogsOut()
+        {
+            using (Session s = new Session())
+            {
+                Assert.True(s.Server.WaitOutput("/v2/sessions/heartbeat -> 200", 20000));
+                s.Server.BrokerCommand("endsessions");
+                EventObj evt = s.Input.WaitEvent(e => e.m_nSubCommand == SUB_EVENT_TYPE.HEARTBEAT_FAIL, 20000);
+                Assert.NotNull(evt);
+                Assert.Equal(EVENT_TYPE.DATA_IS_NEEDED, evt.m_nCommand);
+            }
+        }
     }
 }

@@ -18,6 +18,7 @@ namespace Tests
         public const string ADMIN_PW = "admin1234";
         public readonly int Port;
         private readonly Process m_Process;
+        private readonly System.Collections.Generic.List<string> m_lstOutput = new System.Collections.Generic.List<string>();
 
         public StandInServer()
         {
@@ -29,6 +30,7 @@ namespace Tests
             info.RedirectStandardInput = true;
             info.RedirectStandardOutput = true;
             m_Process = Process.Start(info);
+            m_Process.OutputDataReceived += (o, e) => { lock (m_lstOutput) { m_lstOutput.Add(e.Data ?? ""); Monitor.PulseAll(m_lstOutput); } };
             m_Process.BeginOutputReadLine();
             for (int i = 0; i < 100; i++)
             {
@@ -49,11 +51,28 @@ namespace Tests
             throw new InvalidOperationException("the stand-in server did not start");
         }
 
-        /// <summary>Hands one line to the stand-in's broker (see stubs/ManagementServer/Broker.cs).</summary>
+        /// <summary>Hands one line to the stand-in's command input: a broker message (stubs/ManagementServer/Broker.cs) or "endsessions".</summary>
         public void BrokerCommand(string strLine)
         {
             m_Process.StandardInput.WriteLine(strLine);
             m_Process.StandardInput.Flush();
+        }
+
+        /// <summary>Waits for a line of the stand-in's request log (it prints "METHOD PATH -> STATUS").</summary>
+        public bool WaitOutput(string strPart, int nTimeoutMs)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(nTimeoutMs);
+            lock (m_lstOutput)
+            {
+                while (!m_lstOutput.Exists(l => l.Contains(strPart)))
+                {
+                    TimeSpan left = end - DateTime.Now;
+                    if (left <= TimeSpan.Zero)
+                        return false;
+                    Monitor.Wait(m_lstOutput, left);
+                }
+                return true;
+            }
         }
 
         public void Dispose()

@@ -6,7 +6,8 @@
 //
 // usage: ManagementServer.exe <port> <adminId> <adminPassword>
 //   serves http://127.0.0.1:<port>/ until killed; each line read from stdin goes to Broker.Command
-//   (so a try or a test can push broker messages); end of stdin is ignored.
+//   (so a try or a test can push broker messages), but "endsessions", which ends every client
+//   session as the server does when it drops its clients; end of stdin is ignored.
 using System;
 using System.Net;
 using System.Threading;
@@ -32,7 +33,7 @@ namespace ManagementServer
 
             Broker.Start();
 
-            Thread stdinThread = new Thread(ReadCommands);
+            Thread stdinThread = new Thread(() => ReadCommands(handler));
             stdinThread.IsBackground = true;
             stdinThread.Start();
 
@@ -53,14 +54,17 @@ namespace ManagementServer
             }
         }
 
-        private static void ReadCommands()
+        private static void ReadCommands(RequestHandler handler)
         {
             string strLine;
             while ((strLine = Console.In.ReadLine()) != null)
             {
                 try
                 {
-                    Broker.Command(strLine);
+                    if (strLine.Trim() == "endsessions")
+                        handler.EndSessions();
+                    else
+                        Broker.Command(strLine);
                 }
                 catch (Exception ex)
                 {

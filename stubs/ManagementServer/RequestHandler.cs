@@ -102,6 +102,13 @@ namespace ManagementServer
             }));
         }
 
+        /// <summary>Ends every session; their next heartbeat answers 516.</summary>
+        public void EndSessions()
+        {
+            lock (m_SessionLock)
+                m_dicSessions.Clear();
+        }
+
         public void Handle(HttpListenerContext context)
         {
             int nStatus = 200;
@@ -489,6 +496,24 @@ namespace ManagementServer
                 return true;
             }
 
+            // Licence update (a "license" type configuration): kept as a licence record of
+            // /v2/licenses, so GET /v2/licenses reads it back. It grants nothing at login.
+            if (strMethod == "PUT" && segs.Length == 3 && segs[0] == "v2" && segs[1] == "type_configs")
+            {
+                JObject config = ParseObject(strBody);
+                m_Store.Put(strKey, strBody, strMethod);
+                if (Field(config, "type") == "license" && string.IsNullOrEmpty(Field(config, "key")) == false)
+                {
+                    m_Store.Put("/v2/licenses/" + Field(config, "key"), JsonConvert.SerializeObject(new Dictionary<string, object>
+                    {
+                        { "name", Field(config, "key") },
+                        { "data", Field(config, "value") },
+                    }), strMethod);
+                }
+                strAnswer = strBody.Length > 0 ? strBody : "OK";
+                return true;
+            }
+
             // Media gateway change: stored, answered "OK".
             if (strMethod == "POST" && segs.Length == 4 && segs[0] == "v2" && segs[1] == "components" && segs[3] == "assign_device")
             {
@@ -511,7 +536,7 @@ namespace ManagementServer
         /// </summary>
         private bool IsOpenRoute(string strMethod, string strKey)
         {
-            if (strMethod == "POST" && (strKey == "/v2/sessions" || strKey == "/v1/session/approval"))
+            if (strMethod == "POST" && (strKey == "/v2/sessions" || strKey == "/v1/session/approval" || strKey == "/v2/component_status"))
                 return true;
             if (strMethod == "PUT" && (strKey == "/v2/sessions/heartbeat" || strKey == "/v1/password"))
                 return true;
@@ -535,16 +560,25 @@ namespace ManagementServer
         }
 
         /// <summary>
-        /// Checks the administrator account and opens a session: 200 with the login answer, or 401
-        /// for a wrong id or password. The answer carries no licence capability.
+        /// Checks the administrator account, or a registered device (id: the uid of a component
+        /// stored at /v2/components/{uid}, password: its "oid"), and opens a session: 200 with the
+        /// login answer, or 401 for a wrong id or password. A device's answer carries the user group
+        /// of its record (the client object's m_UserGroupUuid in "data"). The answer carries no
+        /// licence capability.
         /// </summary>
         private bool Login(string strID, string strPassword, out int nStatus, out string strAnswer)
         {
+            string strUserUID = ADMIN_USER_UID.ToString();
+            string strUserGroupUID = ADMIN_USERGROUP_UID.ToString();
             if (strID != m_strAdminID || strPassword != m_strAdminPassword)
             {
-                nStatus = 401;
-                strAnswer = "{\"code\":\"ERR-401\",\"message\":\"wrong id or password\"}";
-                return true;
+                if (DeviceLogin(strID, strPassword, ref strUserGroupUID) == false)
+                {
+                    nStatus = 401;
+                    strAnswer = "{\"code\":\"ERR-401\",\"message\":\"wrong id or password\"}";
+                    return true;
+                }
+                strUserUID = strID;
             }
 
             string strSession = Guid.NewGuid().ToString("N");
@@ -560,8 +594,8 @@ namespace ManagementServer
             {
                 { "uri", "/v2/sessions/" + strSession },
                 { "session", strSession },
-                { "user", ADMIN_USER_UID.ToString() },
-                { "usergroup", ADMIN_USERGROUP_UID.ToString() },
+                { "user", strUserUID },
+                { "usergroup", strUserGroupUID },
                 { "site", ROOT_SITE_UID.ToString() },
                 { "version", "1.0" },
                 { "code", 0 },
@@ -576,6 +610,29 @@ namespace ManagementServer
                 { "license_feature_id", 0 },
                 { "license_cap", 0 },
             });
+            return true;
+        }
+
+        /// <summary>
+        /// True when strID is the uid of a stored component whose oid (top level or in
+        /// "properties") is strPassword; strUserGroupUID then gets the user group of its record
+        /// when it has one.
+        /// </summary>
+        private bool DeviceLogin(string strID, string strPassword, ref string strUserGroupUID)
+        {
+            Guid uid;
+            if (Guid.TryParse(strID, out uid) == false || string.IsNullOrEmpty(strPassword))
+                return false;
+            JObject component = ParseObject(m_Store.Get("/v2/components/" + uid) ?? "");
+            if (component == null)
+                return false;
+            JObject properties = component.GetValue("properties", StringComparison.OrdinalIgnoreCase) as JObject;
+            if (Field(component, "oid") != strPassword && (properties == null || Field(properties, "oid") != strPassword))
+                return false;
+            JObject data = ParseObject(Field(component, "data") ?? "");
+            Guid group;
+            if (Guid.TryParse(Field(data, "m_UserGroupUuid"), out group) && group != Guid.Empty)
+                strUserGroupUID = group.ToString();
             return true;
         }
 
