@@ -336,6 +336,7 @@ namespace DllDataMan
                     if (!string.IsNullOrEmpty(userGroup))
                         UserGroupUuid = Guid.Parse(userGroup);
 
+                    nResponseCode = 0;
                 }
                 else
                 {

@@ -713,7 +713,7 @@ namespace DllDataMan
 
             Dictionary<string, string> assign = new Dictionary<string, string>();
             SelectLayoutAssignTable(nUID, ref assign);
-            return lstAll.FindAll(x => x.ParentUuid == nUID || assign.ContainsKey(x.Uuid.ToString()));
+            return lstAll.FindAll(x => x.ParentUuid == nUID || ((Layout)x).m_nOwnerShip == nUID || assign.ContainsKey(x.Uuid.ToString()));
         }
 
         public List<BaseObj> SelectLayout(Guid nParentUID, Guid nLayOutUID)
@@ -1131,7 +1131,9 @@ namespace DllDataMan
             foreach (Announcement announcement in lstAnnouncement)
             {
                 AnnouncementInfo info = ObjConverter.ConvertAnnouncement(announcement);
-                if (string.IsNullOrEmpty(strQueryKeyword) == false && ObjConverter.HasKeyword(announcement, strQueryKeyword) == false)
+                // A key is the announcement's id (a change notice names the announcement by it) or
+                // a word of its title or items.
+                if (string.IsNullOrEmpty(strQueryKeyword) == false && announcement.AnnouncementID != strQueryKeyword && ObjConverter.HasKeyword(announcement, strQueryKeyword) == false)
                     continue;
                 lstInfo.Add(info);
             }
@@ -1180,7 +1182,7 @@ namespace DllDataMan
             {
                 try
                 {
-                    File.WriteAllText(strExportPath, strJson, Encoding.UTF8);
+                    File.WriteAllText(strExportPath, strJson, new UTF8Encoding(false));
                 }
                 catch (Exception ex)
                 {
@@ -1226,17 +1228,18 @@ namespace DllDataMan
         }
 
         /// <summary>
-        /// Uploads a file: PUT /V1/File/{type}/{index} {"FileName", "Data" (base64)}. A file without
-        /// an index gets a new one, written to nFileIndex and registered under the file name
-        /// (/V1/File/index/{name}).
+        /// Uploads the local file strFilePath (the callers pass the whole path) under the name
+        /// strFileName (its own name when empty): PUT /V1/File/{type}/{index} {"FileName", "Data"
+        /// (base64)}. A file without an index gets a new one, written to nFileIndex and registered
+        /// under the file name (/V1/File/index/{name}).
         /// </summary>
         public int FileUpload(string strFilePath, string strFileName, FILE_TYPE nFileType, ref string nFileIndex, string queryString)
         {
-            string strPath = string.IsNullOrEmpty(strFileName) ? strFilePath : Path.Combine(strFilePath, strFileName);
+            string strPath = LocalPath(strFilePath);
             FileRecord record = new FileRecord();
             try
             {
-                record.FileName = Path.GetFileName(strPath);
+                record.FileName = string.IsNullOrEmpty(strFileName) ? Path.GetFileName(strPath) : strFileName;
                 record.Data = Convert.ToBase64String(File.ReadAllBytes(strPath));
             }
             catch (Exception ex)
@@ -1256,8 +1259,9 @@ namespace DllDataMan
         }
 
         /// <summary>
-        /// Downloads a file (GET /V1/File/{type}/{index}; without an index, the index registered for the file name)
-        /// and writes it to strFilePath (plus strFileName when given). 0 on success.
+        /// Downloads the file strFileName (GET /V1/File/{type}/{index}; without an index, the index
+        /// registered for the file name) and writes it to the local path strFilePath (the callers
+        /// pass the whole path). 0 on success.
         /// </summary>
         public int FileDownload(string strFilePath, string strFileName, FILE_TYPE nFileType, string nFileIndex)
         {
@@ -1266,7 +1270,7 @@ namespace DllDataMan
             {
                 string strName = string.IsNullOrEmpty(strFileName) ? Path.GetFileName(strFilePath) : strFileName;
                 Int32 nIndex = GetFileIndex(strName);
-                strKey = nIndex >= 0 ? nIndex.ToString() : strName;
+                strKey = nIndex > 0 ? nIndex.ToString() : strName;
             }
             string strJson;
             int nRes = GetJson("/V1/File/" + nFileType + "/" + Uri.EscapeDataString(strKey), out strJson);
@@ -1278,7 +1282,7 @@ namespace DllDataMan
                 return (int)RES_CODE.NW_SVC_NOT_INITIALIZED;
             try
             {
-                string strPath = string.IsNullOrEmpty(strFileName) ? strFilePath : Path.Combine(strFilePath, strFileName);
+                string strPath = LocalPath(strFilePath);
                 string strDir = Path.GetDirectoryName(strPath);
                 if (string.IsNullOrEmpty(strDir) == false)
                     Directory.CreateDirectory(strDir);
@@ -1293,17 +1297,26 @@ namespace DllDataMan
         }
 
         /// <summary>
-        /// The index a file was uploaded under, or -1.
+        /// The index a file was uploaded under, or 0 when the server has no such file (the
+        /// caller, Req_FileDownload, skips an index of 0).
         /// </summary>
         public Int32 GetFileIndex(string strFileName)
         {
             string strRes;
             if (GetJson("/V1/File/index/" + Uri.EscapeDataString(strFileName ?? ""), out strRes) != 0)
-                return -1;
+                return 0;
             int nIndex;
             if (int.TryParse(strRes.Trim().Trim('"'), out nIndex))
                 return nIndex;
-            return -1;
+            return 0;
+        }
+
+        /// <summary>
+        /// A local path as the callers build it ("folder\\name") with this system's separator.
+        /// </summary>
+        private static string LocalPath(string strPath)
+        {
+            return strPath.Replace('\\', Path.DirectorySeparatorChar);
         }
 
         private class FileRecord

@@ -160,6 +160,42 @@ namespace Tests
 
                 Assert.Equal(RES_CODE.RES_OK, s.Input.Send(REQ_TYPE.CMD_DELETE, 0, cam2).m_nResCode);
                 Assert.DoesNotContain(s.Reload().m_lstData, o => o.Uuid == cam2.Uuid);
+                Assert.Equal(RES_CODE.RES_OK, s.Input.Send(REQ_TYPE.CMD_DELETE, SUB_REQ_TYPE.FB_RECORDERTYPE, recorder).m_nResCode);
+                Assert.DoesNotContain(s.Reload().m_lstData, o => o is Recorder || o is Camera);
+            }
+        }
+
+        [Fact]
+        public void EntitiesOfAssignedCamerasAreLoadedAndLookedUp()
+        {
+            using (Session s = new Session())
+            {
+                Guid groupUid = s.Reload().m_lstData.OfType<UserGroup>().First().Uuid;
+                Recorder recorder = new Recorder(Guid.Empty, Guid.Empty, 0) { Name = "nvr" };
+                s.Input.Send(REQ_TYPE.CMD_ADD, 0, recorder);
+                Guid cam = Guid.NewGuid(), live = Guid.NewGuid(), playback = Guid.NewGuid();
+                // The server keeps a camera's entities in its channel record (as a device registers it).
+                string strChannel = "{\"guid\":\"" + cam + "\",\"componentGuid\":\"" + recorder.Uuid + "\",\"type\":9,\"name\":\"lobby\",\"EntityList\":["
+                    + "{\"guid\":\"" + live + "\",\"channelGuid\":\"" + cam + "\",\"type\":1,\"name\":\"live\"},"
+                    + "{\"guid\":\"" + playback + "\",\"channelGuid\":\"" + cam + "\",\"type\":2,\"name\":\"playback\"}]}";
+                using (System.Net.WebClient web = new System.Net.WebClient())
+                    web.UploadString("http://127.0.0.1:" + s.Server.Port + "/v2/components/" + recorder.Uuid + "/channels/" + cam, "PUT", strChannel);
+                SiteTableInfo assign = new SiteTableInfo { Uuid = groupUid, Operation = SiteTableInfo.OPERATION.ADD };
+                assign.ChannelNodeList.Add(new SiteTableInfo.ChannelAssignInfo { ChannelNodeGuid = cam });
+                s.Input.Send(REQ_TYPE.CMD_UPDATE, SUB_REQ_TYPE.USERGROUP_ASSIGN, assign);
+
+                RequestObj all = s.Reload();
+                Assert.Equal(cam, all.m_lstData.OfType<LiveVideoEntity>().Single().ParentUuid);
+                Assert.Equal(playback, all.m_lstData.OfType<PlaybackVideoEntity>().Single().Uuid);
+
+                // CMD_GET_ENTITY answers in the request itself, not through the sink.
+                RequestObj req = Req(REQ_TYPE.CMD_GET_ENTITY, 0, new BaseEntity { Uuid = live });
+                Assert.Equal(0, Post(s, req));
+                Assert.Equal("live", Assert.IsType<LiveVideoEntity>(req.m_lstData.Single()).Name);
+                req = Req(REQ_TYPE.CMD_GET_ENTITY, 0, new BaseEntity { Uuid = Guid.NewGuid() });
+                Post(s, req);
+                Assert.Equal(RES_CODE.NW_SVC_NOT_INITIALIZED, req.m_nResCode);
+                Assert.IsType<BaseEntity>(req.m_lstData.Single());
             }
         }
 
@@ -175,9 +211,15 @@ namespace Tests
                 Assert.All(res.m_lstData, o => Assert.IsType<MediaGateway>(o));
                 Assert.Contains(s.Reload().m_lstData, o => o is MediaGateway && o.Uuid == mg1.Uuid);
 
+                // A gateway in the DataCenter whose DDNS setting changed gets its DDNS record first.
                 mg2.Name = "mg-b2";
+                mg2.NetInfo.m_bUseDdns = true;
+                mg2.NetInfo.m_strDdnsID = "mg-b.ddns";
+                mg2.NetInfo.m_lstAddress[ADDRESS_TYPE.IP_DDNS] = "10.0.0.2";
+                mg2.NetInfo.m_lstPort[ADDRESS_TYPE.IP_DDNS] = 8080;
                 Assert.Equal(RES_CODE.RES_OK, s.Input.Send(REQ_TYPE.CMD_UPDATE, 0, mg2).m_nResCode);
-                Assert.Contains(s.Reload().m_lstData, o => o is MediaGateway && o.Name == "mg-b2");
+                Assert.True(s.Server.WaitOutput("PUT /v2/components/" + mg2.Uuid + "/ddns/mediagateway -> 200", 2000));
+                Assert.Contains(s.Reload().m_lstData, o => o is MediaGateway && o.Name == "mg-b2" && ((MediaGateway)o).NetInfo.m_strDdnsID == "mg-b.ddns");
 
                 Assert.Equal(RES_CODE.RES_OK, s.Input.Send(REQ_TYPE.CMD_DELETE, 0, mg1, mg2).m_nResCode);
                 Assert.DoesNotContain(s.Reload().m_lstData, o => o is MediaGateway);
@@ -196,11 +238,11 @@ namespace Tests
                 LayoutTableInfo info = new LayoutTableInfo { Uuid = groupUid, Operation = LayoutTableInfo.OPERATION.ADD };
                 info.LayoutAssignList.Add(new LayoutTableInfo.LayoutAssignInfo { NodeGuid = layout.Uuid, ParentNodeGuid = groupUid });
                 Assert.Equal(RES_CODE.RES_OK, s.Input.Send(REQ_TYPE.CMD_UPDATE, SUB_REQ_TYPE.UPDATE_LAYOUT_ASSIGN, info).m_nResCode);
-                Assert.Contains(s.Reload().m_lstData, o => o is Layout && o.Uuid == layout.Uuid);
+                Assert.Equal(groupUid, s.Reload().m_lstData.OfType<LayoutTable>().Single().m_dicNode[layout.Uuid].m_ParentUuid);
 
                 info.Operation = LayoutTableInfo.OPERATION.DEL;
                 Assert.Equal(RES_CODE.RES_OK, s.Input.Send(REQ_TYPE.CMD_UPDATE, SUB_REQ_TYPE.UPDATE_LAYOUT_ASSIGN, info).m_nResCode);
-                Assert.DoesNotContain(s.Reload().m_lstData, o => o is Layout && o.Uuid == layout.Uuid);
+                Assert.Empty(s.Reload().m_lstData.OfType<LayoutTable>().Single().m_dicNode);
 
                 Site root = s.Reload().m_lstData.OfType<Site>().First();
                 root.m_lstOrdering.Add(new Site.Ordering { m_nDeviceID = Guid.NewGuid(), m_nOrderingNumber = 2 });
@@ -233,6 +275,10 @@ namespace Tests
                 RequestObj res = s.Input.Send(REQ_TYPE.CMD_PTZ, 0, get);
                 Assert.Equal(new[] { "home", "gate" }, ((PtzCtrl)res.m_lstData.Single()).m_lstItem.Select(i => i.m_strName).ToArray());
 
+                // An action no case handles is still answered, the request untouched.
+                PtzCtrl other = new PtzCtrl { Uuid = cam.Uuid, m_nCommand = PTZ_COMMAND.PTZ_CGI, m_nAction = (PTZ_ACTION)99 };
+                Assert.Same(other, s.Input.Send(REQ_TYPE.CMD_PTZ, 0, other).m_lstData.Single());
+
                 Assert.Equal(RES_CODE.RES_OK, s.Input.Send(REQ_TYPE.CMD_LIGHT_CONTROL, 0, new AlarmOutCtrl { Uuid = cam.Uuid, m_nStatus = 1 }).m_nResCode);
                 Assert.True(s.Server.WaitOutput("PUT /V1/Device/" + cam.Uuid + "/light -> 200", 2000));
             }
@@ -258,8 +304,8 @@ namespace Tests
                 Assert.Contains("exported", File.ReadAllText(strFile));
 
                 Assert.Equal(RES_CODE.RES_OK, s.Input.Send(REQ_TYPE.CMD_DELETE, 0, site).m_nResCode);
-                s.Input.Send(REQ_TYPE.CMD_CONFIG_IMPORT, 0, new CfgImport { m_strFileName = strFile });
-                s.Input.WaitResponse(REQ_TYPE.CMD_CONFIG_IMPORT);
+                Assert.Equal(RES_CODE.PROGRESS, s.Input.Send(REQ_TYPE.CMD_CONFIG_IMPORT, 0, new CfgImport { m_strFileName = strFile }).m_nResCode);
+                Assert.Equal(100u, ((CfgImport)s.Input.WaitResponse(REQ_TYPE.CMD_CONFIG_IMPORT).m_lstData[0]).m_nProgress);
                 Assert.Equal(RES_CODE.SUCCESS, s.Input.WaitResponse(REQ_TYPE.CMD_CONFIG_IMPORT).m_nResCode);
                 Assert.Contains(s.Reload().m_lstData, o => o.Uuid == site.Uuid);
             }
@@ -287,6 +333,13 @@ namespace Tests
                 Assert.Equal("sound-a", File.ReadAllText(Path.Combine(strOut, "a.wav")));
                 Assert.Equal("sound-b", File.ReadAllText(Path.Combine(strOut, "b.wav")));
 
+                // A name the server does not know has index 0 and is skipped.
+                FileManageCtrl missing = new FileManageCtrl();
+                missing.m_lstFile.Add(new FileManageCtrl.FileItem { m_nFileType = FILE_TYPE.EVENT_ACTION_BROADCAST_FILE, m_strFilePath = strOut, m_strFileName = "c.wav" });
+                Assert.Equal(RES_CODE.RES_OK, s.Input.Send(REQ_TYPE.CMD_FILE_DOWNLOAD, 0, missing).m_nResCode);
+                Assert.Equal(0u, missing.m_lstFile[0].m_nIndex);
+                Assert.False(File.Exists(Path.Combine(strOut, "c.wav")));
+
                 Site site = new Site(Guid.Empty, s.Center.GetAllSiteTable().First().Uuid) { Name = "gone" };
                 s.Input.Send(REQ_TYPE.CMD_ADD, 0, site);
                 Assert.Equal(-1, Post(s, Req(REQ_TYPE.CMD_RESET, 0)));
@@ -304,11 +357,14 @@ namespace Tests
         {
             using (Session s = new Session())
             {
-                Log op = new Log(LOG_TYPE.LOG_OPR_START_ALL) { Uuid = Guid.NewGuid(), m_strDescription = "start" };
+                Log op = new Log(LOG_TYPE.LOG_OPR_START_ALL) { Uuid = Guid.NewGuid(), m_strLogMsg = "start" };
                 Log sys = new Log(LOG_TYPE.ERROR) { Uuid = Guid.NewGuid(), m_strDescription = "disk" };
                 Assert.Equal(0, Post(s, Req(REQ_TYPE.CMD_LOG_INSERT, 0, op, sys)));
                 Assert.True(s.Server.WaitOutput("PUT /V1/Log/user/", 2000));
                 Assert.True(s.Server.WaitOutput("PUT /V1/Log/cms/", 2000));
+                // LOG_UNKNOWN stops the batch: the logs after it are not sent.
+                Log late = new Log(LOG_TYPE.ERROR) { Uuid = Guid.NewGuid(), m_strDescription = "late" };
+                Assert.Equal((int)RES_CODE.FAILURE, Post(s, Req(REQ_TYPE.CMD_LOG_INSERT, 0, new Log(LOG_TYPE.LOG_UNKNOWN), late)));
 
                 LogQuery query = new LogQuery { m_tStart = DateTime.Now.AddHours(-1), m_tEnd = DateTime.Now.AddHours(1) };
                 RequestObj res = s.Input.Send(REQ_TYPE.CMD_LOG_QUERY, 0, query);

@@ -35,7 +35,8 @@ namespace ManagementServer
         private static readonly List<TcpListener> s_lstListener = new List<TcpListener>();
 
         // Record route collection -> the UID_TYPE member name its DB update carries (the client
-        // turns the name into the number).
+        // turns the name into the number): the v2 collections (/v2/<name>/<uid>) here, the
+        // client's "/V1/Domain/<type name>/<uid>" unit routes in s_dicDomainUidType.
         private static readonly Dictionary<string, string> s_dicUidType = new Dictionary<string, string>
         {
             { "users", "UID_USER" },
@@ -49,7 +50,10 @@ namespace ManagementServer
             { "event_actions", "UID_EVENT_ACTION" },
             { "mediagateways", "UID_MEDIA_GATEWAY" },
             { "components", "UID_RECORDER" },
-            // the client's "/V1/Domain/<type name>/<uid>" unit routes
+        };
+
+        private static readonly Dictionary<string, string> s_dicDomainUidType = new Dictionary<string, string>
+        {
             { "user", "UID_USER" },
             { "usergroup", "UID_USER_GROUP" },
             { "site", "UID_SITE" },
@@ -210,8 +214,15 @@ namespace ManagementServer
                 return;
             }
 
+            // Only the record's own route counts: /v2/<collection>/.../<uid> or
+            // /v1/domain/<type>/<uid> (federation sites and other /v1 routes push nothing).
             string strUidType;
-            if (!s_dicUidType.TryGetValue(strCollection, out strUidType))
+            Dictionary<string, string> dicUidType = null;
+            if (segs[0] == "v2")
+                dicUidType = s_dicUidType;
+            else if (segs[0] == "v1" && segs.Length == 4 && segs[1] == "domain")
+                dicUidType = s_dicDomainUidType;
+            if (dicUidType == null || !dicUidType.TryGetValue(strCollection, out strUidType))
                 return;
             update["uid_type"] = strUidType;
             Push(MQWire.Make(MQWire.DB_UPDATE, update));

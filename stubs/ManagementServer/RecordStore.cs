@@ -30,11 +30,14 @@ namespace ManagementServer
         public void Put(string strPath, string strBody, string strMethod)
         {
             string strKey = Key(strPath);
+            bool bNew;
             lock (m_Lock)
             {
+                bNew = m_dicRecords.ContainsKey(strKey) == false;
                 m_dicRecords[strKey] = strBody;
             }
-            Broker.RecordChanged(strKey, strMethod);
+            // A record that was not there before is reported as added, whatever the method.
+            Broker.RecordChanged(strKey, bNew ? "POST" : strMethod);
         }
 
         public string Get(string strPath)

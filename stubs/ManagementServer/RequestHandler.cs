@@ -395,6 +395,22 @@ namespace ManagementServer
                 return true;
             }
 
+            // Log query: the query answered with its m_lstLog filled from the logs stored under
+            // /V1/Log/cms and /V1/Log/user, those in [m_tStart, m_tEnd] (local_time) and, when
+            // m_lstLogType is not empty, of those types.
+            if (strMethod == "POST" && strKey == "/v1/log/query")
+            {
+                JObject query = ParseObject(strBody);
+                if (query == null)
+                {
+                    nStatus = 400;
+                    strAnswer = "{\"code\":\"ERR-400\",\"message\":\"not a log query\"}";
+                    return true;
+                }
+                strAnswer = LogQuery(query).ToString(Formatting.None);
+                return true;
+            }
+
             // Files: the records under /V1/File live in the temp folder.
             if (segs.Length >= 3 && segs[0] == "v1" && segs[1] == "file")
             {
@@ -523,6 +539,54 @@ namespace ManagementServer
             }
 
             return false;
+        }
+
+        private JObject LogQuery(JObject query)
+        {
+            DateTime start = ToUtc(query.GetValue("m_tStart"), DateTime.MinValue);
+            DateTime end = ToUtc(query.GetValue("m_tEnd"), DateTime.MaxValue);
+            JArray types = query.GetValue("m_lstLogType") as JArray;
+            HashSet<string> setTypes = new HashSet<string>(types == null ? new string[0] : types.Select(t => t.ToString()));
+
+            JArray found = new JArray();
+            foreach (string strKind in new[] { "/v1/log/cms", "/v1/log/user" })
+            {
+                foreach (string strRecord in m_Store.Children(strKind))
+                {
+                    JObject log = RecordStore.ToToken(strRecord) as JObject;
+                    if (log == null)
+                        continue;
+                    long nTime;
+                    long.TryParse(Field(log, "local_time"), out nTime);
+                    DateTime time = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(nTime);
+                    if (time < start || time > end || (setTypes.Count > 0 && setTypes.Contains(Field(log, "log_type")) == false))
+                        continue;
+                    found.Add(new JObject
+                    {
+                        { "Uuid", Field(log, "uid") },
+                        { "m_nType", log.GetValue("log_type") },
+                        { "m_nSourceType", log.GetValue("source_type") },
+                        { "m_nStatus", log.GetValue("log_status") },
+                        { "m_nResCode", log.GetValue("res_code") },
+                        { "m_DeviceUuid", Field(log, "device_uid") },
+                        { "m_strName", Field(log, "class_name") },
+                        { "m_strUser", Field(log, "user_id") },
+                        { "m_strKeyword", Field(log, "keyword") },
+                        { "m_strDescription", Field(log, "description") },
+                        { "m_tTime", time },
+                        { "m_tLocalTime", time.ToLocalTime() },
+                    });
+                }
+            }
+            query["m_lstLog"] = found;
+            return query;
+        }
+
+        private static DateTime ToUtc(JToken token, DateTime defaultValue)
+        {
+            if (token == null || token.Type != JTokenType.Date)
+                return defaultValue;
+            return token.Value<DateTime>().ToUniversalTime();
         }
 
         #endregion
