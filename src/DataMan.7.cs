@@ -440,7 +440,6 @@ namespace DllDataMan
                 lstLayout = lstLayoutList;
                 if (lstLayout != null)
                 {
-                    lstLayout.Clear();
                     for (int i = 0; i < lstLayout.Count; ++i)
                     {
                         EventObj removeEvent = new EventObj();

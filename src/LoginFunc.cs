@@ -247,23 +247,10 @@ namespace DllDataMan
             if (m_LogInUser == null)
                 return (int)RES_CODE.NOT_LOGGED_IN_YET;
 
-            string strLogInSessionID = "";
-            string strUserUID = "";
-            string strUserGroupUID = "";
-            string strSiteUID = "";
-            uint nLockTime = 0;
-            uint nPasswordChangePeriod = 0;
-            uint nLogInFailCnt = 0;
-            uint nLicenseStatus = 0;
-            uint nLicenseFeatureID = 0;
-            uint nLicenseCap = 0;
-            int nResult;
-            if (bForce)
-                nResult = m_WebSrvManager.ForceLogInRequest(m_LogInUser.Name, m_strPlainPassword, ref strUserUID, ref strUserGroupUID, ref strSiteUID, ref nLockTime, ref nPasswordChangePeriod, m_strClientIP, ref nLogInFailCnt, ref strLogInSessionID, ref nLicenseStatus, ref nLicenseFeatureID, ref nLicenseCap);
-            else
-                nResult = m_WebSrvManager.LogInRequest(m_LogInUser.Name, m_strPlainPassword, ref strUserUID, ref strUserGroupUID, ref strSiteUID, ref nLockTime, ref nPasswordChangePeriod, m_strClientIP, ref nLogInFailCnt, ref strLogInSessionID, ref nLicenseStatus, ref nLicenseFeatureID, ref nLicenseCap);
-            m_nLockTime = nLockTime;
-            nResult = ToResCode(nResult);
+            string strLogInSessionID, strUserUID, strUserGroupUID, strSiteUID;
+            uint nLicenseFeatureID, nLicenseCap;
+            int nResult = RequestLogIn(m_LogInUser.Name, m_strPlainPassword, bForce, m_strClientIP, out strLogInSessionID,
+                                       out strUserUID, out strUserGroupUID, out strSiteUID, out nLicenseFeatureID, out nLicenseCap);
             if (nResult != (int)RES_CODE.RES_CODE_SUCCESS)
                 return nResult;
 
@@ -291,6 +278,26 @@ namespace DllDataMan
             else
                 xmlManager = new XMLManager(CommUtil.GetDBFilePathRegValue());
             return xmlManager.GetLogInInfo();
+        }
+
+        /// <summary>
+        /// One login call on the server, forced or not: keeps the lock time it answers and gives
+        /// its result as a RES_CODE, with the session, the ids and the licence of the answer.
+        /// </summary>
+        private int RequestLogIn(string strID, string strPassword, bool bForce, string strClientIP, out string strSessionID,
+                                 out string strUserUID, out string strUserGroupUID, out string strSiteUID,
+                                 out uint nLicenseFeatureID, out uint nLicenseCap)
+        {
+            strSessionID = strUserUID = strUserGroupUID = strSiteUID = "";
+            uint nLockTime = 0, nPasswordChangePeriod = 0, nLogInFailCnt = 0, nLicenseStatus = 0;
+            nLicenseFeatureID = nLicenseCap = 0;
+            int nResult;
+            if (bForce)
+                nResult = m_WebSrvManager.ForceLogInRequest(strID, strPassword, ref strUserUID, ref strUserGroupUID, ref strSiteUID, ref nLockTime, ref nPasswordChangePeriod, strClientIP, ref nLogInFailCnt, ref strSessionID, ref nLicenseStatus, ref nLicenseFeatureID, ref nLicenseCap);
+            else
+                nResult = m_WebSrvManager.LogInRequest(strID, strPassword, ref strUserUID, ref strUserGroupUID, ref strSiteUID, ref nLockTime, ref nPasswordChangePeriod, strClientIP, ref nLogInFailCnt, ref strSessionID, ref nLicenseStatus, ref nLicenseFeatureID, ref nLicenseCap);
+            m_nLockTime = nLockTime;
+            return ToResCode(nResult);
         }
 
         private static int ToResCode(int nResult)
@@ -355,23 +362,10 @@ namespace DllDataMan
             m_WebSrvManager.SetWebServerSSLInfo(nSMKey, m_nSSLOption);
 
             string strClientIP = GetLocalIPFor(m_strServerIp, m_nServerPort);
-            string strLogInSessionID = "";
-            string strUserUID = "";
-            string strUserGroupUID = "";
-            string strSiteUID = "";
-            uint nLockTime = 0;
-            uint nPasswordChangePeriod = 0;
-            uint nLogInFailCnt = 0;
-            uint nLicenseStatus = 0;
-            uint nLicenseFeatureID = 0;
-            uint nLicenseCap = 0;
-            int nResult;
-            if (bForce)
-                nResult = m_WebSrvManager.ForceLogInRequest(strID, strPassword, ref strUserUID, ref strUserGroupUID, ref strSiteUID, ref nLockTime, ref nPasswordChangePeriod, strClientIP, ref nLogInFailCnt, ref strLogInSessionID, ref nLicenseStatus, ref nLicenseFeatureID, ref nLicenseCap);
-            else
-                nResult = m_WebSrvManager.LogInRequest(strID, strPassword, ref strUserUID, ref strUserGroupUID, ref strSiteUID, ref nLockTime, ref nPasswordChangePeriod, strClientIP, ref nLogInFailCnt, ref strLogInSessionID, ref nLicenseStatus, ref nLicenseFeatureID, ref nLicenseCap);
-            m_nLockTime = nLockTime;
-            nResult = ToResCode(nResult);
+            string strLogInSessionID, strUserUID, strUserGroupUID, strSiteUID;
+            uint nLicenseFeatureID, nLicenseCap;
+            int nResult = RequestLogIn(strID, strPassword, bForce, strClientIP, out strLogInSessionID,
+                                       out strUserUID, out strUserGroupUID, out strSiteUID, out nLicenseFeatureID, out nLicenseCap);
             if (nResult != (int)RES_CODE.RES_CODE_SUCCESS)
             {
                 strErrorMessage = string.Format("login to {0}:{1} failed ({2})", m_strServerIp, m_nServerPort, nResult);

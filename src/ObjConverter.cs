@@ -412,24 +412,25 @@ namespace DllDataMan
 
         private static T FromComponent<T>(ComponentStubModel stub) where T : BaseObj, new()
         {
-            T obj = FromModel<T>(stub.data, stub.guid, stub.parentGuid, stub.name);
-            BaseUnit unit = obj as BaseUnit;
-            if (unit != null && stub.data == null)
-            {
-                unit.Description = stub.description ?? "";
-                unit.Status = (ENTITY_STATUS)stub.status;
-            }
-            return obj;
+            return FromUnit<T>(stub.data, stub.guid, stub.parentGuid, stub.name, stub.description, stub.status);
         }
 
         private static T FromChannel<T>(ChannelStubModel stub) where T : BaseObj, new()
         {
-            T obj = FromModel<T>(stub.data, stub.guid, stub.componentGuid, stub.name);
+            return FromUnit<T>(stub.data, stub.guid, stub.componentGuid, stub.name, stub.description, stub.status);
+        }
+
+        /// <summary>
+        /// A model made by the server (no data) gives the unit its description and status too.
+        /// </summary>
+        private static T FromUnit<T>(string strData, string strGuid, string strParentGuid, string strName, string strDescription, int nStatus) where T : BaseObj, new()
+        {
+            T obj = FromModel<T>(strData, strGuid, strParentGuid, strName);
             BaseUnit unit = obj as BaseUnit;
-            if (unit != null && stub.data == null)
+            if (unit != null && strData == null)
             {
-                unit.Description = stub.description ?? "";
-                unit.Status = (ENTITY_STATUS)stub.status;
+                unit.Description = strDescription ?? "";
+                unit.Status = (ENTITY_STATUS)nStatus;
             }
             return obj;
         }

@@ -257,7 +257,8 @@ namespace DllDataMan
 
         /// <summary>
         /// component_type "mediagateway" or "ts" selects that kind; site and usergroup, when not
-        /// empty, keep the components under that parent. page/page_count 0 means all.
+        /// empty, keep the components under that parent. page/page_count 0 means all. Unlike the
+        /// other v2 calls it answers RETURN_TYPE.RET_OK on success, as both its callers test.
         /// </summary>
         public int GET_COMPONENT_LIST(string component_type, Guid site, Guid usergroup, long page, long page_count, ref ComponentListStubModel componentList)
         {
@@ -294,7 +295,7 @@ namespace DllDataMan
                 else
                     componentList.ComponentList = componentList.ComponentList.GetRange(nSkip, (int)Math.Min(page_count, componentList.ComponentList.Count - nSkip));
             }
-            return nRes;
+            return (int)RETURN_TYPE.RET_OK;
         }
 
         public int GET_SERVER_LIST(Int64 serverType, List<ComponentStubModel> serverList)

@@ -307,6 +307,9 @@ namespace Tests
                 s.Server.BrokerCommand("channels [{\"operation\":2,\"uid\":\"" + dev1 + "\",\"parent_uid\":\"" + dev2 + "\"}]");
                 Assert.NotNull(s.Input.WaitEvent(e => e.m_nCommand == EVENT_TYPE.UPDATE));
 
+                s.Server.BrokerCommand("assign " + JsonConvert.SerializeObject(new StwDBUpdateMsg { m_nType = DataMan.USERGROUP_LAYOUT_MAPPING, m_nOperation = (int)EVENT_OPERATION.DEL, m_lstChannelUIDList = { dev1.ToString(), dev2.ToString() } }));
+                Assert.Equal(dev2, s.Input.WaitEvent(e => e.m_nSubCommand == SUB_EVENT_TYPE.UPDATE_LAYOUT && e.m_Uuid == dev2).m_Uuid);
+
                 // Panorama mappings are taken only by the CMS and WEB models.
                 s.Server.BrokerCommand("mapping {\"delete\":false,\"mapping\":{\"TargetID\":\"" + dev1 + "\",\"Mapping\":[]}}");
                 Assert.Null(s.Input.WaitEvent(e => e.m_nCommand == EVENT_TYPE.MAPPING_PANORAMA_BOXCAM_UPDATE, 2000));
