@@ -21,7 +21,6 @@ namespace WebServiceStubDll
         public string model;
         public string address;
         public int port;
-        public int httpPort;
         public string user;
         public string password;
         public int status;
@@ -71,7 +70,6 @@ namespace WebServiceStubDll
         public string componentGuid;
         public long type;
         public string name;
-        public string url;
         public int number;
         public Dictionary<string, string> properties;
         /// <summary>The client object's own JSON (kept so a record reads back whole).</summary>
@@ -80,9 +78,6 @@ namespace WebServiceStubDll
 
     public class PagenationStubModel
     {
-        public int Page;
-        public int PageSize;
-        public int Total;
         public int Nexthas;
     }
 
@@ -188,12 +183,9 @@ namespace WebServiceStubDll
     /// </summary>
     public class LicenseStubModel
     {
-        public int featureId;
         public string name;
         public string key;
         public int count;
-        public int usedCount;
-        public string expireDate;
         public int status;
         /// <summary>The client object's own JSON (kept so a record reads back whole).</summary>
         public string data;
@@ -238,9 +230,7 @@ namespace WebServiceStubDll
         public int category;
         public int level;
         public bool use;
-        public bool popup;
         public bool sound;
-        public string soundFile;
         public int action;
         /// <summary>The client object's own JSON (kept so a record reads back whole).</summary>
         public string data;
@@ -262,7 +252,6 @@ namespace WebServiceStubDll
         public string name;
         public int index;
         public int x;
-        public int y;
         public int width;
         public int height;
         public string channelGuid;
@@ -286,8 +275,6 @@ namespace WebServiceStubDll
         public string parentGuid;
         public string type;
         public string name;
-        public int interval;
-        public List<string> ItemList;
         public Dictionary<string, string> properties;
         /// <summary>The client object's own JSON (kept so a record reads back whole).</summary>
         public string data;
@@ -303,9 +290,7 @@ namespace WebServiceStubDll
         public string guid;
         public string parentGuid;
         public string name;
-        public string usergroupGuid;
         public int rows;
-        public int cols;
         public List<SpotStubModel> SpotList;
         public Dictionary<string, string> properties;
         /// <summary>The client object's own JSON (kept so a record reads back whole).</summary>

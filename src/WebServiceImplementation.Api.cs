@@ -18,9 +18,9 @@ namespace DllDataMan
     /// The connection to one management server: its address, session and credentials, and the
     /// calls WebServiceManager forwards to it. Domain records (sites, user groups, users, layouts,
     /// e-mail, schedules...) live under /V1/Domain/{type name}/{uid} as the object's own JSON;
-    /// components and channels under /v2/components (see /work/coord/routes.md).
+    /// components and channels under /v2/components (WebServiceStubDll.WebServiceStub).
     /// Write calls return 0 on success and ERR_ADAPTOR_NETWORK_ERROR on failure; the v2 pass
-    /// throughs return the HTTP status (200 on success).
+    /// throughs return the HTTP status (200 on success), but GET_COMPONENT_LIST (RET_OK).
     /// </summary>
     public partial class WebServiceImplementation
     {

@@ -1,7 +1,7 @@
 // STAND-IN: this is not the real management server. It is a small local substitute for it (the real
 // one commands other machines and is not rebuilt here), serving just what the client code in src/
 // needs: an in-memory JSON record store by route, sessions for one administrator account given on
-// the command line, heartbeat, file upload/download to a temp folder, and (Broker, helper F) the
+// the command line, heartbeat, file upload/download to a temp folder, and (Broker) the
 // message broker on 127.0.0.1:7676 and :61616. It grants no licence capability.
 //
 // usage: ManagementServer.exe <port> <adminId> <adminPassword>

@@ -1,3 +1,4 @@
+// STAND-IN: part of the stand-in management server (see Program.cs): its in-memory store of JSON records by route.
 using System;
 using System.Collections.Generic;
 using System.Linq;
