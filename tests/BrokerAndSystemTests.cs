@@ -161,8 +161,9 @@ namespace Tests
                     Assert.Equal(RES_CODE.RES_CODE_SUCCESS, res.m_nResCode);
                     Assert.Contains(res.m_lstData, o => o is UserGroup && o.Uuid == ADMIN_GROUP);
 
-                    // A decoder the server does not know is refused with the server's code.
-                    res = input.Send(REQ_TYPE.CMD_LOGIN, SUB_REQ_TYPE.CMD_MODE_SYSTEM, new DecoderServer(Guid.NewGuid(), Guid.Empty));
+                    // A decoder the server no longer knows is refused with the server's code.
+                    Http(server, "DELETE", "/v2/components/" + decoder);
+                    res = input.Send(REQ_TYPE.CMD_LOGIN, SUB_REQ_TYPE.CMD_MODE_SYSTEM, new DecoderServer(decoder, Guid.Empty));
                     Assert.Equal(RES_CODE.ERR_MEMORY_ALLOCATION_FAILED, res.m_nResCode);
                     again.Release();
                 }
