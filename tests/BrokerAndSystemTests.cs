@@ -213,18 +213,22 @@ namespace Tests
         {
             using (Session s = new Session())
             {
-                FederationSiteInfo east = new FederationSiteInfo { Name = "East", m_strServerIP = "10.0.0.1", m_nPortNum = 8080 };
-                FederationSiteInfo west = new FederationSiteInfo { Name = "West", m_strServerIP = "10.0.0.2", m_nPortNum = 8080 };
+                FederationSiteInfo east = new FederationSiteInfo { Name = "East", m_strServerIP = "127.0.0.11", m_nPortNum = 8080 };
+                FederationSiteInfo west = new FederationSiteInfo { Name = "West", m_strServerIP = "127.0.0.12", m_nPortNum = 8080 };
                 RequestObj res = s.Input.Send(REQ_TYPE.CMD_ADD, SUB_REQ_TYPE.ADD_ARS_OBJECT, east, west);
                 Assert.Equal(RES_CODE.RES_CODE_SUCCESS, res.m_nResCode);
                 Assert.True(east.Uuid != Guid.Empty && west.Uuid != Guid.Empty);
 
                 west.m_nPortNum = 9090;
                 Assert.Equal(RES_CODE.RES_CODE_SUCCESS, s.Input.Send(REQ_TYPE.CMD_UPDATE, SUB_REQ_TYPE.FB_UPDATE_FEDERATION, west).m_nResCode);
+                // An item that is not a federated site is left out of the update.
+                Site notFederated = new Site(east.Uuid, Guid.Empty) { Name = "Renamed" };
+                Assert.Equal(RES_CODE.RES_CODE_SUCCESS, s.Input.Send(REQ_TYPE.CMD_UPDATE, SUB_REQ_TYPE.FB_UPDATE_FEDERATION, notFederated).m_nResCode);
                 Assert.Equal(RES_CODE.RES_CODE_SUCCESS, s.Input.Send(REQ_TYPE.CMD_GET_OBJECT, SUB_REQ_TYPE.SUB_FEDERATION_EXT_SYNCGETINFO, west).m_nResCode);
                 res = s.Input.Send(REQ_TYPE.CMD_GET_OBJECT, SUB_REQ_TYPE.SUB_FEDERATION_EXT_SITE_LIST);
                 Assert.Equal(2, res.m_lstData.Count);
                 Assert.Equal(9090u, res.m_lstData.OfType<FederationSiteInfo>().Single(f => f.Name == "West").m_nPortNum);
+                Assert.Contains(res.m_lstData, f => f.Name == "East");
 
                 Assert.Equal(RES_CODE.RES_CODE_SUCCESS, s.Input.Send(REQ_TYPE.CMD_DELETE, 0, east).m_nResCode);
                 res = s.Input.Send(REQ_TYPE.CMD_GET_OBJECT, SUB_REQ_TYPE.SUB_FEDERATION_EXT_SITE_LIST);

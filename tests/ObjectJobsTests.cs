@@ -215,7 +215,7 @@ namespace Tests
                 mg2.Name = "mg-b2";
                 mg2.NetInfo.m_bUseDdns = true;
                 mg2.NetInfo.m_strDdnsID = "mg-b.ddns";
-                mg2.NetInfo.m_lstAddress[ADDRESS_TYPE.IP_DDNS] = "10.0.0.2";
+                mg2.NetInfo.m_lstAddress[ADDRESS_TYPE.IP_DDNS] = "127.0.0.12";
                 mg2.NetInfo.m_lstPort[ADDRESS_TYPE.IP_DDNS] = 8080;
                 Assert.Equal(RES_CODE.RES_OK, s.Input.Send(REQ_TYPE.CMD_UPDATE, 0, mg2).m_nResCode);
                 Assert.True(s.Server.WaitOutput("PUT /v2/components/" + mg2.Uuid + "/ddns/mediagateway -> 200", 2000));

@@ -86,7 +86,7 @@ namespace Tests
                 Assert.Equal(RES_CODE.SUCCESS, Ask(s, REQ_TYPE.CMD_DEVICE_EMAIL_TEST, 0, 0, email).m_nResCode);
                 Assert.Equal(DllDataMan.DataMan.INVALID_SERVER, Rejected(s, REQ_TYPE.CMD_DEVICE_EMAIL_TEST, new List<BaseObj> { new DdnsTest() }));
 
-                DdnsTest ddns = new DdnsTest { Uuid = Guid.NewGuid(), m_strAddress = "10.0.0.9", m_nPort = 80, m_strDdnsID = "cam.ddns" };
+                DdnsTest ddns = new DdnsTest { Uuid = Guid.NewGuid(), m_strAddress = "127.0.0.19", m_nPort = 80, m_strDdnsID = "cam.ddns" };
                 res = Ask(s, REQ_TYPE.CMD_DEVICE_DDNS_TEST, SUB_REQ_TYPE.DDNS_TEST_VMS, 0, ddns);
                 Assert.True(((DdnsTest)res.m_lstData[0]).m_bStatus);
                 JObject sent = JObject.Parse(Server(s, "GET", "/V1/Test/DDNS"));
