@@ -1,21 +1,20 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Windows.Forms;
 using CommonLib;
 using CommonLib.Channels;
 using CommonLib.Control;
 using CommonLib.IManager;
-using CommonLib.XMLManagerImpls;
 using LogLib;
 
 namespace DllDataMan
 {
     /// <summary>
     /// Logs a user in to one management server: opens the web session, reads the user, the user
-    /// group and the licence the server answers with, and links the broker session. It opens no
-    /// window: where a login dialog would ask for the id and password, the login info saved in
-    /// the local XML file (written by DataMan after each successful login) is used, and the login
-    /// fails with RES_CODE.NO_DATA when there is none.
+    /// group and the licence the server answers with, and links the broker session. LogIn and
+    /// OpenLogIn ask the id and password in the login window (LogInForm), UIUnlock the password in
+    /// the unlock window (UnlockForm); each is shown modally on the calling thread.
     /// Results are RES_CODE values: RES_CODE_SUCCESS, RES_CODE_INVALID_PASSWORD for a wrong id or
     /// password, RES_CODE_ACCOUNT_LOCKED for a locked account, CHANNEL_NOT_CONNECTED when the
     /// broker cannot be reached, otherwise the code the server call returned.
@@ -57,6 +56,9 @@ namespace DllDataMan
         private Guid m_LogInSiteUID;
         private uint m_nLicenseFeatureID;
         private uint m_nLicenseCap;
+
+        // The unlock window while it is open (ExitUILockDlg closes it).
+        private volatile UnlockForm m_UnlockForm;
 
         public LoginFunc(MQManager mqManager, DeleRequestEx requestEx)
         {
@@ -172,22 +174,12 @@ namespace DllDataMan
 
         #region login entry points
         /// <summary>
-        /// Login where the product asks the user: with the saved login info (the id set by
-        /// SetLogInUserID, when given, must be the saved one).
+        /// Login where the user types the id and password in the login window, pre-filled with
+        /// the server and the id set by SetLogInUserID.
         /// </summary>
         public int LogIn(SystemInfo systemInfo)
         {
-            LogInInfo saved = GetSavedLogInInfo();
-            if (saved == null || string.IsNullOrEmpty(saved.m_strID))
-                return (int)RES_CODE.NO_DATA;
-            if (m_strLogInUserID.Length > 0 && m_strLogInUserID != saved.m_strID)
-                return (int)RES_CODE.NO_DATA;
-            if (m_strServerIp.Length == 0)
-                SetServerInfo(m_bLocalMode, saved.m_strAddress, (int)saved.m_nPort);
-
-            m_bAutoLogin = false;
-            string strErrorMessage = "";
-            return DoLogIn(saved.m_strID, saved.m_strPassword, false, DataMan.DEFAULT_SM_KEY, true, ref strErrorMessage);
+            return ShowLogIn(m_strServerIp, m_nServerPlainPort, m_strLogInUserID, "");
         }
 
         public int AutoLogIn(string strAddress, int nPort, string strID, string strPassword, SystemInfo systemInfo)
@@ -208,25 +200,29 @@ namespace DllDataMan
         }
 
         /// <summary>
-        /// Where the product opens its login dialog pre-filled with these values: they are used as
-        /// given, and the saved login info stands in for a missing id or password.
+        /// The login window pre-filled with these values.
         /// </summary>
         public int OpenLogIn(string strAddress, int nPort, string strID, string strPassword)
         {
-            if (string.IsNullOrEmpty(strID) || string.IsNullOrEmpty(strPassword))
+            return ShowLogIn(strAddress, nPort, strID, strPassword);
+        }
+
+        /// <summary>
+        /// Shows the login window and logs in with what was typed there: its result, or NO_DATA
+        /// when the window is cancelled. Save ID and Auto login are taken from its boxes.
+        /// </summary>
+        private int ShowLogIn(string strAddress, int nPort, string strID, string strPassword)
+        {
+            using (LogInForm form = new LogInForm(strAddress, nPort, strID, strPassword, m_bSaveID, m_bAutoLogin))
             {
-                LogInInfo saved = GetSavedLogInInfo();
-                if (saved == null || string.IsNullOrEmpty(saved.m_strID))
+                if (form.ShowDialog() != DialogResult.OK)
                     return (int)RES_CODE.NO_DATA;
-                if (!string.IsNullOrEmpty(strID) && strID != saved.m_strID)
-                    return (int)RES_CODE.NO_DATA;
-                strID = saved.m_strID;
-                strPassword = saved.m_strPassword;
+                m_bSaveID = form.SaveID;
+                m_bAutoLogin = form.AutoLogin;
+                SetServerInfo(m_bLocalMode, form.Address, form.Port);
+                string strErrorMessage = "";
+                return DoLogIn(form.ID, form.Password, false, DataMan.DEFAULT_SM_KEY, true, ref strErrorMessage);
             }
-            SetServerInfo(m_bLocalMode, strAddress, nPort);
-            m_bAutoLogin = false;
-            string strErrorMessage = "";
-            return DoLogIn(strID, strPassword, false, DataMan.DEFAULT_SM_KEY, true, ref strErrorMessage);
         }
 
         /// <summary>
@@ -239,21 +235,34 @@ namespace DllDataMan
         }
 
         /// <summary>
-        /// Unlocks the UI of the logged-in user by logging in again with the password of this
-        /// login (bForce: a forced login). The new session id is then read by DataMan.
+        /// Unlocks the UI of the logged-in user: the unlock window on screen nScreenID asks the
+        /// password, and the user logs in again with it (bForce: a forced login). The new session
+        /// id is then read by DataMan. A closed or cancelled window gives FAILURE.
         /// </summary>
         public int UIUnlock(bool bForce, int nScreenID)
         {
             if (m_LogInUser == null)
                 return (int)RES_CODE.NOT_LOGGED_IN_YET;
 
+            string strPassword;
+            using (UnlockForm form = new UnlockForm(m_LogInUser.Name, nScreenID))
+            {
+                m_UnlockForm = form;
+                DialogResult nDialogResult = form.ShowDialog();
+                m_UnlockForm = null;
+                if (nDialogResult != DialogResult.OK)
+                    return (int)RES_CODE.FAILURE;
+                strPassword = form.Password;
+            }
+
             string strLogInSessionID, strUserUID, strUserGroupUID, strSiteUID;
             uint nLicenseFeatureID, nLicenseCap;
-            int nResult = RequestLogIn(m_LogInUser.Name, m_strPlainPassword, bForce, m_strClientIP, out strLogInSessionID,
+            int nResult = RequestLogIn(m_LogInUser.Name, strPassword, bForce, m_strClientIP, out strLogInSessionID,
                                        out strUserUID, out strUserGroupUID, out strSiteUID, out nLicenseFeatureID, out nLicenseCap);
             if (nResult != (int)RES_CODE.RES_CODE_SUCCESS)
                 return nResult;
 
+            m_strPlainPassword = strPassword;
             m_strSessionID = strLogInSessionID;
             m_strSessionName = m_WebSrvManager.GetSessionName();
             m_MQManager.SetSessionID(m_nSMKey, m_strClientIP, m_strSessionID, m_LogInUser.Uuid, m_LogInUserGroup.Uuid);
@@ -261,25 +270,17 @@ namespace DllDataMan
         }
 
         /// <summary>
-        /// Closes the unlock dialog; this login opens none, so there is nothing to close.
+        /// Closes the unlock window when one is open (from any thread).
         /// </summary>
         public void ExitUILockDlg()
         {
+            UnlockForm form = m_UnlockForm;
+            if (form != null && form.IsHandleCreated)
+                form.BeginInvoke((MethodInvoker)form.Close);
         }
         #endregion
 
         #region login
-        private LogInInfo GetSavedLogInInfo()
-        {
-            // The same local file DataMan keeps its login info in.
-            XMLManager xmlManager;
-            if (CommUtil.GetModelType() == MODEL_TYPE.CLIENT_SDK)
-                xmlManager = new XMLManager("ClientSDK.xml");
-            else
-                xmlManager = new XMLManager(CommUtil.GetDBFilePathRegValue());
-            return xmlManager.GetLogInInfo();
-        }
-
         /// <summary>
         /// One login call on the server, forced or not: keeps the lock time it answers and gives
         /// its result as a RES_CODE, with the session, the ids and the licence of the answer.

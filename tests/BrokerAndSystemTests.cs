@@ -334,17 +334,28 @@ namespace Tests
         /// <summary>Clicks OK on the warning box the code opens, as the operator does.</summary>
         private static void CloseMessageBox()
         {
-            for (int i = 0; i < 100; i++)
+            Windows.Answer<CommonMessageForms.OneBtnForm>(true);
+        }
+
+        [Fact]
+        public void UserNoticeWhileAtTheLoginStepClosesTheUnlockWindowOfALocalRecorder()
+        {
+            using (Session s = new Session())
             {
-                System.Windows.Forms.Form box = System.Windows.Forms.Application.OpenForms.OfType<CommonMessageForms.OneBtnForm>().FirstOrDefault();
-                if (box != null && box.IsHandleCreated)
+                SetModel(MODEL_TYPE.LOCAL_NVR);
+                try
                 {
-                    box.Invoke((Action)(() => box.Controls.OfType<System.Windows.Forms.Button>().First().PerformClick()));
-                    return;
+                    s.Man.Status = SERVICE_STATUS.LOGINFO;
+                    Func<RequestObj> unlock = Windows.Start(() => s.Input.Send(REQ_TYPE.CMD_UIUNLOCK, 0));
+                    Windows.Wait<UnlockForm>();
+                    s.Server.BrokerCommand("dbupdate {\"operation\":2,\"uid\":\"a0000000-0000-0000-0000-000000000001\",\"uid_type\":\"UID_USER\"}");
+                    Assert.Equal(RES_CODE.FAILURE, unlock().m_nResCode);
                 }
-                Thread.Sleep(100);
+                finally
+                {
+                    SetModel(MODEL_TYPE.MGR);
+                }
             }
-            throw new TimeoutException("no message box opened");
         }
 
         [Fact]

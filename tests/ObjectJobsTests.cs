@@ -40,8 +40,12 @@ namespace Tests
         {
             using (Session s = new Session())
             {
-                Assert.Equal(RES_CODE.RES_CODE_SUCCESS, s.Input.Send(REQ_TYPE.CMD_UIUNLOCK, 0).m_nResCode);
-                Assert.Equal(RES_CODE.RES_CODE_SUCCESS, s.Input.Send(REQ_TYPE.CMD_UIUNLOCK, SUB_REQ_TYPE.UI_UNLOCK_FORCE).m_nResCode);
+                Func<RequestObj> unlock = Windows.Start(() => s.Input.Send(REQ_TYPE.CMD_UIUNLOCK, 0));
+                Assert.Equal(StandInServer.ADMIN_ID, Windows.Answer<UnlockForm>(true, "Password", "wrong")["ID"]);
+                Assert.Equal(RES_CODE.RES_CODE_INVALID_PASSWORD, unlock().m_nResCode);
+                unlock = Windows.Start(() => s.Input.Send(REQ_TYPE.CMD_UIUNLOCK, SUB_REQ_TYPE.UI_UNLOCK_FORCE));
+                Windows.Answer<UnlockForm>(true, "Password", StandInServer.ADMIN_PW);
+                Assert.Equal(RES_CODE.RES_CODE_SUCCESS, unlock().m_nResCode);
 
                 LogInInfo approval = s.LogIn(StandInServer.ADMIN_PW);
                 Assert.Equal(RES_CODE.SUCCESS, s.Input.Send(REQ_TYPE.CMD_APPROVAL, 0, approval).m_nResCode);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using CommonLib;
 using CommonLib.Channels;
@@ -41,23 +42,35 @@ namespace Tests
             }
         }
         [Fact]
-        public void WrongPasswordIsRefusedAndTheSavedLoginInfoLogsInAgain()
+        public void LoginWindowLogsInWithWhatIsTypedAndOpenLogInPreFillsIt()
         {
             using (Session s = new Session())
             {
                 Assert.Equal(RES_CODE.RES_OK, s.Input.Send(REQ_TYPE.CMD_LOGOUT, 0).m_nResCode);
-                Assert.Equal(RES_CODE.RES_CODE_INVALID_PASSWORD, s.Input.Send(REQ_TYPE.CMD_LOGIN, 0, s.LogIn("wrong")).m_nResCode);
+                Func<RequestObj> login = Windows.Start(() => s.Input.Send(REQ_TYPE.CMD_LOGIN, 0));
+                Assert.Equal("127.0.0.1", Windows.Answer<LogInForm>(false)["Address"]);
+                Assert.Equal(RES_CODE.NO_DATA, login().m_nResCode);
 
-                DataMan next = new DataMan(new DataCenter());
-                ClientInput input = new ClientInput();
-                next.AcceptInput(input);
-                input.Send(REQ_TYPE.CMD_SERVICE_START, 0);
-                input.Send(REQ_TYPE.CMD_GET_OBJECT, SUB_REQ_TYPE.SUB_VMC_SYSTEM_INFO);
-                RequestObj res = input.Send(REQ_TYPE.CMD_LOGIN, 0);
+                login = Windows.Start(() => s.Input.Send(REQ_TYPE.CMD_LOGIN, 0));
+                Windows.Answer<LogInForm>(true, "ID", StandInServer.ADMIN_ID, "Password", "wrong");
+                Assert.Equal(RES_CODE.RES_CODE_INVALID_PASSWORD, login().m_nResCode);
+
+                login = Windows.Start(() => s.Input.Send(REQ_TYPE.CMD_LOGIN, 0));
+                Windows.Answer<LogInForm>(true, "ID", StandInServer.ADMIN_ID, "Password", StandInServer.ADMIN_PW, "SaveID", "True");
+                RequestObj res = login();
                 Assert.Equal(RES_CODE.RES_CODE_SUCCESS, res.m_nResCode);
                 Assert.Contains(res.m_lstData, o => o is User && o.Name == StandInServer.ADMIN_ID);
-                input.Send(REQ_TYPE.CMD_LOGOUT, 0);
-                next.Release();
+                Assert.Contains(res.m_lstData, o => o is LogInInfo && ((LogInInfo)o).m_IsSaveID == 1);
+                s.Input.Send(REQ_TYPE.CMD_LOGOUT, 0);
+
+                RequestObj open = new RequestObj();
+                open.m_lstData.Add(s.LogIn(StandInServer.ADMIN_PW));
+                Func<int> opened = Windows.Start(() => s.Man.Req_OpenLogIn(open));
+                Dictionary<string, string> shown = Windows.Answer<LogInForm>(true);
+                Assert.Equal(StandInServer.ADMIN_ID, shown["ID"]);
+                Assert.Equal(StandInServer.ADMIN_PW, shown["Password"]);
+                opened();
+                Assert.Equal(RES_CODE.RES_CODE_SUCCESS, open.m_nResCode);
             }
         }
 
