@@ -51,11 +51,13 @@ namespace Example
 
     static class Program
     {
+        [STAThread]
         static int Main(string[] args)
         {
-            if (args.Length < 4)
+            if (args.Length < 2)
             {
-                Console.Error.WriteLine("usage: Example.exe <server address> <port> <id> <password>");
+                Console.Error.WriteLine("usage: Example.exe <server address> <port> [<id> <password>]");
+                Console.Error.WriteLine("without id and password, the login window asks them and the unlock window is shown before logout");
                 return 1;
             }
 
@@ -68,9 +70,21 @@ namespace Example
             LogInInfo logInInfo = new LogInInfo();
             logInInfo.m_strAddress = args[0];
             logInInfo.m_nPort = uint.Parse(args[1]);
-            logInInfo.m_strID = args[2];
-            logInInfo.m_strPassword = args[3];
-            RequestObj res = input.Send(REQ_TYPE.CMD_LOGIN, 0, logInInfo);
+            bool bWindows = args.Length < 4;
+            RequestObj res;
+            if (bWindows)
+            {
+                // The login window, pre-filled with the server (the client's own call, answered in place).
+                res = new RequestObj(REQ_TYPE.CMD_LOGIN, 0);
+                res.m_lstData.Add(logInInfo);
+                dataMan.Req_OpenLogIn(res);
+            }
+            else
+            {
+                logInInfo.m_strID = args[2];
+                logInInfo.m_strPassword = args[3];
+                res = input.Send(REQ_TYPE.CMD_LOGIN, 0, logInInfo);
+            }
             if (res.m_nResCode != RES_CODE.RES_CODE_SUCCESS)
             {
                 Console.WriteLine("login failed: " + res.m_nResCode);
@@ -87,6 +101,8 @@ namespace Example
                     Console.WriteLine("loaded: {0} {1} {2}", obj.GetType().Name, obj.Uuid, obj.Name);
             }
 
+            if (bWindows)
+                input.Send(REQ_TYPE.CMD_UIUNLOCK, 0, null);
             input.Send(REQ_TYPE.CMD_LOGOUT, 0, null);
             input.Send(REQ_TYPE.CMD_SERVICE_STOP, 0, null);
             dataMan.Release();

@@ -32,6 +32,7 @@ namespace DllDataMan
             m_txtPassword = (TextBox)AddRow(this, "Password", new TextBox(), "Password", 112);
             m_txtPassword.UseSystemPasswordChar = true;
             m_txtPassword.Text = strPassword ?? "";
+            ActiveControl = m_txtID.Text.Length == 0 ? m_txtID : m_txtPassword;
 
             m_chkSaveID = new CheckBox();
             m_chkSaveID.Name = "SaveID";
@@ -56,7 +57,7 @@ namespace DllDataMan
 
         /// <summary>
         /// A fixed dialog of the given title and client height with OK and Cancel at its bottom
-        /// (Enter is OK, Esc is Cancel).
+        /// (Enter is OK, Esc is Cancel), last in the tab order.
         /// </summary>
         internal static void InitDialog(Form form, string strTitle, int nHeight)
         {
@@ -72,11 +73,13 @@ namespace DllDataMan
             btnOK.Size = new Size(88, 28);
             btnOK.Location = new Point(160, nHeight - 40);
             btnOK.DialogResult = DialogResult.OK;
+            btnOK.TabIndex = 100;
             Button btnCancel = new Button();
             btnCancel.Text = "Cancel";
             btnCancel.Size = new Size(88, 28);
             btnCancel.Location = new Point(256, nHeight - 40);
             btnCancel.DialogResult = DialogResult.Cancel;
+            btnCancel.TabIndex = 101;
             form.Controls.Add(btnOK);
             form.Controls.Add(btnCancel);
             form.AcceptButton = btnOK;
