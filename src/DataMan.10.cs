@@ -221,7 +221,7 @@ namespace DllDataMan
                     m_WebSrvManager.SelectMgmt(DEFAULT_SM_KEY, ref pOutMgmt, ref pOutClientConfig, ref pOutGISServerInfo);
 
                     /// Session ID 조회
-                    m_LogInFunc.SetServerInfo(false, strOAMSIP, nOAMSPort);
+                    m_LogInFunc.SetServerInfo(false, strOAMSIP, SSLStatus == 1 ? nSSLIsAlive : nOAMSPort);
                     m_strSessionID = m_WebSrvManager.GetSeesionID();
                     m_MQManager.SetSessionID(DEFAULT_SM_ZERO, OutszAdapterName, m_strSessionID, m_VMDInfo.Uuid, nLoginUserGroupUID);
                     // This moves the MQ session from the temporary key to the default key. It must
@@ -390,12 +390,14 @@ namespace DllDataMan
                     bc = ObjConverter.ConvertDecoderServer(_stmodel);
                     
                     // A device whose component has no parent is deleted from the server, and the
-                    // login is then reported as failed even though the session is already set up.
+                    // login is then reported as failed even though the session is already set up;
+                    // it no longer counts as logged in, so a later registration is not refused.
                     if (bc.ParentUuid == System.Guid.Empty)
                     {
                         RequestObj reqObj = new RequestObj(REQ_TYPE.DELETE_OBJECT, SUB_REQ_TYPE.DELETE_OBJECT_ALL);
                         reqObj.m_lstData.Add(m_VMDInfo);
                         Req_DeleteObject(ref reqObj);
+                        m_LogInVMDUuid = Guid.Empty;
 
                         ReqObj.m_nResCode = RES_CODE.WRONG_FORMAT;                        
                         return OnResponseEx(ReqObj);
@@ -410,9 +412,12 @@ namespace DllDataMan
             }
             catch (Exception e)
             {
-                // Exceptions are logged and swallowed, and the caller sees 0.
+                // Exceptions are logged and the caller sees ERR_EXCEPTION_RESULT. The lock is
+                // released only if it is still held: LOGIN_INFO releases it before its last steps.
                 LogManager.OutputDebugString(LogManager.MT_ERROR, this, "[EXCEPTION] Req_VMDLogIn : " + e.Message);
-                Monitor.Exit(m_VMDLogInLockObj);
+                if (Monitor.IsEntered(m_VMDLogInLockObj))
+                    Monitor.Exit(m_VMDLogInLockObj);
+                return (int)RES_CODE.ERR_EXCEPTION_RESULT;
             }
             return 0;
         }

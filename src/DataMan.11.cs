@@ -322,7 +322,7 @@ namespace DllDataMan
                     {
                         if (objSite.GetType() == typeof(Site))
                         {
-                            Guid guidSite = mgmt.Uuid;
+                            Guid guidSite = objSite.Uuid;
 
                             // 사이트Order       
                             List<Site.Ordering> lstOrderSite = m_WebSrvManager.SelectOrdering(nSMKey, objSite.Uuid);

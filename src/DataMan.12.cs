@@ -143,10 +143,9 @@ namespace DllDataMan
                     }
                     container.AddRange(siteList);
 
-                    // Requires the loop above to have found a site whose ParentUuid equals the
-                    // management server Uuid; if none matched, topSite is null, this line throws,
-                    // and the task fails, so no site, server or channel objects reach the result.
-                    SiteTable tableSite = new SiteTable(topSite.Uuid, newMgmt.Uuid);
+                    // The root is the site the loop above found with the management server Uuid
+                    // as its parent; if none matched, topSite is null and the root is Guid.Empty.
+                    SiteTable tableSite = new SiteTable(topSite?.Uuid ?? Guid.Empty, newMgmt.Uuid);
                     for (int i = 0; i < siteList.Count; i++)
                     {
                         tableSite.AddNode((BaseUnit)siteList[i]);
@@ -242,7 +241,7 @@ namespace DllDataMan
                                             // group instead of its stored parent, so the
                                             // user-group table's root stays the group Uuid it was
                                             // created with.
-                                            if (lstPN[i].m_Uuid == topSite.Uuid)
+                                            if (lstPN[i].m_Uuid == topSite?.Uuid)
                                             {
                                                 tableUserGroup.AddNode(lstPN[i].m_Uuid, m_LogInUserGroup.Uuid, 0, lstPN[i].m_nChannelType);
                                             }
@@ -282,7 +281,7 @@ namespace DllDataMan
                                 HAServer server = ObjConverter.convertHA(item);
                                 // Only HA servers are reparented to the top site here; other
                                 // server kinds keep what the converter set.
-                                server.ParentUuid = topSite.Uuid;
+                                server.ParentUuid = topSite?.Uuid ?? Guid.Empty;
                                 lstSiteNew.Add(server);
                             }
                             else if (item.type == (long)CommonLib.CHANNEL_TYPE.TRANSACTION_SERVER)
@@ -295,7 +294,7 @@ namespace DllDataMan
                                 // An external component server owns recorders, each recorder owns
                                 // channels, and every level's ParentUuid is set to the Uuid of its
                                 // owner so the client tree can be rebuilt.
-                                ExternalComponentServer extServer = new ExternalComponentServer(Guid.Empty, topSite.Uuid);
+                                ExternalComponentServer extServer = new ExternalComponentServer(Guid.Empty, topSite?.Uuid ?? Guid.Empty);
                                 extServer.Uuid = new Guid(item.guid);
                                 externalComponentGuid = extServer.Uuid;
                                 extServer.ChannelType = (CHANNEL_TYPE)(uint)item.type;
@@ -478,22 +477,12 @@ namespace DllDataMan
                 tasks.Add(System.Threading.Tasks.Task<List<BaseObj>>.Factory.StartNew(addSchedules));
                 tasks.Add(System.Threading.Tasks.Task<List<BaseObj>>.Factory.StartNew(addFavoriteList));
 
+                System.Threading.Tasks.Task<List<BaseObj>>[] taskArray = tasks.ToArray();
                 try
                 {
-                    System.Threading.Tasks.Task<List<BaseObj>>[] taskArray = tasks.ToArray();
-
                     // WaitAll waits for every task even when some throw; if any task faulted it
-                    // raises an AggregateException, so the loop below is skipped and no task
-                    // results at all are merged.
+                    // raises an AggregateException, which is logged below.
                     System.Threading.Tasks.Task.WaitAll(taskArray);
-
-                    foreach (System.Threading.Tasks.Task<List<BaseObj>> t in taskArray)
-                    {
-                        // Results are merged in task order: federation, sites, layouts, schedules,
-                        // favourites.
-                        if (t.Result != null)
-                            localContainer.AddRange(t.Result);
-                    }
                 }
                 catch (AggregateException aex)
                 {
@@ -502,6 +491,14 @@ namespace DllDataMan
                     {
                         LogLib.LogManager.OutputDebugString((int)LogType.LOG_TYPE_COMMON, this, string.Format("\n-------------------------------------------------\n{0}", ((AggregateException)aex).InnerExceptions[i].ToString()));
                     }
+                }
+
+                foreach (System.Threading.Tasks.Task<List<BaseObj>> t in taskArray)
+                {
+                    // Results are merged in task order: federation, sites, layouts, schedules,
+                    // favourites. A faulted task adds nothing; the others still do.
+                    if (t.Status == System.Threading.Tasks.TaskStatus.RanToCompletion && t.Result != null)
+                        localContainer.AddRange(t.Result);
                 }
             }
             catch (Exception e)

@@ -152,9 +152,8 @@ namespace DllDataMan
 
                     List<BaseObj> siteTableList = new List<BaseObj>();
                     // topSite is set only in the loop above, when a site's ParentUuid equals the
-                    // management server Guid; with no such site this line throws and the whole
-                    // site task faults.
-                    SiteTable tempSiteTable = new SiteTable(topSite.Uuid, mgmt.Uuid);
+                    // management server Guid; with no such site the table's root is Guid.Empty.
+                    SiteTable tempSiteTable = new SiteTable(topSite?.Uuid ?? Guid.Empty, mgmt.Uuid);
                     for (int i = 0; i < siteList.Count; i++)
                     {
                         // Every site is added to the table before its channels, so the channel
@@ -224,7 +223,7 @@ namespace DllDataMan
                                         {
                                             // The top site is hung under the user group itself, so
                                             // each user-group table has the group as its root.
-                                            if(lstChildren[j].m_Uuid == topSite.Uuid)
+                                            if(lstChildren[j].m_Uuid == topSite?.Uuid)
                                                 tempUG_SiteTable.AddNode(lstChildren[j].m_Uuid, ug.Uuid, 0, lstChildren[j].m_nChannelType); // 사이트의 경우 : ParentUuid를 UserGroup의 Uuid로 설정
                                             else
                                                 tempUG_SiteTable.AddNode(lstChildren[j].m_Uuid, lstChildren[j].m_LParentUuid, 0, lstChildren[j].m_nChannelType);
@@ -241,8 +240,8 @@ namespace DllDataMan
                     tempRootObj.AddRange(siteTableList);
 
                     List<ComponentStubModel> lstComponents = new List<ComponentStubModel>();
-                    // This assignment writes the ret declared outside the tasks, which the
-                    // component task also writes; each task reads ret right after its own call.
+                    // Only this task writes the ret declared outside the tasks; the component task
+                    // keeps its own result code.
                     ret = m_WebSrvManager.GET_SERVER_LIST(nSMKey, lstComponents);
                     if (ret == (int)RES_CODE.REQ_OK)
                     {
@@ -256,7 +255,7 @@ namespace DllDataMan
                             else if (model.type == (int)BASE_TYPE.MGMT_HA)
                             {
                                 HAServer haServer = ObjConverter.convertHA(model);
-                                haServer.ParentUuid = topSite.Uuid;
+                                haServer.ParentUuid = topSite?.Uuid ?? Guid.Empty;
                                 tempRootObj.Add(haServer);
                             }
                             else if (model.type == (int)BASE_TYPE.CHANNEL_TYPE_TS)
@@ -266,9 +265,9 @@ namespace DllDataMan
                             }
                             else if (model.type == (int)BASE_TYPE.MGMT_ECS)
                             {
-                                // ECS, HA servers and external components are hung under topSite,
-                                // so this part also depends on a top site being found.
-                                ExternalComponentServer externalServer = new ExternalComponentServer(Guid.Empty, topSite.Uuid);
+                                // ECS, HA servers and external components are hung under topSite
+                                // (Guid.Empty when no top site is found).
+                                ExternalComponentServer externalServer = new ExternalComponentServer(Guid.Empty, topSite?.Uuid ?? Guid.Empty);
                                 externalServer.Uuid = new Guid(model.guid);
                                 // externalComponentGuid is a field outside this method and is set
                                 // from a background task; with several ECS entries the last one
@@ -360,10 +359,10 @@ namespace DllDataMan
 
                     List<ChannelStubModel> lstChannels = new List<ChannelStubModel>();
                     Trace.WriteLine("[성능 측정] " + String.Format("{0:hh:mm:ss.fff}", DateTime.Now) + " 전 채널 획득 시작");
-                    ret = m_WebSrvManager.GET_ALL_CHANNELS(nSMKey, lstChannels);
+                    int nChannelRet = m_WebSrvManager.GET_ALL_CHANNELS(nSMKey, lstChannels);
                     Trace.WriteLine("[성능 측정] " + String.Format("{0:hh:mm:ss.fff}", DateTime.Now) + " 전 채널 획득 끝");
                     List<BaseObj> lstConverted = new List<BaseObj>();
-                    if (ret == (int)RES_CODE.REQ_OK && lstChannels != null)
+                    if (nChannelRet == (int)RES_CODE.REQ_OK && lstChannels != null)
                     {
                         foreach (ChannelStubModel model in lstChannels)
                         {
@@ -403,8 +402,8 @@ namespace DllDataMan
                                         recorderList.Add(recorderGuid);
                                     }                                
                                 }
+                                lstConverted.Add(channel);
                             }
-                            lstConverted.Add(channel);
                         }
                     }
 
@@ -520,22 +519,12 @@ namespace DllDataMan
                 listOfTasks.Add(emailConfigTask);
                 listOfTasks.Add(ldapConfigTask);
 
+                Task<List<BaseObj>>[] allTasksArray = listOfTasks.ToArray();
                 try
                 {
-                    Task<List<BaseObj>>[] allTasksArray = listOfTasks.ToArray();
                     // WaitAll throws an AggregateException if any task faulted; the catch below
-                    // then logs it, and no task's result reaches lstRootObj, including tasks that
-                    // succeeded.
+                    // then logs it, and the results of the other tasks are still merged.
                     Task.WaitAll(allTasksArray);
-                    foreach (Task<List<BaseObj>> task in allTasksArray)
-                    {
-                        // A task may return null (the federation task on its own exception, or a
-                        // stub call returning null), so null results are skipped.
-                        if (task.Result != null)
-                        {
-                            lstRootObj.AddRange(task.Result);
-                        }
-                    }
                 }
                 catch (AggregateException e)
                 {
@@ -543,6 +532,16 @@ namespace DllDataMan
                     for (int j = 0; j < e.InnerExceptions.Count; j++)
                     {
                         LogManager.OutputDebugString(LOG_LEVEL.DEBUG, this, string.Format("\n-------------------------------------------------\n{0}", e.InnerExceptions[j].ToString()));
+                    }
+                }
+                foreach (Task<List<BaseObj>> task in allTasksArray)
+                {
+                    // A faulted task adds nothing. A task may also return null (the federation
+                    // task on its own exception, or a stub call returning null), so null results
+                    // are skipped.
+                    if (task.Status == TaskStatus.RanToCompletion && task.Result != null)
+                    {
+                        lstRootObj.AddRange(task.Result);
                     }
                 }
                 Trace.WriteLine(string.Format("MESSAGE : Get All Object V2...!!!"));

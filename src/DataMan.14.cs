@@ -93,10 +93,14 @@ namespace DllDataMan
                 ReqObj.m_nResCode = (RES_CODE)nRetVal;
                 ReqObj.m_lstData.Clear();
                 ReqObj.m_lstData.Add(LoginDeco);
+                // As on the gateway path, a failed login is answered at once, before the user
+                // group lookup and the MQ setup.
+                if (nRetVal != (int)RES_CODE.RES_OK)
+                {
+                    return OnResponse(ReqObj);
+                }
             }
 
-            // On the decoder path a failed login does not return early, so this lookup and the MQ
-            // setup below still run with whatever user group the login call returned.
             Guid smKey = FindSMKey(uuserGroupUuid); // 지정된 User Group 으로 Select Unit
 
             m_LogInUserGroup = (UserGroup)m_WebSrvManager.SelectUnit(smKey, uuserGroupUuid, typeof(UserGroup));
@@ -144,9 +148,7 @@ namespace DllDataMan
 
             nRetVal = m_WebSrvManager.DeviceLogout(basedobj);
 
-            // The response code comes from nOpID, which stays 0, not from the logout result in
-            // nRetVal.
-            ReqObj.m_nResCode = (RES_CODE)nOpID;
+            ReqObj.m_nResCode = (RES_CODE)nRetVal;
 
             return OnResponse(ReqObj);
         }
@@ -181,7 +183,7 @@ namespace DllDataMan
 
         /// <summary>
         /// Unlike the other requests, this returns the request object to the caller and sends no
-        /// response. On failure the list keeps the original mask.
+        /// response. On failure the list keeps the original mask and the code tells the failure.
         /// </summary>
         public RequestObj Req_GetCameraMask(RequestObj ReqObj)
         {
@@ -201,6 +203,7 @@ namespace DllDataMan
             selectcameramask.Uuid = cameramask.Uuid;
             selectcameramask.ParentUuid = cameramask.ParentUuid;
             nRetVal = m_WebSrvManager.GetCameraMask(smKey, ref selectcameramask);
+            ReqObj.m_nResCode = (RES_CODE)nRetVal;
             if (nRetVal == (int)RES_CODE.RES_OK)
             {
                 ReqObj.m_lstData.Clear();
@@ -218,9 +221,10 @@ namespace DllDataMan
                 return (int)RES_CODE.ERR_EXCEPTION_RESULT;
 
             FileManageCtrl filemanage = (FileManageCtrl)ReqObj.m_lstData[0];
+            int nFailVal = (int)RES_CODE.RES_OK;
 
-            // Each file is uploaded in turn and only the last result becomes the response code, so
-            // an earlier failure can be hidden by a later success.
+            // Each file is uploaded in turn; the response code is the last failure, so a later
+            // success does not hide an earlier failure.
             for (int i = 0; i < filemanage.m_lstFile.Count; i++)
             {
                 if (filemanage.m_lstFile[i].m_nFileType == FILE_TYPE.CERT)
@@ -253,9 +257,11 @@ namespace DllDataMan
                     UInt32.TryParse(strIndex, out index);
                     filemanage.m_lstFile[i].m_nIndex = index;
                 }
+                if (nRetVal != (int)RES_CODE.RES_OK)
+                    nFailVal = nRetVal;
             }
 
-            ReqObj.m_nResCode = (RES_CODE)nRetVal;
+            ReqObj.m_nResCode = (RES_CODE)nFailVal;
 
             return OnResponse(ReqObj);
         }
@@ -268,6 +274,7 @@ namespace DllDataMan
                 return (int)RES_CODE.ERR_EXCEPTION_RESULT;
 
             FileManageCtrl filemanage = (FileManageCtrl)ReqObj.m_lstData[0];
+            int nFailVal = (int)RES_CODE.RES_OK;
 
             for (int i = 0; i < filemanage.m_lstFile.Count; i++)
             {
@@ -301,9 +308,12 @@ namespace DllDataMan
                                                                 filemanage.m_lstFile[i].m_nIndex.ToString());
                     }
                 }
+                // As in the upload, a later success does not hide an earlier failure.
+                if (nRetVal != (int)RES_CODE.RES_OK)
+                    nFailVal = nRetVal;
             }
 
-            ReqObj.m_nResCode = (RES_CODE)nRetVal;
+            ReqObj.m_nResCode = (RES_CODE)nFailVal;
 
             return OnResponse(ReqObj);
         }

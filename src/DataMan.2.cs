@@ -100,9 +100,14 @@ namespace DllDataMan
                                     case PTZ_ACTION.CGI_GET_CAMERA_PRESET:
                                         {
                                             // GetChannel must find the camera, since its
-                                            // ParentUuid is passed to SelectCameraPreset and a
-                                            // null result would throw here.
+                                            // ParentUuid is passed to SelectCameraPreset; a camera
+                                            // the data center does not hold is answered NO_DATA.
                                             BaseUnit Cam = m_DataCenter.GetChannel(ptzCtrl.Uuid);
+                                            if (Cam == null)
+                                            {
+                                                ReqObj.m_nResCode = RES_CODE.NO_DATA;
+                                                break;
+                                            }
                                             List<PtzCtrl.ListItem> lstItems = m_WebSrvManager.SelectCameraPreset(Cam.ParentUuid, ptzCtrl.Uuid);
                                             // A null preset list leaves the caller's m_lstItem
                                             // unchanged, so the reply then carries whatever items
@@ -466,6 +471,7 @@ namespace DllDataMan
             }
             catch (Exception ex)
             {
+                LogManager.OutputDebugString(LogManager.MT_ERROR, this, "[EXCEPTION] OnResponseEx : " + ex.Message);
                 return 65535;
             }
         }
@@ -616,8 +622,9 @@ namespace DllDataMan
                     Obj.m_tConfirmTime = CommUtil.ConvertTimeTToDateTime((Int64)time, DateTimeKind.Local);
                 }
 
-                // A response is sent whether or not the server accepted the confirm; the result is
-                // not copied into m_nResCode.
+                // A response is sent whether or not the server accepted the confirm, with the
+                // result in m_nResCode.
+                ReqObj.m_nResCode = (RES_CODE)nRes;
                 return OnResponseEx(ReqObj);
             }
             return 0;
@@ -682,6 +689,7 @@ namespace DllDataMan
         public int Req_InsertLog(RequestObj ReqObj)
         {
             int nRes = 0;
+            int nFailRes = 0;
             foreach (Log obj in ReqObj.m_lstData)
             {
                 // Master 일때만 루틴을 탄다 .
@@ -777,8 +785,11 @@ namespace DllDataMan
                                   (ulong)obj.m_nStatus, (ulong)obj.m_nResCode);
                     }
                 }
+                // A later success does not hide an earlier failure.
+                if (nRes != 0)
+                    nFailRes = nRes;
             }
-            return nRes;
+            return nFailRes;
         }
         #endregion
     }

@@ -78,6 +78,10 @@ namespace DllDataMan
                         m_LogInUserGroup = ((UserGroup)obj).Copy();
                     }
                 }
+                else
+                {
+                    ReqObj.m_nResCode = (RES_CODE)ret;
+                }
             }
             return OnResponse(ReqObj);
         }
@@ -120,6 +124,7 @@ namespace DllDataMan
             List<SiteTable.ChannelNode> channelNodes = new List<SiteTable.ChannelNode>();
             foreach (SiteTableInfo.ChannelAssignInfo channelInfo in siteTableInfo.ChannelNodeList)
             {
+                channelNodes.Clear();
                 SiteTable.ChannelNode channelNode = defaultSiteTable.GetNode(channelInfo.ChannelNodeGuid);
                 FindParentNodes(defaultSiteTable, channelNode.m_LParentUuid, ref channelNodes);
                 for (int i = channelNodes.Count - 1; i >= 0; i--)	//too up to down
@@ -262,7 +267,7 @@ namespace DllDataMan
             if (ReqObj.m_nResCode == RES_CODE.RES_CODE_SUCCESS)
             {
                 m_nStatus = SERVICE_STATUS.SERVICE_STATUS_NORMAL;
-                if (m_LogInFunc.m_LogInUser == null && m_LogInInfo.m_IsAutoLogIn == 0)
+                if (m_LogInFunc.m_LogInUser == null)
                 {
                     return INVALID_SERVER;
                 }
@@ -330,7 +335,7 @@ namespace DllDataMan
             nResult = smLogInFunc.LogInWithSMInfo(ref smInfo, bErrorPopup, ref strErrorMessage);
             if (nResult == (int)RES_CODE.RES_CODE_SUCCESS)
             {
-                if (smLogInFunc.m_LogInUser == null && m_LogInInfo.m_IsAutoLogIn == 0)
+                if (smLogInFunc.m_LogInUser == null)
                 {
                     return INVALID_SERVER;
                 }
@@ -367,7 +372,7 @@ namespace DllDataMan
 
                 if (CommUtil.GetModelType() == MODEL_TYPE.NEW_MONITOR)
                 {
-                    CommUtil.SetRegValueEx("CONSOLE", "SessionID:" + m_LogInUser.m_nLogInSMKey, m_strSessionID);
+                    CommUtil.SetRegValueEx("CONSOLE", "SessionID:" + smInfo.m_nSMKey, strSessionID);
                 }
             }
             else if (CommUtil.GetModelType() == MODEL_TYPE.NEW_MONITOR)
@@ -481,7 +486,7 @@ namespace DllDataMan
             if (ReqObj.m_nResCode == RES_CODE.RES_CODE_SUCCESS)
             {
                 m_nStatus = SERVICE_STATUS.SERVICE_STATUS_NORMAL;	// SM-2K
-                if (m_LogInFunc.m_LogInUser == null && m_LogInInfo.m_IsAutoLogIn == 0)
+                if (m_LogInFunc.m_LogInUser == null)
                 {
                     return INVALID_SERVER;
                 }

@@ -394,11 +394,11 @@ namespace DllDataMan
             }
             else if (ReqObj.m_nSubCommand == SUB_REQ_TYPE.FB_PRESET_GROUP)
             {
-                // Only the first item is used, and it must be a PresetGroupCtrl. After the call,
-                // control falls through to the generic loop below, which also runs over the same
-                // item.
+                // Only the first item is used, and it must be a PresetGroupCtrl.
                 PresetGroupCtrl presetGroupCtrl = (PresetGroupCtrl)ReqObj.m_lstData[0];
                 resCode = m_WebSrvManager.UpdatePresetGroup(presetGroupCtrl);
+                ReqObj.m_nResCode = (RES_CODE)resCode;
+                return OnResponse(ReqObj);
             }
 
             else if (ReqObj.m_nSubCommand == SUB_REQ_TYPE.FB_UPDATE_FEDERATION)
@@ -586,10 +586,10 @@ namespace DllDataMan
             {
                 return resCode;
             }
-            // Only the first item is used, and it must be a Site. The ordering result is not
-            // stored in the response code.
+            // Only the first item is used, and it must be a Site.
             Site site = (Site)ReqObj.m_lstData[0];
             resCode = m_WebSrvManager.UpdateOrdering(site);
+            ReqObj.m_nResCode = (RES_CODE)resCode;
 
             return OnResponse(ReqObj);
         }

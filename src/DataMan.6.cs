@@ -328,7 +328,7 @@ namespace DllDataMan
 
         /// <summary>
         /// Inserts each event in the table one by one. A null list returns SUCCESS without a
-        /// response. The per-item results are not copied into ReqObj, so OnResponse is reached
+        /// response. A failed call's code is copied into ReqObj, and OnResponse is reached
         /// whatever each call returned.
         /// </summary>
         public int Req_InsertEventType(RequestObj ReqObj)
@@ -347,6 +347,8 @@ namespace DllDataMan
             {
                 EventInfo eventInfo = item;
                 nRes = m_WebSrvManager.InsertEventType(ref eventInfo);
+                if (nRes != (int)RES_CODE.SUCCESS)
+                    ReqObj.m_nResCode = (RES_CODE)nRes;
             }
 
             return OnResponse(ReqObj);
@@ -371,6 +373,8 @@ namespace DllDataMan
             foreach (var item in buffer)
             {
                 nRes = m_WebSrvManager.UpdateEventType(item);
+                if (nRes != (int)RES_CODE.SUCCESS)
+                    ReqObj.m_nResCode = (RES_CODE)nRes;
             }
 
             return OnResponse(ReqObj);
@@ -390,6 +394,8 @@ namespace DllDataMan
             {
                 // An event type is deleted by its log type number, converted to uint, not by Uuid.
                 nRes =  m_WebSrvManager.DeleteEventType((uint)item.m_nLogType);
+                if (nRes != (int)RES_CODE.SUCCESS)
+                    ReqObj.m_nResCode = (RES_CODE)nRes;
             }
 
             return OnResponse(ReqObj);
@@ -404,6 +410,7 @@ namespace DllDataMan
             }
             EventTable EventTable = (EventTable)ReqObj.m_lstData[0];
             nRes = m_WebSrvManager.UpdateEventTable(EventTable);
+            ReqObj.m_nResCode = (RES_CODE)nRes;
             
             return OnResponse(ReqObj);
         }
@@ -904,6 +911,9 @@ namespace DllDataMan
                 PanoramaAssignInfo ExPanoraAssignInfo = new PanoramaAssignInfo();
 
                 MappingListUpdateList MsgMapping = strMsg;
+                // A notice without a message names no panorama, so nothing is raised.
+                if (MsgMapping == null)
+                    return 0;
                 if (MsgMapping != null)
                 {
                     if (MsgMapping.Mapping != null)

@@ -131,8 +131,10 @@ namespace DllDataMan
                 channelAssignInfo.ChannelNodeGuid = channelNodeUid;
 
                 // Channel type comes from the data center when the channel is known. Otherwise it
-                // comes from the units just loaded into the ADD_CHANNEL event. This needs that
-                // event to hold the unit, so this block must stay after the unit loading above.
+                // comes from the units just loaded into the ADD_CHANNEL event, or for alarm outputs
+                // the ADD_UNIT event. This needs those events to hold the unit, so this block must
+                // stay after the unit loading above. A channel whose unit was not loaded has no
+                // known type and is left out.
                 BaseUnit unit = m_DataCenter.GetChannel(channelNodeUid);
 
                 if (unit != null)
@@ -141,12 +143,10 @@ namespace DllDataMan
                 }
                 else
                 {
-                    // Alarm outputs are in the ADD_UNIT event, not ADD_CHANNEL, so this lookup
-                    // searches only non-alarm units.
-                    channelAssignInfo.ChannelType = ((BaseUnit)Event.m_lstData.Find(item =>
-                    {
-                        return item.Uuid == channelNodeUid;
-                    })).ChannelType;
+                    BaseUnit loaded = (BaseUnit)(Event.m_lstData.Find(item => item.Uuid == channelNodeUid) ?? Event2.m_lstData.Find(item => item.Uuid == channelNodeUid));
+                    if (loaded == null)
+                        continue;
+                    channelAssignInfo.ChannelType = loaded.ChannelType;
                 }
                 
                 siteTableInfo.ChannelNodeList.Add(channelAssignInfo);
@@ -169,10 +169,10 @@ namespace DllDataMan
                 }
                 else
                 {
-                    channelAssignInfo.ChannelType = ((BaseUnit)Event.m_lstData.Find(item =>
-                    {
-                        return item.Uuid == channelNodeUid;
-                    })).ChannelType;
+                    BaseUnit loaded = (BaseUnit)(Event.m_lstData.Find(item => item.Uuid == channelNodeUid) ?? Event2.m_lstData.Find(item => item.Uuid == channelNodeUid));
+                    if (loaded == null)
+                        continue;
+                    channelAssignInfo.ChannelType = loaded.ChannelType;
                 }
 
                 siteTableInfo.ChannelNodeList.Add(channelAssignInfo);
@@ -243,13 +243,18 @@ namespace DllDataMan
             SiteTableInfo siteTableInfo = new SiteTableInfo();
             siteTableInfo.Uuid = m_LogInUserGroup.Uuid;
             siteTableInfo.Operation = SiteTableInfo.OPERATION.DEL;
-            // Only internal channel ids enter the site table entry here; external ids are used
-            // only in the removal events below.
+            // Internal and external channel ids enter the site table entry, as on the add path.
             foreach (String channelUid in pDBUpdateInfo.m_lstChannelUIDList)
             {
                 SiteTableInfo.ChannelAssignInfo channelAssignInfo = new SiteTableInfo.ChannelAssignInfo();
                 Guid channelNodeUid = new Guid(channelUid);
                 channelAssignInfo.ChannelNodeGuid = channelNodeUid;
+                siteTableInfo.ChannelNodeList.Add(channelAssignInfo);
+            }
+            foreach (String channelUid in pDBUpdateInfo.m_lstExternalChannelUIDList)
+            {
+                SiteTableInfo.ChannelAssignInfo channelAssignInfo = new SiteTableInfo.ChannelAssignInfo();
+                channelAssignInfo.ChannelNodeGuid = new Guid(channelUid);
                 siteTableInfo.ChannelNodeList.Add(channelAssignInfo);
             }
             // Camera and external-device mappings also cancel the open site cameras. This is
@@ -398,7 +403,7 @@ namespace DllDataMan
 
                             // 2014.01.15 USE_SHARE_LAYOUT_GROUP이 아닐때 MAP이면 처리 하지 않음.
                             if (CommUtil.GetModelType() != MODEL_TYPE.USE_SHARE_LAYOUT_GROUP && pLayout.m_nLayoutType != (uint)LAYOUT_TYPE.LAYOUT)
-                                return (int)SITE_CONNECT_ERROR.SUCCESS;
+                                continue;
 
                             // Multi-combo, map and full-zoom event map screens also need their map
                             // data loaded before the layout is announced.

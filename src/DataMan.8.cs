@@ -163,9 +163,10 @@ namespace DllDataMan {
                         manger_obj.m_strCertFileName = "";
                     }
 
-                    // The result code sent to the VMD is always the raw liveness status cast to
-                    // RES_CODE.
-                    vmd_evt.m_nResCode = (RES_CODE)wl_status;
+                    // The result code sent to the VMD is the raw liveness status cast to RES_CODE,
+                    // unless the certificate download failed.
+                    if (vmd_evt.m_nResCode != RES_CODE.tcp_ssl_fail)
+                        vmd_evt.m_nResCode = (RES_CODE)wl_status;
                     vmd_evt.m_lstData.Add(manger_obj);
                     vmd_evt.m_nCommand = EVENT_TYPE.ON_UPDATE;
                     vmd_evt.m_nSubCommand = SUB_EVENT_TYPE.EVENT_SM;
@@ -950,6 +951,10 @@ namespace DllDataMan {
                             return 0;
                         }
                         UserGroup user_group = (UserGroup)m_WebSrvManager.SelectUnit(nSMKey, new Guid(pDBUpdateInfo.uid), typeof(UserGroup));
+                        if (user_group == null) {
+                            LogManager.OutputDebugString(1, (object)this, "MESSAGE : UserGroup Info Loading fail...!!!", SUB_LOG_TYPE.COMM);
+                            return 0;
+                        }
                         evt_obj.m_lstData.Add(user_group);
                     }
                 } else {

@@ -345,209 +345,224 @@ namespace DllDataMan
             // by hand, so a new return path must do the same or the lock stays held. The lock is
             // also released if any call in between throws.
             Monitor.Enter(m_VMDLogInLockObj);
-
-            int nError = 0;
-            string strSMAddress = "127.0.0.1";
-            int nSMPort = 9999;
-
-            // The server address and port come from the registry values that
-            // REGISTER_VMD_FOR_IPVIDEOWALL writes. If either value is missing, empty or zero,
-            // login fails before any session is created.
-            if (CommUtil.GetRegValue("SVM(VMD)\\SMAddress", ref strSMAddress) == false || strSMAddress.Length == 0)
+            try
             {
-                Monitor.Exit(m_VMDLogInLockObj);
-                return (int)RES_CODE.VMD_LOGIN_FAILED;
-            }
+                int nError = 0;
+                string strSMAddress = "127.0.0.1";
+                int nSMPort = 9999;
 
-            if (CommUtil.GetRegValue("SVM(VMD)\\SMPort", ref nSMPort) == false || nSMPort == 0)
-            {
-                Monitor.Exit(m_VMDLogInLockObj);
-                return (int)RES_CODE.VMD_LOGIN_FAILED;
-            }
+                // The server address and port come from the registry values that
+                // REGISTER_VMD_FOR_IPVIDEOWALL writes. If either value is missing, empty or zero,
+                // login fails before any session is created.
+                if (CommUtil.GetRegValue("SVM(VMD)\\SMAddress", ref strSMAddress) == false || strSMAddress.Length == 0)
+                {
+                    Monitor.Exit(m_VMDLogInLockObj);
+                    return (int)RES_CODE.VMD_LOGIN_FAILED;
+                }
 
-            m_WebSrvManager.AddWebSession(DEFAULT_SM_KEY);
-            m_WebSrvManager.SetWebServerInfo(DEFAULT_SM_KEY, strSMAddress, nSMPort);
+                if (CommUtil.GetRegValue("SVM(VMD)\\SMPort", ref nSMPort) == false || nSMPort == 0)
+                {
+                    Monitor.Exit(m_VMDLogInLockObj);
+                    return (int)RES_CODE.VMD_LOGIN_FAILED;
+                }
 
-            m_MQManager.AddMQSession(DEFAULT_SM_ZERO);
+                m_WebSrvManager.AddWebSession(DEFAULT_SM_KEY);
+                m_WebSrvManager.SetWebServerInfo(DEFAULT_SM_KEY, strSMAddress, nSMPort);
+
+                m_MQManager.AddMQSession(DEFAULT_SM_ZERO);
 
      
 
-            m_VMDInfo = vmdInfo;
+                m_VMDInfo = vmdInfo;
 
-            Guid smKey;
-            smKey = Guid.Empty;
+                Guid smKey;
+                smKey = Guid.Empty;
 
-            // VMD LOG IN
-            nError = m_WebSrvManager.DeviceLogin(m_VMDInfo, ref smKey);
-            if (nError != 0)
-            {
-                Monitor.Exit(m_VMDLogInLockObj);
-                return (int)RES_CODE.VMD_LOGIN_FAILED;
-            }
+                // VMD LOG IN
+                nError = m_WebSrvManager.DeviceLogin(m_VMDInfo, ref smKey);
+                if (nError != 0)
+                {
+                    Monitor.Exit(m_VMDLogInLockObj);
+                    return (int)RES_CODE.VMD_LOGIN_FAILED;
+                }
 
       
 
-            string kmsKey = "";
+                string kmsKey = "";
 
-            string strKey = m_VMDInfo.Uuid.ToString();
-            m_WebSrvManager.SetAuthorizationKeyInfo(strKey, kmsKey);
+                string strKey = m_VMDInfo.Uuid.ToString();
+                m_WebSrvManager.SetAuthorizationKeyInfo(strKey, kmsKey);
 
      
 
-            Guid VMDSMKey = DEFAULT_SM_KEY;
-            // m_LogInUserGroup is not fetched here. It has to be set already, for example by
-            // REGISTER_VMD_FOR_IPVIDEOWALL, or login fails even after DeviceLogin succeeded.
-            if (m_LogInUserGroup == null)
-            {
+                Guid VMDSMKey = DEFAULT_SM_KEY;
+                // m_LogInUserGroup is not fetched here. It has to be set already, for example by
+                // REGISTER_VMD_FOR_IPVIDEOWALL, or login fails even after DeviceLogin succeeded.
+                if (m_LogInUserGroup == null)
+                {
+                    Monitor.Exit(m_VMDLogInLockObj);
+                    return (int)RES_CODE.VMD_LOGIN_FAILED;
+                }
+
+                // MOM 서버 접속
+
+                string clientIP = "";
+                uint nSessionID = 0;
+                // The broker connection always uses port 7676 on the server address, whatever the
+                // configured web service port is.
+                bool bRes = m_MQManager.InitMOMStub(DEFAULT_SM_ZERO, strSMAddress, 7676, ref clientIP, ref nSessionID);
+                if (!bRes)
+                {
+                    Monitor.Exit(m_VMDLogInLockObj);
+                    return (int)RES_CODE.VMD_LOGIN_FAILED;
+                }
+
+                m_strClientIP = clientIP;
+
+                ManagementServer mgmt = new ManagementServer(Guid.Empty, Guid.Empty);
+                ClientConfig clientConfig = new ClientConfig(Guid.Empty, Guid.Empty);
+                GISServerInfo gisInfo = new GISServerInfo();
+
+                m_WebSrvManager.SelectMgmt(DEFAULT_SM_KEY, ref mgmt, ref clientConfig, ref gisInfo);
+
+                m_LogInFunc.SetServerInfo(false, strSMAddress, nSMPort);
+                m_strSessionID = m_WebSrvManager.GetSeesionID();
+                m_MQManager.SetSessionID(DEFAULT_SM_ZERO, clientIP, m_strSessionID, m_VMDInfo.Uuid, smKey);
+                // The broker session starts under DEFAULT_SM_ZERO and is rekeyed to DEFAULT_SM_KEY
+                // only after its session id is set. PostLogin below then uses DEFAULT_SM_KEY.
+                m_MQManager.ChangeSMKey(DEFAULT_SM_ZERO, DEFAULT_SM_KEY);
+
+                // VMD 조작자 권한을 이용하여 CMS LOG IN
+                m_LogInVMDUuid = m_VMDInfo.Uuid;
+                string strUserPassword = "";
+                m_MQManager.PostLogin(DEFAULT_SM_KEY, m_VMDInfo.Uuid, m_LogInUserGroup.Uuid, strUserPassword);
+
                 Monitor.Exit(m_VMDLogInLockObj);
-                return (int)RES_CODE.VMD_LOGIN_FAILED;
+                // Success here is -1, not RES_CODE.SUCCESS. Every failure path returns
+                // VMD_LOGIN_FAILED, so a caller that only checks for the failure code still works.
+                // Switching this to SUCCESS would change what callers that compare against -1 see.
+                return -1;
             }
-
-            // MOM 서버 접속
-
-            string clientIP = "";
-            uint nSessionID = 0;
-            // The broker connection always uses port 7676 on the server address, whatever the
-            // configured web service port is.
-            bool bRes = m_MQManager.InitMOMStub(DEFAULT_SM_ZERO, strSMAddress, 7676, ref clientIP, ref nSessionID);
-            if (!bRes)
+            finally
             {
-                Monitor.Exit(m_VMDLogInLockObj);
-                return (int)RES_CODE.VMD_LOGIN_FAILED;
+                // Every return above releases the lock itself; this releases it when a call throws.
+                if (Monitor.IsEntered(m_VMDLogInLockObj))
+                    Monitor.Exit(m_VMDLogInLockObj);
             }
-
-            m_strClientIP = clientIP;
-
-            ManagementServer mgmt = new ManagementServer(Guid.Empty, Guid.Empty);
-            ClientConfig clientConfig = new ClientConfig(Guid.Empty, Guid.Empty);
-            GISServerInfo gisInfo = new GISServerInfo();
-
-            m_WebSrvManager.SelectMgmt(DEFAULT_SM_KEY, ref mgmt, ref clientConfig, ref gisInfo);
-
-            m_LogInFunc.SetServerInfo(false, strSMAddress, nSMPort);
-            m_strSessionID = m_WebSrvManager.GetSeesionID();
-            m_MQManager.SetSessionID(DEFAULT_SM_ZERO, clientIP, m_strSessionID, m_VMDInfo.Uuid, smKey);
-            // The broker session starts under DEFAULT_SM_ZERO and is rekeyed to DEFAULT_SM_KEY
-            // only after its session id is set. PostLogin below then uses DEFAULT_SM_KEY.
-            m_MQManager.ChangeSMKey(DEFAULT_SM_ZERO, DEFAULT_SM_KEY);
-
-            // VMD 조작자 권한을 이용하여 CMS LOG IN
-            m_LogInVMDUuid = m_VMDInfo.Uuid;
-            string strUserPassword = "";
-            m_MQManager.PostLogin(DEFAULT_SM_KEY, m_VMDInfo.Uuid, m_LogInUserGroup.Uuid, strUserPassword);
-
-            Monitor.Exit(m_VMDLogInLockObj);
-            // Success here is -1, not RES_CODE.SUCCESS. Every failure path returns
-            // VMD_LOGIN_FAILED, so a caller that only checks for the failure code still works.
-            // Switching this to SUCCESS would change what callers that compare against -1 see.
-            return -1;
         }
 
         public int REGISTER_VMD_FOR_IPVIDEOWALL(DecoderServer vmdInfo, RegisterToSM regInfo)
         {
             Monitor.Enter(m_VMDLogInLockObj);
-
-
-            int nError = 0;
-            string strSMAddress = regInfo.m_strSMIPAddr;
-            int nSMPort = (int)regInfo.m_nSMPort;
-
-            // The address and port are saved before anything else is checked. A registration that
-            // later fails still leaves these values for LOGIN_VMD_FOR_IPVIDEOWALL to use.
-            CommUtil.SetRegValue("SVM(VMD)\\SMAddress", strSMAddress);
-            CommUtil.SetRegValue("SVM(VMD)\\SMPort", nSMPort);
-
-            m_WebSrvManager.AddWebSession(DEFAULT_SM_KEY);
-            m_WebSrvManager.SetWebServerInfo(DEFAULT_SM_KEY, strSMAddress, nSMPort);
-            m_MQManager.AddMQSession(DEFAULT_SM_ZERO);
-
-            int error_code = 0;
-            Guid smKey;
-
-            smKey = Guid.Empty;
-
-            vmdInfo.m_UserGroupUuid = regInfo.m_UserGroupUuid;
-            vmdInfo.ParentUuid = regInfo.ParentUuid;
-            vmdInfo.Name = regInfo.m_strName;
-            vmdInfo.Description = regInfo.m_strDescription;
-
-            // VMD 정보를 등록
-            string key = "";
-            m_WebSrvManager.SetVMDWebServiceStubInfo(strSMAddress, string.Format("{0}", nSMPort), "", key, "");
-
-            // The steps must run in this order: pre-register, then device login to obtain smKey,
-            // then the monitor pre-register, then the user group lookup through smKey. Each
-            // failure releases the lock and returns VMD_LOGIN_FAILED.
-            nError = m_WebSrvManager.PreRegisterDecoder(vmdInfo);
-            if (nError != 0)
+            try
             {
-                Monitor.Exit(m_VMDLogInLockObj);
-                return (int)RES_CODE.VMD_LOGIN_FAILED;
-            }
+                int nError = 0;
+                string strSMAddress = regInfo.m_strSMIPAddr;
+                int nSMPort = (int)regInfo.m_nSMPort;
 
-            // VMD 기본 정보를 조회
-            error_code = m_WebSrvManager.DeviceLogin(vmdInfo, ref smKey);
-            if (error_code != 0)
+                // The address and port are saved before anything else is checked. A registration that
+                // later fails still leaves these values for LOGIN_VMD_FOR_IPVIDEOWALL to use.
+                CommUtil.SetRegValue("SVM(VMD)\\SMAddress", strSMAddress);
+                CommUtil.SetRegValue("SVM(VMD)\\SMPort", nSMPort);
+
+                m_WebSrvManager.AddWebSession(DEFAULT_SM_KEY);
+                m_WebSrvManager.SetWebServerInfo(DEFAULT_SM_KEY, strSMAddress, nSMPort);
+                m_MQManager.AddMQSession(DEFAULT_SM_ZERO);
+
+                int error_code = 0;
+                Guid smKey;
+
+                smKey = Guid.Empty;
+
+                vmdInfo.m_UserGroupUuid = regInfo.m_UserGroupUuid;
+                vmdInfo.ParentUuid = regInfo.ParentUuid;
+                vmdInfo.Name = regInfo.m_strName;
+                vmdInfo.Description = regInfo.m_strDescription;
+
+                // VMD 정보를 등록
+                string key = "";
+                m_WebSrvManager.SetVMDWebServiceStubInfo(strSMAddress, string.Format("{0}", nSMPort), "", key, "");
+
+                // The steps must run in this order: pre-register, then device login to obtain smKey,
+                // then the monitor pre-register, then the user group lookup through smKey. Each
+                // failure releases the lock and returns VMD_LOGIN_FAILED.
+                nError = m_WebSrvManager.PreRegisterDecoder(vmdInfo);
+                if (nError != 0)
+                {
+                    Monitor.Exit(m_VMDLogInLockObj);
+                    return (int)RES_CODE.VMD_LOGIN_FAILED;
+                }
+
+                // VMD 기본 정보를 조회
+                error_code = m_WebSrvManager.DeviceLogin(vmdInfo, ref smKey);
+                if (error_code != 0)
+                {
+                    Monitor.Exit(m_VMDLogInLockObj);
+                    return (int)RES_CODE.VMD_LOGIN_FAILED;
+                }
+
+                // VMD에 접근할 수 있는 사용자 조회
+                error_code = m_WebSrvManager.PreRegisterDecoderMonitor(vmdInfo);
+                if (error_code != 0)
+                {
+                    Monitor.Exit(m_VMDLogInLockObj);
+                    return (int)RES_CODE.VMD_LOGIN_FAILED;
+                }
+
+                string kmsKey = "";
+
+                string strKey = string.Format("{0}", vmdInfo.Uuid);
+                m_WebSrvManager.SetAuthorizationKeyInfo(strKey, kmsKey);
+
+                Guid VMDSMKey = FindSMKey(smKey);
+
+                // VMD 권한 정보 획득
+                m_LogInUserGroup = (UserGroup)m_WebSrvManager.SelectUnit(VMDSMKey, smKey, typeof(UserGroup));
+                // The group fetched here is the one the later LOGIN_VMD_FOR_IPVIDEOWALL depends on.
+                if (m_LogInUserGroup == null)
+                {
+                    Monitor.Exit(m_VMDLogInLockObj);
+                    return (int)RES_CODE.VMD_LOGIN_FAILED;
+                }
+
+                // MOM 서버 접속
+
+                string clientIP = "";
+                uint nSessionID = 0;
+                bool bRes = m_MQManager.InitMOMStub(DEFAULT_SM_ZERO, strSMAddress, 7676, ref clientIP, ref nSessionID);
+                if (!bRes)
+                {
+                    Monitor.Exit(m_VMDLogInLockObj);
+                    return (int)RES_CODE.VMD_LOGIN_FAILED;
+                }
+
+                m_strClientIP = clientIP;
+
+                ManagementServer mgmt = new ManagementServer(Guid.Empty, Guid.Empty);
+                ClientConfig clientConfig = new ClientConfig(Guid.Empty, Guid.Empty);
+                GISServerInfo gisInfo = new GISServerInfo();
+
+                m_WebSrvManager.SelectMgmt(DEFAULT_SM_KEY, ref mgmt, ref clientConfig, ref gisInfo);
+
+                m_LogInFunc.SetServerInfo(false, strSMAddress, nSMPort);
+                m_strSessionID = m_WebSrvManager.GetSeesionID();
+                m_MQManager.SetSessionID(DEFAULT_SM_ZERO, clientIP, m_strSessionID, vmdInfo.Uuid, smKey);
+                m_MQManager.ChangeSMKey(DEFAULT_SM_ZERO, DEFAULT_SM_KEY);
+
+                // VMD 조작자 권한을 이용하여 CMS LOG IN
+                m_LogInVMDUuid = vmdInfo.Uuid;
+                string strUserPassword = "";
+                m_MQManager.PostLogin(DEFAULT_SM_KEY, vmdInfo.Uuid, m_LogInUserGroup.Uuid, strUserPassword);
+                m_VMDInfo = vmdInfo;
+                Monitor.Exit(m_VMDLogInLockObj);
+                return (int)RES_CODE.SUCCESS;
+            }
+            finally
             {
-                Monitor.Exit(m_VMDLogInLockObj);
-                return (int)RES_CODE.VMD_LOGIN_FAILED;
+                // Every return above releases the lock itself; this releases it when a call throws.
+                if (Monitor.IsEntered(m_VMDLogInLockObj))
+                    Monitor.Exit(m_VMDLogInLockObj);
             }
-
-            // VMD에 접근할 수 있는 사용자 조회
-            error_code = m_WebSrvManager.PreRegisterDecoderMonitor(vmdInfo);
-            if (error_code != 0)
-            {
-                Monitor.Exit(m_VMDLogInLockObj);
-                return (int)RES_CODE.VMD_LOGIN_FAILED;
-            }
-
-            string kmsKey = "";
-
-            string strKey = string.Format("{0}", vmdInfo.Uuid);
-            m_WebSrvManager.SetAuthorizationKeyInfo(strKey, kmsKey);
-
-            Guid VMDSMKey = FindSMKey(smKey);
-
-            // VMD 권한 정보 획득
-            m_LogInUserGroup = (UserGroup)m_WebSrvManager.SelectUnit(VMDSMKey, smKey, typeof(UserGroup));
-            // The group fetched here is the one the later LOGIN_VMD_FOR_IPVIDEOWALL depends on.
-            if (m_LogInUserGroup == null)
-            {
-                Monitor.Exit(m_VMDLogInLockObj);
-                return (int)RES_CODE.VMD_LOGIN_FAILED;
-            }
-
-            // MOM 서버 접속
-
-            string clientIP = "";
-            uint nSessionID = 0;
-            bool bRes = m_MQManager.InitMOMStub(DEFAULT_SM_ZERO, strSMAddress, 7676, ref clientIP, ref nSessionID);
-            if (!bRes)
-            {
-                Monitor.Exit(m_VMDLogInLockObj);
-                return (int)RES_CODE.VMD_LOGIN_FAILED;
-            }
-
-            m_strClientIP = clientIP;
-
-            ManagementServer mgmt = new ManagementServer(Guid.Empty, Guid.Empty);
-            ClientConfig clientConfig = new ClientConfig(Guid.Empty, Guid.Empty);
-            GISServerInfo gisInfo = new GISServerInfo();
-
-            m_WebSrvManager.SelectMgmt(DEFAULT_SM_KEY, ref mgmt, ref clientConfig, ref gisInfo);
-
-            m_LogInFunc.SetServerInfo(false, strSMAddress, nSMPort);
-            m_strSessionID = m_WebSrvManager.GetSeesionID();
-            m_MQManager.SetSessionID(DEFAULT_SM_ZERO, clientIP, m_strSessionID, vmdInfo.Uuid, smKey);
-            m_MQManager.ChangeSMKey(DEFAULT_SM_ZERO, DEFAULT_SM_KEY);
-
-            // VMD 조작자 권한을 이용하여 CMS LOG IN
-            m_LogInVMDUuid = vmdInfo.Uuid;
-            string strUserPassword = "";
-            m_MQManager.PostLogin(DEFAULT_SM_KEY, vmdInfo.Uuid, m_LogInUserGroup.Uuid, strUserPassword);
-            m_VMDInfo = vmdInfo;
-            Monitor.Exit(m_VMDLogInLockObj);
-            return (int)RES_CODE.SUCCESS;
         }
     }
 }

@@ -122,9 +122,12 @@ namespace DllDataMan
                     if (receiveStream1 != null) receiveStream1.Close();
                     if (myStreamReader1 != null) myStreamReader1.Close();
                     
-                    // The error body must be JSON with a code field. Otherwise deserializing it,
-                    // or reading code, throws out of this catch block to the caller.
+                    // The error body must be JSON with a code field. An empty body, or one without
+                    // a code, is NW_ERR_SERVER_INTERNAL; a body that is not JSON throws out of this
+                    // catch block to the caller.
                     TsmResponseStubModel oStubModel = JsonConvert.DeserializeObject<TsmResponseStubModel>(strResponseBuffer);
+                    if (oStubModel == null || oStubModel.code == null)
+                        return ((Int32)RES_CODE.NW_ERR_SERVER_INTERNAL);
                     // Only the part after the last dash counts. For example, a code of "ERR-404"
                     // gives 404. A last part that is not a number leaves nErrorCode at 0.
                     string[] sValue = oStubModel.code.Split('-');
@@ -513,6 +516,8 @@ namespace DllDataMan
 
             HttpWebResponse oHttpResponse = null;
             Stream receiveStream = null;
+            // Read before the response is closed.
+            HttpStatusCode nStatusCode = 0;
 
             oHttpRequest.Credentials = CredentialCache.DefaultCredentials;
             oHttpRequest.ContentType = "application/json;charset=UTF-8";
@@ -546,6 +551,7 @@ namespace DllDataMan
                 }
 
                 oHttpResponse = (HttpWebResponse)oHttpRequest.GetResponse();
+                nStatusCode = oHttpResponse.StatusCode;
 
                 // With no response stream, strResponseBuffer keeps whatever the caller passed in,
                 // and that value decides the length check below.
@@ -632,7 +638,7 @@ namespace DllDataMan
 
             // An approval with status 200 returns SUCCESS even with an empty body. Other 2xx
             // statuses go on to the length check.
-            if (strURL.Contains("approval") && oHttpResponse.StatusCode == HttpStatusCode.OK)
+            if (strURL.Contains("approval") && nStatusCode == HttpStatusCode.OK)
             {
                 return (int)RES_CODE.SUCCESS;
             }

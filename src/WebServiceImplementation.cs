@@ -403,10 +403,8 @@ namespace DllDataMan
             nRes = WebServerRequest(m_strHttp + m_WebServerURL + ":" + m_nV1Port + "/v2/components/" + changeMediagatewayInfo.m_NewMediagatewayUuid.ToString() + "/assign_device", ref JsonData, Data, false);
             if (nRes == 0)
             {
-                nRes = AdaptorErrors.ERR_ADAPTOR_SUCCESS;
-                // The parsed result is discarded, so any successful transport returns success even
-                // if the server body reports an error.
-                GetResult(JsonData);
+                // The server's result body decides: "OK" or a success RESULT.
+                nRes = GetResult(JsonData);
             }
             else
                 nRes = AdaptorErrors.ERR_ADAPTOR_NETWORK_ERROR;

@@ -1185,9 +1185,8 @@ namespace DllDataMan
             return ltWebserviceImpl[CommonLib.DEF_VALUE.LOGIN_MASTER_SESSION].UpdateCameraMask(cameraMaskInfo);
         }
         /// <summary>
-        /// Returns -1 when there is no connection or when the lookup or request throws. The
-        /// exception is discarded without logging, so a failure cannot be told apart from an empty
-        /// list.
+        /// Returns -1 when there is no connection or when the lookup or request throws; the
+        /// exception is logged.
         /// </summary>
         public int GetCameraMask(Guid nSMKey, ref CameraMask cameraMaskInfo)
         {
@@ -1199,8 +1198,10 @@ namespace DllDataMan
                     return ltWebserviceImpl[nIndex].GetCameraMask(ref cameraMaskInfo);
                 }
             }
-            catch (Exception)
-            { }
+            catch (Exception ex)
+            {
+                LogManager.OutputDebugString((int)Log_Const.LOG_INFORMATION, this, "[EXCEPTION] GetCameraMask : " + ex.Message, SUB_LOG_TYPE.LOG_TYPE_NETWORK);
+            }
             return -1;
         }
 

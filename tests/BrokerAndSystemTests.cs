@@ -61,7 +61,7 @@ namespace Tests
         }
 
         /// <summary>An HTTP call to the stand-in with an administrator session of its own.</summary>
-        private static string Http(StandInServer server, string strMethod, string strPath, string strBody = null)
+        internal static string Http(StandInServer server, string strMethod, string strPath, string strBody = null)
         {
             string strLogin = Call(server, "POST", "/v2/sessions", JsonConvert.SerializeObject(new { id = StandInServer.ADMIN_ID, password = StandInServer.ADMIN_PW }), null);
             return Call(server, strMethod, strPath, strBody, (string)JObject.Parse(strLogin)["session"]);
@@ -112,7 +112,7 @@ namespace Tests
             return input;
         }
 
-        private static void SetModel(MODEL_TYPE nModel)
+        internal static void SetModel(MODEL_TYPE nModel)
         {
             CommUtil.SetRegValue(CommUtil.REG_COMMON + "\\" + CommUtil.REG_MODEL_TYPE, (int)nModel);
         }
@@ -195,6 +195,11 @@ namespace Tests
                     Assert.Equal(ADMIN_GROUP, ((DecoderServer)res.m_lstData.Single()).m_UserGroupUuid);
                     res = input.Send(REQ_TYPE.CMD_DEVICE_LOGOUT, 0, decoder);
                     Assert.Equal(RES_CODE.RES_CODE_SUCCESS, res.m_nResCode);
+                    // The session is gone: a second logout is refused, and so is the login of a
+                    // decoder the server no longer knows.
+                    Assert.Equal(RES_CODE.ERR_MEMORY_ALLOCATION_FAILED, input.Send(REQ_TYPE.CMD_DEVICE_LOGOUT, 0, decoder).m_nResCode);
+                    Http(server, "DELETE", "/v2/components/" + decoder.Uuid);
+                    Assert.Equal(RES_CODE.ERR_MEMORY_ALLOCATION_FAILED, input.Send(REQ_TYPE.CMD_DEVICE_LOGIN, 0, decoder).m_nResCode);
                     device.Release();
                 }
                 finally
@@ -315,6 +320,10 @@ namespace Tests
                 s.Server.BrokerCommand("assign " + JsonConvert.SerializeObject(new StwDBUpdateMsg { m_nType = DataMan.USERGROUP_LAYOUT_MAPPING, m_nOperation = (int)EVENT_OPERATION.DEL, m_lstChannelUIDList = { dev1.ToString(), dev2.ToString() } }));
                 Assert.Equal(dev2, s.Input.WaitEvent(e => e.m_nSubCommand == SUB_EVENT_TYPE.UPDATE_LAYOUT && e.m_Uuid == dev2).m_Uuid);
 
+                // Channels mapped to the group whose units the server does not give are left out of the site table update.
+                s.Server.BrokerCommand("assign " + JsonConvert.SerializeObject(new StwDBUpdateMsg { m_nType = DataMan.USERGROUP_DEVICE_MAPPING, m_nOperation = (int)DB_OPERATION.INSERT, m_lstChannelUIDList = { dev1.ToString() }, m_lstParentUIDList = { dev2.ToString() }, m_lstExternalChannelUIDList = { dev2.ToString() } }));
+                Assert.Empty(((SiteTableInfo)s.Input.WaitEvent(e => e.m_nSubCommand == SUB_EVENT_TYPE.UPDATE_SITETABLE_INFO).m_lstData.Single()).ChannelNodeList);
+
                 // Panorama mappings are taken only by the CMS and WEB models.
                 s.Server.BrokerCommand("mapping {\"delete\":false,\"mapping\":{\"TargetID\":\"" + dev1 + "\",\"Mapping\":[]}}");
                 Assert.Null(s.Input.WaitEvent(e => e.m_nCommand == EVENT_TYPE.MAPPING_PANORAMA_BOXCAM_UPDATE, 2000));
@@ -350,6 +359,11 @@ namespace Tests
                     Windows.Wait<UnlockForm>();
                     s.Server.BrokerCommand("dbupdate {\"operation\":2,\"uid\":\"a0000000-0000-0000-0000-000000000001\",\"uid_type\":\"UID_USER\"}");
                     Assert.Equal(RES_CODE.FAILURE, unlock().m_nResCode);
+
+                    // An update of the login group that the server no longer has raises nothing.
+                    Http(s.Server, "DELETE", "/V1/Domain/UserGroup/" + ADMIN_GROUP);
+                    s.Server.BrokerCommand("dbupdate {\"operation\":2,\"uid\":\"" + ADMIN_GROUP + "\",\"uid_type\":\"UID_USER_GROUP\"}");
+                    Assert.Null(s.Input.WaitEvent(e => e.m_nCommand == EVENT_TYPE.ON_UPDATE && e.m_nSubCommand == SUB_EVENT_TYPE.EVENT_USER_GROUP, 2000));
                 }
                 finally
                 {

@@ -127,6 +127,10 @@ namespace Tests
                 Assert.Equal(RES_CODE.RES_OK, s.Input.Send(REQ_TYPE.CMD_DELETE, 0, site, layout).m_nResCode);
                 all = s.Reload();
                 Assert.DoesNotContain(all.m_lstData, o => o.Uuid == site.Uuid || o.Uuid == layout.Uuid);
+
+                // A group update the server refuses is answered with the failure.
+                s.EndSessions();
+                Assert.NotEqual(RES_CODE.RES_OK, s.Input.Send(REQ_TYPE.CMD_UPDATE, SUB_REQ_TYPE.UPDATE_USERGROUP_LINK, group).m_nResCode);
             }
         }
 
@@ -285,6 +289,12 @@ namespace Tests
 
                 Assert.Equal(RES_CODE.RES_OK, s.Input.Send(REQ_TYPE.CMD_LIGHT_CONTROL, 0, new AlarmOutCtrl { Uuid = cam.Uuid, m_nStatus = 1 }).m_nResCode);
                 Assert.True(s.Server.WaitOutput("PUT /V1/Device/" + cam.Uuid + "/light -> 200", 2000));
+
+                // A preset group is stored as a preset group only.
+                PresetGroupCtrl group = new PresetGroupCtrl { Uuid = Guid.NewGuid() };
+                Assert.Equal(RES_CODE.RES_OK, s.Input.Send(REQ_TYPE.CMD_UPDATE, SUB_REQ_TYPE.FB_PRESET_GROUP, group).m_nResCode);
+                Assert.True(s.Server.WaitOutput("PUT /V1/Domain/PresetGroup/" + group.Uuid + " -> 200", 2000));
+                Assert.False(s.Server.WaitOutput("/V1/Domain/PresetGroupCtrl/", 1000));
             }
         }
 
@@ -328,6 +338,12 @@ namespace Tests
                 up.m_lstFile.Add(new FileManageCtrl.FileItem { m_nFileType = FILE_TYPE.EVENT_ACTION_BROADCAST_FILE, m_strFilePath = strDir, m_strFileName = "b.wav" });
                 Assert.Equal(RES_CODE.RES_OK, s.Input.Send(REQ_TYPE.CMD_FILE_UPLOAD, 0, up).m_nResCode);
                 Assert.All(up.m_lstFile, f => Assert.NotEqual(0u, f.m_nIndex));
+
+                // A file that cannot be read fails the upload, though a later one goes through.
+                FileManageCtrl partly = new FileManageCtrl();
+                partly.m_lstFile.Add(new FileManageCtrl.FileItem { m_nFileType = FILE_TYPE.EVENT_ACTION_BROADCAST_FILE, m_strFilePath = strDir, m_strFileName = "none.wav" });
+                partly.m_lstFile.Add(new FileManageCtrl.FileItem { m_nFileType = FILE_TYPE.EVENT_ACTION_BROADCAST_FILE, m_strFilePath = strDir, m_strFileName = "b.wav" });
+                Assert.NotEqual(RES_CODE.RES_OK, s.Input.Send(REQ_TYPE.CMD_FILE_UPLOAD, 0, partly).m_nResCode);
 
                 string strOut = TempDir();
                 FileManageCtrl down = new FileManageCtrl();

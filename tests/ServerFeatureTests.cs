@@ -159,6 +159,10 @@ namespace Tests
                 Assert.Equal(new Size(10, 9), got.m_ltMask.Single().sizeOrg);
                 int nRet;
                 Assert.Equal(RES_CODE.ERR_EXCEPTION_RESULT, Ask(s, REQ_TYPE.CMD_GET_CAMERA_MASK, 0, 0, null, out nRet, 10000).m_nResCode);
+
+                // A mask the server refuses to give is answered with the failure.
+                s.EndSessions();
+                Assert.NotEqual(RES_CODE.SUCCESS, Ask(s, REQ_TYPE.CMD_GET_CAMERA_MASK, 0, 0, query).m_nResCode);
             }
         }
 
@@ -258,6 +262,11 @@ namespace Tests
                 Assert.Equal(values[1], EventTypes(s).Single().m_nLogType);
 
                 Assert.Equal((int)RES_CODE.SUCCESS, Rejected(s, REQ_TYPE.CMD_ADD_EVENTTYPE, null));
+
+                // What the server refuses is answered with the failure.
+                s.EndSessions();
+                Assert.NotEqual(RES_CODE.SUCCESS, Ask(s, REQ_TYPE.CMD_ADD_EVENTTYPE, 0, 0, Table(0)).m_nResCode);
+                Assert.NotEqual(RES_CODE.SUCCESS, Ask(s, REQ_TYPE.CMD_UPDATE_EVENTTABLE, 0, 0, Table(values[1])).m_nResCode);
             }
         }
 

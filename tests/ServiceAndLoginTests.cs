@@ -39,6 +39,32 @@ namespace Tests
                 Assert.Contains(res.m_lstData, o => o is UserGroup);
                 Assert.Contains(res.m_lstData, o => o is Site);
                 Assert.Contains(res.m_lstData, o => o is ManagementServer);
+
+                // The load of the VMC model keeps what loaded when a part fails: a malformed site
+                // assignment costs the site part only.
+                Guid root = new Guid("a0000000-0000-0000-0000-000000000003");
+                BrokerAndSystemTests.SetModel(MODEL_TYPE.VMC);
+                try
+                {
+                    BrokerAndSystemTests.Http(s.Server, "PUT", "/v2/sites/" + root + "/assign", "[{\"channelGuid\":\"bad\",\"channelType\":1,\"componentGuid\":\"bad\"}]");
+                    Assert.Contains(s.Reload().m_lstData, o => o is LayoutTable);
+
+                    // With no top site the site tables are still built, rooted at Guid.Empty, in
+                    // either load; a channel of another kind adds nothing.
+                    BrokerAndSystemTests.Http(s.Server, "DELETE", "/V1/Domain/Site/" + root);
+                    Guid recorder = Guid.NewGuid(), channel = Guid.NewGuid();
+                    BrokerAndSystemTests.Http(s.Server, "PUT", "/v2/components/" + recorder, "{\"guid\":\"" + recorder + "\",\"name\":\"nvr\"}");
+                    BrokerAndSystemTests.Http(s.Server, "PUT", "/v2/components/" + recorder + "/channels/" + channel, "{\"guid\":\"" + channel + "\",\"type\":99,\"componentGuid\":\"" + recorder + "\"}");
+                    res = s.Reload();
+                    Assert.Contains(res.m_lstData, o => o is SiteTable && o.Uuid == Guid.Empty);
+                    Assert.DoesNotContain(null, res.m_lstData);
+                    BrokerAndSystemTests.SetModel(MODEL_TYPE.MGR);
+                    Assert.Contains(s.Reload().m_lstData, o => o is SiteTable && o.Uuid == Guid.Empty);
+                }
+                finally
+                {
+                    BrokerAndSystemTests.SetModel(MODEL_TYPE.MGR);
+                }
             }
         }
         [Fact]

@@ -38,6 +38,14 @@ namespace Tests
             return info;
         }
 
+        /// <summary>Ends every session on the stand-in, as a server that drops its clients: DataMan's calls are then refused.</summary>
+        public void EndSessions()
+        {
+            Server.BrokerCommand("endsessions");
+            if (!Server.WaitOutput("sessions ended", 5000))
+                throw new InvalidOperationException("the stand-in did not end its sessions");
+        }
+
         /// <summary>The full load, put into the DataCenter as the client does.</summary>
         public RequestObj Reload()
         {

@@ -62,7 +62,10 @@ namespace ManagementServer
                 try
                 {
                     if (strLine.Trim() == "endsessions")
+                    {
                         handler.EndSessions();
+                        Console.WriteLine("sessions ended");
+                    }
                     else
                         Broker.Command(strLine);
                 }
