@@ -16,7 +16,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs 18-21: decoder (system) login and device login, federation, broker notices, resource report.</summary>
+    /// <summary>Decoder (system) login and device login, federation, broker notices, resource report.</summary>
     public class BrokerAndSystemTests
     {
         private static readonly Guid ADMIN_GROUP = new Guid("a0000000-0000-0000-0000-000000000002");
@@ -126,7 +126,7 @@ namespace Tests
 
         #endregion
 
-        #region Job 18: system (decoder) login, device login
+        #region system (decoder) login, device login
 
         [Fact]
         public void DecoderRegistersThenLogsInWithItsSavedServer()
@@ -211,7 +211,7 @@ namespace Tests
 
         #endregion
 
-        #region Job 19: federation
+        #region federation
 
         [Fact]
         public void FederatedSitesAreAddedListedUpdatedSyncedAndDeleted()
@@ -267,7 +267,7 @@ namespace Tests
 
         #endregion
 
-        #region Job 20: server notices through the broker
+        #region server notices through the broker
 
         [Fact]
         public void RecordChangesOnTheServerReachTheClientAsDbUpdates()
@@ -420,7 +420,7 @@ namespace Tests
 
         #endregion
 
-        #region Job 21: resource-monitoring report
+        #region resource-monitoring report
 
         [Fact]
         public void ResourceReportReachesTheServerOnItsTimer()

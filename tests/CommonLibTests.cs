@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>The rules the jobs rest on: DataCenter and SiteTable lookups, the local XML file, the conversions.</summary>
+    /// <summary>The rules the other tests rest on: DataCenter and SiteTable lookups, the local XML file, the conversions.</summary>
     public class CommonLibTests
     {
         private static readonly Guid MGMT = Guid.NewGuid(), SITE = Guid.NewGuid(), SUBSITE = Guid.NewGuid(), REC = Guid.NewGuid(), CAM = Guid.NewGuid();

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs 4-9: unlock, password, approval, UI environment, objects, PTZ, config, files, logs.</summary>
+    /// <summary>Unlock, password, approval, UI environment, objects, PTZ, config, files, logs.</summary>
     public class ObjectJobsTests
     {
         private static RequestObj Req(REQ_TYPE nCommand, SUB_REQ_TYPE nSub, params BaseObj[] data)
@@ -32,8 +32,6 @@ namespace Tests
             Directory.CreateDirectory(strDir);
             return strDir;
         }
-
-        // ---- job 4 ----
 
         [Fact]
         public void UnlockPasswordChangeAndApproval()
@@ -65,8 +63,6 @@ namespace Tests
             }
         }
 
-        // ---- job 5 ----
-
         [Fact]
         public void LastEnvironmentIsSavedAndSurvivesANewDataMan()
         {
@@ -87,8 +83,6 @@ namespace Tests
                 Assert.Equal(a.Uuid, res.m_lstData[0].Uuid);
             }
         }
-
-        // ---- job 6 ----
 
         [Fact]
         public void DomainObjectsAreAddedFoundUpdatedAndDeleted()
@@ -261,8 +255,6 @@ namespace Tests
             }
         }
 
-        // ---- job 7 ----
-
         [Fact]
         public void CameraPresetsAreStoredAndReadAndLightIsSwitched()
         {
@@ -297,8 +289,6 @@ namespace Tests
                 Assert.False(s.Server.WaitOutput("/V1/Domain/PresetGroupCtrl/", 1000));
             }
         }
-
-        // ---- job 8 ----
 
         [Fact]
         public void ConfigurationIsExportedAndImportedWithProgress()
@@ -369,8 +359,6 @@ namespace Tests
                 Assert.DoesNotContain(s.Reload().m_lstData, o => o.Uuid == site.Uuid);
             }
         }
-
-        // ---- job 9 ----
 
         [Fact]
         public void LogsAreInsertedQueriedConfirmedTransferredAndBackedUp()

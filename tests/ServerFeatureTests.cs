@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs 10-17: device tests, licence, media gateway change and masks, announcements,
+    /// <summary>Device tests, licence, media gateway change and masks, announcements,
     /// health check, event types, SSL and LDAP, panorama.</summary>
     public class ServerFeatureTests
     {

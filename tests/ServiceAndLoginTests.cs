@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs 1-3: the service, login, the full load, logout, heartbeat.</summary>
+    /// <summary>The service, login, the full load, logout, heartbeat.</summary>
     public class ServiceAndLoginTests
     {
         [Fact]

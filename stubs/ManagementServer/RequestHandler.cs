@@ -280,7 +280,7 @@ namespace ManagementServer
                     bool bNumeric = strIdField == "value";
                     if (strMethod == "POST" && (string.IsNullOrEmpty(strID) || strID == "0" || strID == Guid.Empty.ToString()))
                     {
-                        JToken newID = bNumeric ? (JToken)new JValue(nNext++) : new JValue(Guid.NewGuid().ToString());
+                        JToken newID = bNumeric ? new JValue(nNext++) : new JValue(Guid.NewGuid().ToString());
                         if (idProp == null)
                             obj[strIdField] = newID;
                         else
