@@ -23,7 +23,7 @@ namespace DllDataMan
 		{
 			// Shared result buffer for the branches that fall through to the common tail below.
 			// Branches that return early leave it unused.
-			var list = new System.Collections.Generic.List<BaseObj>();
+			var list = new List<BaseObj>();
 			if (ReqObj.m_nSubCommand == SUB_REQ_TYPE.SUB_VMC_DEFAULT_SERVER)
 			{
 				// Placeholders with empty Guids, filled in place by SelectMgmt through the ref
@@ -71,7 +71,6 @@ namespace DllDataMan
 				smPort = CommUtil.GetRegIntValueEx("COMMON", "SMPort");
 				if (smPort == 0) { smPort = 9999; }
 				smSelectedType = CommUtil.GetRegIntValueEx("COMMON", "SMSelectedType");
-				if (smSelectedType == 0) { smSelectedType = 0; }
 				m_LogInInfo.m_strAddress = smAddress;
 				// The port is cast to uint. A negative registry value would wrap to a large
 				// unsigned number here.
@@ -90,7 +89,7 @@ namespace DllDataMan
 			}
 			else if (ReqObj.m_nSubCommand == SUB_REQ_TYPE.SUB_VMC_GET_GIS_INFO)
 			{
-				list = new System.Collections.Generic.List<BaseObj>();
+				list = new List<BaseObj>();
 				// Read from the local data center cache, not the web service. The cast fails if a
 				// different type is stored under that Guid.
 				GISServerInfo gisserverInfo = (GISServerInfo)this.m_DataCenter.GetConfig(DEF_VALUE.DEFAULT_GISSERVER_GUID);
@@ -104,7 +103,7 @@ namespace DllDataMan
 			}
 			else
 			{
-				int num;
+				int httpStatus;
 				// Full data load. On the VMX model this first locates the gateway that owns the
 				// logged-in decoder server, then appends every object returned by the all-object
 				// query.
@@ -113,51 +112,51 @@ namespace DllDataMan
 					if (CommUtil.GetModelType() != MODEL_TYPE.VMD && CommUtil.GetModelType() != MODEL_TYPE.VMC && CommUtil.GetModelType() == MODEL_TYPE.VMX)
 					{
 						Vmg vmg = null;
-						var list2 = new System.Collections.Generic.List<BaseObj>();
-						var list3 = new System.Collections.Generic.List<ComponentStubModel>();
-						// Only a status of 200 counts as success. On any other code, list2 stays
+						var gateways = new List<BaseObj>();
+						var serverModels = new List<ComponentStubModel>();
+						// Only a status of 200 counts as success. On any other code, gateways stays
 						// empty and the gateway search is skipped.
-						int num2 = this.m_WebSrvManager.GET_SERVER_LIST(DEFAULT_SM_KEY, 4099L, list3);
-						if (num2 == 200 && list3 != null)
+						int serverListStatus = this.m_WebSrvManager.GET_SERVER_LIST(DEFAULT_SM_KEY, 4099L, serverModels);
+						if (serverListStatus == (int)HTTP_STATUS_CODE.OK && serverModels != null)
 						{
-							foreach (var componentStubModel in list3)
+							foreach (var componentStubModel in serverModels)
 							{
 								vmg = ObjConverter.ConvertStubModelToVmg(componentStubModel);
-								list2.Add(vmg);
+								gateways.Add(vmg);
 							}
 						}
 						vmg = null;
-						foreach (var baseObj in list2)
+						foreach (var gateway in gateways)
 						{
 							// Each gateway's components are fetched one at a time. The search
 							// stops at the first decoder server whose Uuid matches m_LogInVMDUuid.
-							var list4 = new System.Collections.Generic.List<ComponentStubModel>();
-							num = this.m_WebSrvManager.GET_COMPONENTV2_LIST(DEFAULT_SM_KEY, baseObj.Uuid.ToString(), list4);
-							if (num == 200 && list4 != null)
+							var componentModels = new List<ComponentStubModel>();
+							httpStatus = this.m_WebSrvManager.GET_COMPONENTV2_LIST(DEFAULT_SM_KEY, gateway.Uuid.ToString(), componentModels);
+							if (httpStatus == (int)HTTP_STATUS_CODE.OK && componentModels != null)
 							{
-								foreach (var componentStubModel2 in list4)
+								foreach (var componentStubModel in componentModels)
 								{
-									if (componentStubModel2.type == 4098L)
+									if (componentStubModel.type == 4098L)
 									{
-										var decoderServer = ObjConverter.ConvertDecoderServer(componentStubModel2);
+										var decoderServer = ObjConverter.ConvertDecoderServer(componentStubModel);
 										if (decoderServer.Uuid == m_LogInVMDUuid)
 										{
 											// The match is re-parented under the gateway it was
 											// found in, and its monitors are re-parented under the
 											// decoder server, so the UI tree links up.
-											decoderServer.ParentUuid = baseObj.Uuid;
-											var list5 = new System.Collections.Generic.List<ChannelStubModel>();
+											decoderServer.ParentUuid = gateway.Uuid;
+											var channelModels = new List<ChannelStubModel>();
 											// The status of the channel query is not checked, so
-											// only whatever channels list5 received become
+											// only whatever channels channelModels received become
 											// monitors.
-											num = this.m_WebSrvManager.GET_CHANNELV2_LIST(DEFAULT_SM_KEY, decoderServer.Uuid.ToString(), list5);
-											foreach (var channelStubModel in list5)
+											httpStatus = this.m_WebSrvManager.GET_CHANNELV2_LIST(DEFAULT_SM_KEY, decoderServer.Uuid.ToString(), channelModels);
+											foreach (var channelStubModel in channelModels)
 											{
 												var decoderMonitor = ObjConverter.ConvertDecoderMonitor(channelStubModel);
 												decoderMonitor.ParentUuid = decoderServer.Uuid;
 												decoderServer.m_lstDecoderMonitor.Add(decoderMonitor);
 											}
-											vmg = (baseObj as Vmg);
+											vmg = (gateway as Vmg);
 											// m_VMDInfo is replaced only when a match is found.
 											// Otherwise it keeps its previous value, and nothing
 											// is added to the response.
@@ -180,24 +179,24 @@ namespace DllDataMan
 						}
 					}
 
-					System.Collections.Generic.List<BaseObj> list6 = null;
+					List<BaseObj> allObjects = null;
 					// The VMC model uses the _CM variant of the all-object query. Every other
 					// model uses the plain V2 query, against the login server's IP and port.
 					if (CommUtil.GetModelType() == MODEL_TYPE.VMC)
 					{
-						list6 = this.GET_ALLOBJECT_INFO_V2_CM(this.m_LogInUser.m_nLogInSMKey, this.m_LogInFunc.GetServerIp(), this.m_LogInFunc.GetServerPort());
+						allObjects = this.GET_ALLOBJECT_INFO_V2_CM(this.m_LogInUser.m_nLogInSMKey, this.m_LogInFunc.GetServerIp(), this.m_LogInFunc.GetServerPort());
 					}
 					else
 					{
-						list6 = this.GET_ALLOBJECT_INFO_V2(this.m_LogInUser.m_nLogInSMKey, this.m_LogInFunc.GetServerIp(), this.m_LogInFunc.GetServerPort());
+						allObjects = this.GET_ALLOBJECT_INFO_V2(this.m_LogInUser.m_nLogInSMKey, this.m_LogInFunc.GetServerIp(), this.m_LogInFunc.GetServerPort());
 					}
-					// AddRange throws if list6 is null, so both queries are expected to return a
+					// AddRange throws if allObjects is null, so both queries are expected to return a
 					// list.
-					ReqObj.m_lstData.AddRange(list6);
+					ReqObj.m_lstData.AddRange(allObjects);
 				}
 				else if (ReqObj.m_nSubCommand == SUB_REQ_TYPE.SUB_VMC_MAP_EVT_ACT_GET)
 				{
-					list = new System.Collections.Generic.List<BaseObj>();
+					list = new List<BaseObj>();
 					// Expects a Log at index 0. An empty payload or a different type throws here.
 					var log = (Log)ReqObj.m_lstData[0];
 					Guid guid = this.m_LogInUser.m_nLogInSMKey;
@@ -215,7 +214,7 @@ namespace DllDataMan
 				}
 				else if(ReqObj.m_nSubCommand == SUB_REQ_TYPE.VMCSUB_LOG_EVENTACTION_LIST_V2)
 				{
-					list = new System.Collections.Generic.List<BaseObj>();
+					list = new List<BaseObj>();
 					Log log = (Log)ReqObj.m_lstData[0];
 					// The management server key is resolved from the log's Uuid, not from the
 					// login, so logs from other servers can be queried.
@@ -245,15 +244,14 @@ namespace DllDataMan
 				}
 				else if (ReqObj.m_nSubCommand == SUB_REQ_TYPE.SUB_VMC_GET_MAP_INFO)
 				{
-					list = new System.Collections.Generic.List<BaseObj>();
+					list = new List<BaseObj>();
 					Layout layout = null;
-					new System.Collections.Generic.List<Layout.Map>();
 					Guid uuid = this.m_LogInUserGroup.Uuid;
-					foreach (var obj in ReqObj.m_lstData)
+					foreach (var item in ReqObj.m_lstData)
 					{
 						// Each layout is copied before SelectMapInfo fills it, so the caller's
 						// instances in m_lstData are not modified.
-						layout = ((Layout)obj).Copy();
+						layout = ((Layout)item).Copy();
 						Guid guid = this.FindSMKey(layout.Uuid);
 						this.m_WebSrvManager.SelectMapInfo(guid, layout, false);
 						list.Add(layout);
@@ -286,7 +284,7 @@ namespace DllDataMan
 				}
 				else if(ReqObj.m_nSubCommand == SUB_REQ_TYPE.SUB_LAYOUT_WEB_LIST_LAYOUT)
 				{
-					list = new System.Collections.Generic.List<BaseObj>();
+					list = new List<BaseObj>();
 					list = this.m_WebSrvManager.SelectLayoutListForVMC();
 					ReqObj.m_lstData.Clear();
 					if (list != null)
@@ -300,7 +298,7 @@ namespace DllDataMan
 				}
 				else if (ReqObj.m_nSubCommand == SUB_REQ_TYPE.SUB_GROUP_GET_GROUP_LIST_BY_GROUPID)
 				{
-					list = new System.Collections.Generic.List<BaseObj>();
+					list = new List<BaseObj>();
 					Guid guid = this.m_LogInUser.m_nLogInSMKey;
 					ReqObj.m_lstData.Clear();
 					list = this.m_WebSrvManager.SelectUserGroupList(guid);
@@ -350,44 +348,44 @@ namespace DllDataMan
 				}
 				else if (ReqObj.m_nSubCommand == SUB_REQ_TYPE.SUB_FEDERATION_EXT_SITE_LIST)
 				{
-					System.Collections.Generic.List<BaseObj> list4 = null;
-					list4 = this.m_WebSrvManager.GetFederationSiteList(this.m_LogInUser.m_nLogInSMKey);
+					List<BaseObj> federationSites = null;
+					federationSites = this.m_WebSrvManager.GetFederationSiteList(this.m_LogInUser.m_nLogInSMKey);
 					// In this and the similar list branches below, a null result leaves the
 					// request payload in place, so the caller gets its own objects back.
-					if (list4 != null)
+					if (federationSites != null)
 					{
 						ReqObj.m_lstData.Clear();
-						for (int i = 0; i < list4.Count; i++)
+						for (int i = 0; i < federationSites.Count; i++)
 						{
-							ReqObj.m_lstData.Add(list4[i]);
+							ReqObj.m_lstData.Add(federationSites[i]);
 						}
 					}
 					return OnResponse(ReqObj);
 				}
 				else if (ReqObj.m_nSubCommand == SUB_REQ_TYPE.SUB_FEDERATION_EXT_REQ_LIST)
 				{
-					System.Collections.Generic.List<BaseObj> list5 = null;
-					list5 = this.m_WebSrvManager.GetFederationRequestList(null);
-					if (list5 != null)
+					List<BaseObj> federationRequests = null;
+					federationRequests = this.m_WebSrvManager.GetFederationRequestList(null);
+					if (federationRequests != null)
 					{
 						ReqObj.m_lstData.Clear();
-						for (int i = 0; i < list5.Count; i++)
+						for (int i = 0; i < federationRequests.Count; i++)
 						{
-							ReqObj.m_lstData.Add(list5[i]);
+							ReqObj.m_lstData.Add(federationRequests[i]);
 						}
 					}
 					return OnResponse(ReqObj);
 				}
 				else if (ReqObj.m_nSubCommand == SUB_REQ_TYPE.SUB_FEDERATION_EXT_EVT_LIST)
 				{
-					System.Collections.Generic.List<BaseObj> list6 = null;
-					list6 = this.m_WebSrvManager.GetFederationEventList(null);
-					if (list6 != null)
+					List<BaseObj> federationEvents = null;
+					federationEvents = this.m_WebSrvManager.GetFederationEventList(null);
+					if (federationEvents != null)
 					{
 						ReqObj.m_lstData.Clear();
-						for (int i = 0; i < list6.Count; i++)
+						for (int i = 0; i < federationEvents.Count; i++)
 						{
-							ReqObj.m_lstData.Add(list6[i]);
+							ReqObj.m_lstData.Add(federationEvents[i]);
 						}
 					}
 					return OnResponse(ReqObj);
@@ -398,14 +396,14 @@ namespace DllDataMan
 					// the common tail and return the unchanged payload.
 					if (CommUtil.GetModelType() == MODEL_TYPE.VMC)
 					{
-						System.Collections.Generic.List<BaseObj> list7 = null;
-						list7 = this.m_WebSrvManager.SelectLDAP(this.m_LogInUser.m_nLogInSMKey);
-						if (list7 != null)
+						List<BaseObj> ldapEntries = null;
+						ldapEntries = this.m_WebSrvManager.SelectLDAP(this.m_LogInUser.m_nLogInSMKey);
+						if (ldapEntries != null)
 						{
 							ReqObj.m_lstData.Clear();
-							for (int i = 0; i < list7.Count; i++)
+							for (int i = 0; i < ldapEntries.Count; i++)
 							{
-								ReqObj.m_lstData.Add(list7[i]);
+								ReqObj.m_lstData.Add(ldapEntries[i]);
 							}
 						}
 						return OnResponse(ReqObj);
@@ -413,7 +411,7 @@ namespace DllDataMan
 				}
 				else if (ReqObj.m_nSubCommand == SUB_REQ_TYPE.SUB_DEC_GET_DECODER_LIST)
 				{
-					list = new System.Collections.Generic.List<BaseObj>();
+					list = new List<BaseObj>();
 					DecoderServer decoderServer = (DecoderServer)ReqObj.m_lstData[0];
 					// The "total", "list" and "registerlist" modes select different decoder
 					// queries. Only "total" is keyed by the given decoder server.
@@ -421,16 +419,16 @@ namespace DllDataMan
 					if (list != null)
 					{
 						ReqObj.m_lstData.Clear();
-						foreach (var ojb in list)
+						foreach (var item in list)
 						{
-							ReqObj.m_lstData.Add(ojb);
+							ReqObj.m_lstData.Add(item);
 						}
 					}
 					return OnResponse(ReqObj);
 				}
 				else if (ReqObj.m_nSubCommand == SUB_REQ_TYPE.SUB_VMC_DECODE_LIST)
 				{
-					list = new System.Collections.Generic.List<BaseObj>();
+					list = new List<BaseObj>();
 					DecoderServer decoderServer = (DecoderServer)ReqObj.m_lstData[0];
 					// The "list" mode is keyed by the login user's site, so the DecoderServer read
 					// from the payload is not used in the query.
@@ -439,45 +437,45 @@ namespace DllDataMan
 					if (list != null)
 					{
 						ReqObj.m_lstData.Clear();
-						foreach (var ojb in list)
+						foreach (var item in list)
 						{
-							ReqObj.m_lstData.Add(ojb);
+							ReqObj.m_lstData.Add(item);
 						}
 					}
 					return OnResponse(ReqObj);
 				}
 				else if (ReqObj.m_nSubCommand == SUB_REQ_TYPE.SUB_VMC_REG_DECODE_LIST)
 				{
-					System.Collections.Generic.List<BaseObj> list8 = new System.Collections.Generic.List<BaseObj>();
-					list8 = this.m_WebSrvManager.GetSVMDecoderList(DEFAULT_SM_KEY, "registerlist", Guid.Empty);
-					if (list8 != null)
+					List<BaseObj> registeredDecoders = new List<BaseObj>();
+					registeredDecoders = this.m_WebSrvManager.GetSVMDecoderList(DEFAULT_SM_KEY, "registerlist", Guid.Empty);
+					if (registeredDecoders != null)
 					{
 						ReqObj.m_lstData.Clear();
-						foreach (var ojb in list8)
+						foreach (var item in registeredDecoders)
 						{
-							ReqObj.m_lstData.Add(ojb);
+							ReqObj.m_lstData.Add(item);
 						}
 					}
 					return OnResponse(ReqObj);
 				}
 				else if (ReqObj.m_nSubCommand == SUB_REQ_TYPE.SUB_VMC_WALL_LIST)
 				{
-					System.Collections.Generic.List<BaseObj> list9 = new System.Collections.Generic.List<BaseObj>();
+					List<BaseObj> walls = new List<BaseObj>();
 					VideoWall videoWall = (VideoWall)ReqObj.m_lstData[0];
-					list9 = this.m_WebSrvManager.GetWallList("total", videoWall.Uuid);
-					if (list9 != null)
+					walls = this.m_WebSrvManager.GetWallList("total", videoWall.Uuid);
+					if (walls != null)
 					{
 						ReqObj.m_lstData.Clear();
-						foreach (var ojb2 in list9)
+						foreach (var item in walls)
 						{
-							ReqObj.m_lstData.Add(ojb2);
+							ReqObj.m_lstData.Add(item);
 						}
 					}
 					return OnResponse(ReqObj);
 				}
 				else if(ReqObj.m_nSubCommand == SUB_REQ_TYPE.SUB_VMC_WALLLAYOUT_LIST_LAYOUT)
 				{
-					System.Collections.Generic.List<BaseObj> list10 = new System.Collections.Generic.List<BaseObj>();
+					List<BaseObj> wallLayouts = new List<BaseObj>();
 					CommonLib.SVM.PointInfo pointInfo = null;
 					WallLayout layout = (WallLayout)ReqObj.m_lstData[0];
 					// An optional PointInfo at index 1 is carried through and appended after the
@@ -489,13 +487,13 @@ namespace DllDataMan
 					
 					// In "list" mode the layouts are looked up by the parent Uuid, with an empty
 					// Guid as the first key.
-					list10 = this.m_WebSrvManager.GetWallLayoutList("list", default(Guid), layout.ParentUuid);
-					if(list10 != null)
+					wallLayouts = this.m_WebSrvManager.GetWallLayoutList("list", default(Guid), layout.ParentUuid);
+					if(wallLayouts != null)
 					{
 						ReqObj.m_lstData.Clear();
-						foreach(var ojb3 in list10)
+						foreach(var item in wallLayouts)
 						{
-							ReqObj.m_lstData.Add(ojb3);
+							ReqObj.m_lstData.Add(item);
 						}
 						if(pointInfo != null)
 						{
@@ -506,237 +504,236 @@ namespace DllDataMan
 				}
 				else if(ReqObj.m_nSubCommand == SUB_REQ_TYPE.SUB_VMC_WALLLAYOUT_LIST)
 				{
-					System.Collections.Generic.List<BaseObj> list11 = new System.Collections.Generic.List<BaseObj>();
+					List<BaseObj> wallLayouts = new List<BaseObj>();
 					WallLayout wallLayout = (WallLayout)ReqObj.m_lstData[0];
-					list11 = this.m_WebSrvManager.GetWallLayoutList("total", wallLayout.ParentUuid, wallLayout.Uuid);
-					if (list11 != null)
+					wallLayouts = this.m_WebSrvManager.GetWallLayoutList("total", wallLayout.ParentUuid, wallLayout.Uuid);
+					if (wallLayouts != null)
 					{
 						ReqObj.m_lstData.Clear();
-						foreach (var ojb4 in list11)
+						foreach (var item in wallLayouts)
 						{
-							ReqObj.m_lstData.Add(ojb4);
+							ReqObj.m_lstData.Add(item);
 						}
 					}
 					return OnResponse(ReqObj);
 				}
 				else if (ReqObj.m_nSubCommand == SUB_REQ_TYPE.SUB_VMC_SEQUENCE_LIST)
 				{
-					System.Collections.Generic.List<BaseObj> list12 = new System.Collections.Generic.List<BaseObj>();
+					List<BaseObj> wallSequences = new List<BaseObj>();
 					WallSequence wallSequence = (WallSequence)ReqObj.m_lstData[0];
-					list12 = this.m_WebSrvManager.GetWallLayoutSeqList("total", wallSequence.ParentUuid, wallSequence.Uuid);
-					if (list12 != null)
+					wallSequences = this.m_WebSrvManager.GetWallLayoutSeqList("total", wallSequence.ParentUuid, wallSequence.Uuid);
+					if (wallSequences != null)
 					{
 						ReqObj.m_lstData.Clear();
-						foreach (var ojb5 in list12)
+						foreach (var item in wallSequences)
 						{
-							ReqObj.m_lstData.Add(ojb5);
+							ReqObj.m_lstData.Add(item);
 						}
 					}
 					return OnResponse(ReqObj);
 				}
 				else if(ReqObj.m_nSubCommand == SUB_REQ_TYPE.SUB_VMC_SEQUENCELIST_LAYOUT)
 				{
-					System.Collections.Generic.List<BaseObj> list13 = new System.Collections.Generic.List<BaseObj>();
+					List<BaseObj> wallSequences = new List<BaseObj>();
 					WallSequence wallSequence = (WallSequence)ReqObj.m_lstData[0];
-					list13 = this.m_WebSrvManager.GetWallLayoutSeqList("list", wallSequence.ParentUuid, wallSequence.Uuid);
-					if (list13 != null)
+					wallSequences = this.m_WebSrvManager.GetWallLayoutSeqList("list", wallSequence.ParentUuid, wallSequence.Uuid);
+					if (wallSequences != null)
 					{
 						ReqObj.m_lstData.Clear();
-						foreach (var ojb6 in list13)
+						foreach (var item in wallSequences)
 						{
-							ReqObj.m_lstData.Add(ojb6);
+							ReqObj.m_lstData.Add(item);
 						}
 					}
 					return OnResponse(ReqObj);
 				}
 				else if (ReqObj.m_nSubCommand == SUB_REQ_TYPE.SUB_VMC_MONSPOT_LIST)
 				{
-					System.Collections.Generic.List<BaseObj> list14 = new System.Collections.Generic.List<BaseObj>();
+					List<BaseObj> monitorSpots = new List<BaseObj>();
 					MonitorSpot monitorSpot = (MonitorSpot)ReqObj.m_lstData[0];
-					list14 = this.m_WebSrvManager.GetMonitorSpotList("total", monitorSpot.ParentUuid, monitorSpot.Uuid);
-					if (list14 != null)
+					monitorSpots = this.m_WebSrvManager.GetMonitorSpotList("total", monitorSpot.ParentUuid, monitorSpot.Uuid);
+					if (monitorSpots != null)
 					{
 						ReqObj.m_lstData.Clear();
-						foreach (var ojb7 in list14)
+						foreach (var item in monitorSpots)
 						{
-							ReqObj.m_lstData.Add(ojb7);
+							ReqObj.m_lstData.Add(item);
 						}
 					}
 					return OnResponse(ReqObj);
 				}
 				else if (ReqObj.m_nSubCommand == SUB_REQ_TYPE.SUB_VMC_MONSPOT_LIST_LAYOUT)
 				{
-					System.Collections.Generic.List<BaseObj> list15 = new System.Collections.Generic.List<BaseObj>();
+					List<BaseObj> monitorSpots = new List<BaseObj>();
 					MonitorSpot monitorSpot = (MonitorSpot)ReqObj.m_lstData[0];
 					// In "list" mode the parent Uuid is passed in both key positions.
-					list15 = this.m_WebSrvManager.GetMonitorSpotList("list", monitorSpot.ParentUuid, monitorSpot.ParentUuid);
-					if (list15 != null)
+					monitorSpots = this.m_WebSrvManager.GetMonitorSpotList("list", monitorSpot.ParentUuid, monitorSpot.ParentUuid);
+					if (monitorSpots != null)
 					{
 						ReqObj.m_lstData.Clear();
-						foreach (var ojb8 in list15)
+						foreach (var item in monitorSpots)
 						{
-							ReqObj.m_lstData.Add(ojb8);
+							ReqObj.m_lstData.Add(item);
 						}
 					}
 					return OnResponse(ReqObj);
 				}
 				else if(ReqObj.m_nSubCommand == SUB_REQ_TYPE.SUB_VMC_MONSPOT_LIST_DECODE_LOCK)
 				{
-					System.Collections.Generic.List<BaseObj> list16 = new System.Collections.Generic.List<BaseObj>();
+					List<BaseObj> results = new List<BaseObj>();
 					CommonLib.SVM.PointInfo pointinfo = (CommonLib.SVM.PointInfo)ReqObj.m_lstData[0];
 					WallLayout wallLayout = (WallLayout)ReqObj.m_lstData[1];
 
-					if (list16 != null)
+					if (results != null)
 					{
 						ReqObj.m_lstData.Clear();
 						ReqObj.m_lstData.Add(pointinfo);
-						foreach (var ojb9 in list16)
+						foreach (var item in results)
 						{
-							ReqObj.m_lstData.Add(ojb9);
+							ReqObj.m_lstData.Add(item);
 						}
 					}
 					return OnResponse(ReqObj);
 				}
 				else if (ReqObj.m_nSubCommand == SUB_REQ_TYPE.SUB_VMC_DEC_LOCK)
 				{
-					System.Collections.Generic.List<BaseObj> list17 = new System.Collections.Generic.List<BaseObj>();
+					List<BaseObj> results = new List<BaseObj>();
 					DecoderMonitor decoderMonitor = (DecoderMonitor)ReqObj.m_lstData[0];
 
-					if (list17 != null)
+					if (results != null)
 					{
 						ReqObj.m_lstData.Clear();
-						foreach (var ojb10 in list17)
+						foreach (var item in results)
 						{
-							ReqObj.m_lstData.Add(ojb10);
+							ReqObj.m_lstData.Add(item);
 						}
 					}
 					return OnResponse(ReqObj);
 				}
 				else if (ReqObj.m_nSubCommand == SUB_REQ_TYPE.SUB_VMC_WALLSPT_LIST)
 				{
-					System.Collections.Generic.List<BaseObj> list18 = new System.Collections.Generic.List<BaseObj>();
+					List<BaseObj> wallSpots = new List<BaseObj>();
 					WallSpot wallSpot = (WallSpot)ReqObj.m_lstData[0];
-					list18 = this.m_WebSrvManager.GetWallSpotList("total", wallSpot.ParentUuid, wallSpot.Uuid);
-					if (list18 != null)
+					wallSpots = this.m_WebSrvManager.GetWallSpotList("total", wallSpot.ParentUuid, wallSpot.Uuid);
+					if (wallSpots != null)
 					{
 						ReqObj.m_lstData.Clear();
-						foreach (var ojb11 in list18)
+						foreach (var item in wallSpots)
 						{
-							ReqObj.m_lstData.Add(ojb11);
+							ReqObj.m_lstData.Add(item);
 						}
 					}
 					return OnResponse(ReqObj);
 				}
 				else if (ReqObj.m_nSubCommand == SUB_REQ_TYPE.SUB_VMC_WALLSPT_LIST_LAYOUT)
 				{
-					System.Collections.Generic.List<BaseObj> list19 = new System.Collections.Generic.List<BaseObj>();
+					List<BaseObj> wallSpots = new List<BaseObj>();
 					WallSpot wallSpot = (WallSpot)ReqObj.m_lstData[0];
 					// In "list" mode the wall spots are looked up by parent Uuid, with an empty
 					// first key, as in the wall-layout list.
-					list19 = this.m_WebSrvManager.GetWallSpotList("list", default(Guid), wallSpot.ParentUuid);
-					if (list19 != null)
+					wallSpots = this.m_WebSrvManager.GetWallSpotList("list", default(Guid), wallSpot.ParentUuid);
+					if (wallSpots != null)
 					{
 						ReqObj.m_lstData.Clear();
-						foreach (var ojb12 in list19)
+						foreach (var item in wallSpots)
 						{
-							ReqObj.m_lstData.Add(ojb12);
+							ReqObj.m_lstData.Add(item);
 						}
 					}
 					return OnResponse(ReqObj);
 				}
 				else if(ReqObj.m_nSubCommand == SUB_REQ_TYPE.SUB_VMC_TILESPT_LIST)
 				{
-					System.Collections.Generic.List<BaseObj> list20 = new System.Collections.Generic.List<BaseObj>();
+					List<BaseObj> tileSpots = new List<BaseObj>();
 					TileSpot tileSpot = (TileSpot)ReqObj.m_lstData[0];
-					list20 = this.m_WebSrvManager.GetTileSpotList("total", tileSpot.ParentUuid, tileSpot.Uuid);
-					if (list20 != null)
+					tileSpots = this.m_WebSrvManager.GetTileSpotList("total", tileSpot.ParentUuid, tileSpot.Uuid);
+					if (tileSpots != null)
 					{
 						ReqObj.m_lstData.Clear();
-						foreach (var ojb13 in list20)
+						foreach (var item in tileSpots)
 						{
-							ReqObj.m_lstData.Add(ojb13);
+							ReqObj.m_lstData.Add(item);
 						}
 					}
 					return OnResponse(ReqObj);
 				}
 				else if(ReqObj.m_nSubCommand == SUB_REQ_TYPE.SUB_VMC_MONSEQ_LIST)
 				{
-					System.Collections.Generic.List<BaseObj> list21 = new System.Collections.Generic.List<BaseObj>();
+					List<BaseObj> monitorSequences = new List<BaseObj>();
 					MonitorSequence monitorSequence = (MonitorSequence)ReqObj.m_lstData[0];
-					list21 = this.m_WebSrvManager.GetMonitorSeqList("total", monitorSequence.ParentUuid, monitorSequence.Uuid);
-					if (list21 != null)
+					monitorSequences = this.m_WebSrvManager.GetMonitorSeqList("total", monitorSequence.ParentUuid, monitorSequence.Uuid);
+					if (monitorSequences != null)
 					{
 						ReqObj.m_lstData.Clear();
-						foreach (var ojb14 in list21)
+						foreach (var item in monitorSequences)
 						{
-							ReqObj.m_lstData.Add(ojb14);
+							ReqObj.m_lstData.Add(item);
 						}
 					}
 					return OnResponse(ReqObj);
 				}
 				else if (ReqObj.m_nSubCommand == SUB_REQ_TYPE.SUB_LAYOUT_WEB_GET_LAYOUT)
 				{
-					System.Collections.Generic.List<BaseObj> list22 = new System.Collections.Generic.List<BaseObj>();
+					List<BaseObj> layouts = new List<BaseObj>();
 					Layout layout = (Layout)ReqObj.m_lstData[0];
 					// The management server key is resolved per layout, so layouts stored on
 					// different servers are queried from the right one.
 					Guid smKey = FindSMKey(layout.Uuid);
-					list22 = this.m_WebSrvManager.SelectLayout(smKey, layout.ParentUuid, layout.Uuid);
-					if (list22 != null)
+					layouts = this.m_WebSrvManager.SelectLayout(smKey, layout.ParentUuid, layout.Uuid);
+					if (layouts != null)
 					{
 						ReqObj.m_lstData.Clear();
-						foreach (var ojb15 in list22)
+						foreach (var item in layouts)
 						{
-							ReqObj.m_lstData.Add(ojb15);
+							ReqObj.m_lstData.Add(item);
 						}
 					}
 					return OnResponse(ReqObj);
 				}
 				else if(ReqObj.m_nSubCommand == SUB_REQ_TYPE.SUB_VMC_GET_CAMERA_LIST)
 				{
-					System.Collections.Generic.List<BaseObj> list23 = new System.Collections.Generic.List<BaseObj>();
-					new System.Collections.Generic.List<BaseObj>();
+					List<BaseObj> deviceObjects = new List<BaseObj>();
 
-					bool isFirstPage = true;
+					bool hasNextPage = true;
 					uint httpPageCount = 0;
 
 					// Pages are requested one after another until the pagination reports no next
 					// page. Any status other than 200 stops the loop.
-					while (isFirstPage)
+					while (hasNextPage)
 					{
 						httpPageCount++;
 						var deviceList = new DeviceListStubModel();
-						int num3 = 0;
-						if(num3 == 200)
+						int pageStatus = 0;
+						if(pageStatus == (int)HTTP_STATUS_CODE.OK)
 						{
 							if(deviceList.DeviceList != null)
 							{
 								foreach (var deviceStubModel in deviceList.DeviceList)
 								{
 									Recorder recorder = null;
-									list23.Add(recorder);
+									deviceObjects.Add(recorder);
 
 									foreach (ChannelStubModel channelStubModel in deviceStubModel.ChannelList.ChannelList)
 									{
 										if (channelStubModel.type == 8L)
 										{
 											Camera camera = ObjConverter.convertCamera(channelStubModel);
-											list23.Add(camera);
+											deviceObjects.Add(camera);
 										}
 										else if (channelStubModel.type == 10L)
 										{
 											Sensor sensor = ObjConverter.convertSensor(channelStubModel);
-											list23.Add(sensor);
+											deviceObjects.Add(sensor);
 										}
 										else if (channelStubModel.type == 11L)
 										{
 											Relay relay = ObjConverter.convertRelay(channelStubModel);
-											list23.Add(relay);
+											deviceObjects.Add(relay);
 										}
 										else if (channelStubModel.type == 18L)
 										{
 											Epos epos = ObjConverter.convertEpos(channelStubModel);
-											list23.Add(epos);
+											deviceObjects.Add(epos);
 										}
 									}
 								}
@@ -746,21 +743,21 @@ namespace DllDataMan
 							// Nexthas equal to 0 marks the last page.
 							if(deviceList.Pagenation.Nexthas == 0L)
 							{
-								isFirstPage = false;
+								hasNextPage = false;
 							}
 						}
 						else
 						{
-							isFirstPage = false;
+							hasNextPage = false;
 						}
 					}
 
-					if (list23 != null)
+					if (deviceObjects != null)
 					{
 						ReqObj.m_lstData.Clear();
-						foreach (var ojb15 in list23)
+						foreach (var item in deviceObjects)
 						{
-						ReqObj.m_lstData.Add(ojb15);
+						ReqObj.m_lstData.Add(item);
 						}
 					}
 						return OnResponse(ReqObj);
@@ -787,9 +784,9 @@ namespace DllDataMan
 			// appended after whatever remains in m_lstData.
 			if (list != null)
 			{
-				foreach (BaseObj ojb16 in list)
+				foreach (BaseObj item in list)
 				{
-					ReqObj.m_lstData.Add(ojb16);
+					ReqObj.m_lstData.Add(item);
 				}
 			}
 			return OnResponse(ReqObj);

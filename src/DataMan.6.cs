@@ -725,7 +725,7 @@ namespace DllDataMan
 
             // The cache is cleared only when the update succeeded and switched SSL off. A failed
             // update keeps the old values.
-            if (nRes == 0 && data.m_nOption == 0)
+            if (nRes == (int)RES_CODE.SUCCESS && data.m_nOption == 0)
             {
                 m_strSSLCertificationName = "";
                 m_strSSLExpireDate = "";
@@ -782,8 +782,8 @@ namespace DllDataMan
                 ComponentListStubModel modelList = new ComponentListStubModel();
                 // Empty Guids and zero values are passed with the "mediagateway" type to request
                 // the component list.
-                int nRes = (int)m_WebSrvManager.GET_COMPONENT_LIST(nSMKey, "mediagateway", new Guid(), new Guid(), 0, 0, ref modelList);
-                if (nRes != 200)
+                int nRes = m_WebSrvManager.GET_COMPONENT_LIST(nSMKey, "mediagateway", new Guid(), new Guid(), 0, 0, ref modelList);
+                if (nRes != (int)HTTP_STATUS_CODE.OK)
                 {
                     if (modelList.ComponentList != null)
                     {
@@ -806,7 +806,7 @@ namespace DllDataMan
                         evt.m_nSubCommand = SUB_EVENT_TYPE.MEDIAGATEWAY_LIST_UPDATE;
                         if (lstMediagateway != null)
                         {
-                            evt.m_lstData.AddRange(lstMediagateway.Cast<BaseObj>().ToList());
+                            evt.m_lstData.AddRange(lstMediagateway);
                         }
                         OnEvent(evt);
                     }
@@ -845,8 +845,7 @@ namespace DllDataMan
                 return OnEvent(evt);
             }
 
-            int nOperation = pDBUpdateInfo.m_nOperation;
-            switch (nOperation)
+            switch (pDBUpdateInfo.m_nOperation)
             {
                 case (int)DB_OPERATION.DELETE:
                     {
@@ -903,14 +902,13 @@ namespace DllDataMan
         /// <summary>
         /// Only the CMS and WEB models handle mapping updates; other models return 0.
         /// </summary>
-        public int NotifyMappingUpdate(Guid nSMKey, MappingListUpdateList strMsg, bool bDelete)
+        public int NotifyMappingUpdate(Guid nSMKey, MappingListUpdateList MsgMapping, bool bDelete)
         {
             if (CommUtil.GetModelType() == MODEL_TYPE.CMS ||
                 CommUtil.GetModelType() == MODEL_TYPE.WEB)
             {
                 PanoramaAssignInfo ExPanoraAssignInfo = new PanoramaAssignInfo();
 
-                MappingListUpdateList MsgMapping = strMsg;
                 // A notice without a message names no panorama, so nothing is raised.
                 if (MsgMapping == null)
                     return 0;

@@ -93,7 +93,7 @@ namespace DllDataMan
                 {
                     foreach (BaseObj unit in lstUnit)
                     {
-                        BaseObj pObject = m_DataCenter.GetChannel((Guid)unit.Uuid);
+                        BaseObj pObject = m_DataCenter.GetChannel(unit.Uuid);
                         // Units already held by the data center are skipped, so only channels new
                         // to this client are announced.
                         if (pObject == null)
@@ -196,10 +196,10 @@ namespace DllDataMan
             }
 
             // Federation Hub에 변경사항 알림, 1 - S의 Assign Node에 추가됨
-            EventObj federationChageEvent = new EventObj((EVENT_TYPE)DB_NOTI_FEDERATION_CHANGE);
-            federationChageEvent.m_nParam = (uint)PARALLEL_PROC.PROC_DBUPDATE_ADD_MAP;
+            EventObj federationChangeEvent = new EventObj((EVENT_TYPE)DB_NOTI_FEDERATION_CHANGE);
+            federationChangeEvent.m_nParam = (uint)PARALLEL_PROC.PROC_DBUPDATE_ADD_MAP;
             // The federation hub is notified after every add, even when no new unit was found.
-            OnEvent(federationChageEvent);
+            OnEvent(federationChangeEvent);
 
             return (int)SITE_CONNECT_ERROR.SUCCESS;
         }
@@ -357,11 +357,11 @@ namespace DllDataMan
             }
 
             // Federation Hub에 변경사항 알림, 2 - S의 Assign Node에서 삭제됨
-            EventObj federationChageEvent = new EventObj((EVENT_TYPE)DB_NOTI_FEDERATION_CHANGE);
-            federationChageEvent.m_nParam = (uint)PARALLEL_PROC.PROC_DBUPDATE_ADD_MAP;
+            EventObj federationChangeEvent = new EventObj((EVENT_TYPE)DB_NOTI_FEDERATION_CHANGE);
+            federationChangeEvent.m_nParam = (uint)PARALLEL_PROC.PROC_DBUPDATE_ADD_MAP;
             // Unless the method returned early for the model check, the federation hub is told of
             // every delete.
-            OnEvent(federationChageEvent);
+            OnEvent(federationChangeEvent);
 
             return (int)SITE_CONNECT_ERROR.SUCCESS;
         }
@@ -490,14 +490,14 @@ namespace DllDataMan
         /// <br>Description   : 우리전용 BBS 정보 추가/삭제 통지</br>
         /// <br>Date          : 2013.04.19</br>
         /// </summary>
-        public int NotifyAnnouncement(Guid nSMKey, string nAnnouncementID, string nAnnoucementDate)
+        public int NotifyAnnouncement(Guid nSMKey, string strAnnouncementID, string strAnnouncementDate)
         {
             EventObj EventAnnouncementList = new EventObj(EVENT_TYPE.UPDATE_ANNOUNCE_DB);
             EventAnnouncementList.m_nParam = (uint)PARALLEL_PROC.PROC_DBUPDATE_ADD_MAP;
             AnnouncementQuery announcementQuery = new AnnouncementQuery();
             // The announcement is queried by its id. The date parameter is not used here.
             announcementQuery.m_nQueryType = ANNOUNCEMENT_QUERY_TYPE.ANNOUNCEMENT_QUERY_BY_KEY;
-            announcementQuery.m_strQueryKeyword = nAnnouncementID;
+            announcementQuery.m_strQueryKeyword = strAnnouncementID;
             // Search
             List<AnnouncementInfo> lstAnnouncementInfo = new List<AnnouncementInfo>();
 
