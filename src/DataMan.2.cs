@@ -24,8 +24,6 @@ namespace DllDataMan
         /// </summary>
         public override int Request(ref RequestObj ReqObj)
         {
-            int nRet = 0;
-
             switch (ReqObj.m_nCommand)
             {
                 case REQ_TYPE.CMD_SERVICE_START:        // 서비스 시작 명령
@@ -141,11 +139,9 @@ namespace DllDataMan
                 case REQ_TYPE.CMD_LIGHT_CONTROL:
                     return Req_LightControl(ref ReqObj);
                 case REQ_TYPE.CMD_CONFIG_EXPORT:       // 환경 설정 내보내기
-                    nRet = Req_ConfigExport(ref ReqObj);
-                    return nRet;
+                    return Req_ConfigExport(ref ReqObj);
                 case REQ_TYPE.CMD_CONFIG_IMPORT:       // 환경 설정 가져오기
-                    nRet = Req_ConfigImport(ref ReqObj);
-                    return nRet;
+                    return Req_ConfigImport(ref ReqObj);
                 case REQ_TYPE.CMD_RESET:
                     // Reset is honoured only for the appliance-only sub command; any other sub
                     // command returns -1 without a response.
@@ -618,8 +614,7 @@ namespace DllDataMan
                 // to local time, so 0 maps to the epoch shown in local time.
                 if (nRes == (int)RES_CODE.SUCCESS)
                 {
-                    ulong time = UtcTime;
-                    Obj.m_tConfirmTime = CommUtil.ConvertTimeTToDateTime((Int64)time, DateTimeKind.Local);
+                    Obj.m_tConfirmTime = CommUtil.ConvertTimeTToDateTime((Int64)UtcTime, DateTimeKind.Local);
                 }
 
                 // A response is sent whether or not the server accepted the confirm, with the

@@ -21,17 +21,17 @@ namespace DllDataMan
                 log.m_nStatus = CONFIRM_STATUS.STATUS_CONFIRMED;        // Set STATUS_CONFIRMED to m_nStatus
                 if ((int)log.m_nType == 3008 ||
                     (int)log.m_nType == 3009)
-                    log.m_nSourceType = 3000;
-                else if ((uint)log.m_nType > 3000 && (uint)log.m_nType < 4000)
-                    log.m_nSourceType = 3000;
-                else if ((uint)log.m_nType > 2000 && (uint)log.m_nType < 3000)
-                    log.m_nSourceType = 2000;
-                else if ((uint)log.m_nType > 4000 && (uint)log.m_nType < 5000)
-                    log.m_nSourceType = 4000;
-                else if ((uint)log.m_nType > 5000 && (uint)log.m_nType < 6000)
-                    log.m_nSourceType = 5000;
-                else if ((uint)log.m_nType > 6000 && (uint)log.m_nType < 7000)
-                    log.m_nSourceType = 6000;
+                    log.m_nSourceType = (ulong)LOG_RANGE_VALUE.LOG_SUB_AUDIT;
+                else if ((uint)log.m_nType > (uint)LOG_RANGE_VALUE.LOG_SUB_AUDIT && (uint)log.m_nType < (uint)LOG_RANGE_VALUE.LOG_SUB_ALERT)
+                    log.m_nSourceType = (ulong)LOG_RANGE_VALUE.LOG_SUB_AUDIT;
+                else if ((uint)log.m_nType > (uint)LOG_RANGE_VALUE.LOG_SUB_SYSTEM && (uint)log.m_nType < (uint)LOG_RANGE_VALUE.LOG_SUB_AUDIT)
+                    log.m_nSourceType = (ulong)LOG_RANGE_VALUE.LOG_SUB_SYSTEM;
+                else if ((uint)log.m_nType > (uint)LOG_RANGE_VALUE.LOG_SUB_ALERT && (uint)log.m_nType < (uint)LOG_RANGE_VALUE.LOG_SUB_ALL)
+                    log.m_nSourceType = (ulong)LOG_RANGE_VALUE.LOG_SUB_ALERT;
+                else if ((uint)log.m_nType > (uint)LOG_RANGE_VALUE.LOG_SUB_ALL && (uint)log.m_nType < (uint)LOG_RANGE_VALUE.LOG_SUB_SMART)
+                    log.m_nSourceType = (ulong)LOG_RANGE_VALUE.LOG_SUB_ALL;
+                else if ((uint)log.m_nType > (uint)LOG_RANGE_VALUE.LOG_SUB_SMART && (uint)log.m_nType < 7000)
+                    log.m_nSourceType = (ulong)LOG_RANGE_VALUE.LOG_SUB_SMART;
 
                 ret = m_WebSrvManager.SendCMSLog((uint)(log.m_nType)
                                                , log.m_nSourceType
@@ -363,9 +363,8 @@ namespace DllDataMan
                 m_WebSrvManager.SetWebServerInfo(DEFAULT_SM_KEY, smLogInInfo.m_strAddress, (int)smLogInInfo.m_nPort);
                 m_WebSrvManager.SetWebServerSSLInfo(DEFAULT_SM_KEY, smLogInFunc.GetSSLOption());
 
-                Guid userUID = smUser.Uuid;
                 string strGroupLevel = "";
-                m_MQManager.PostLogin(smInfo.m_nSMKey, userUID, smUserGroup.Uuid, strGroupLevel);
+                m_MQManager.PostLogin(smInfo.m_nSMKey, smUser.Uuid, smUserGroup.Uuid, strGroupLevel);
                 // Heartbeat 정보 갱신
                 SetHeartBeatInfo();
                 smInfo.m_bLogInOk = true;
@@ -546,7 +545,7 @@ namespace DllDataMan
                 }
             }
 
-            if ((int)CommUtil.GetModelType() != (int)MODEL_TYPE.STREAMING_SERVER)
+            if (CommUtil.GetModelType() != MODEL_TYPE.STREAMING_SERVER)
             {
                 CommUtil.SetRegValueEx("COMMON", "SMAddress", m_LogInFunc.GetServerIp());
                 if (m_LogInFunc.GetSSLOption() == 0)

@@ -214,7 +214,7 @@ namespace DllDataMan
 
                         // 200 is the HTTP success status of the component call; failed fetches are
                         // left out of the refreshed list.
-                        if (resCodeGetCurrStubModelComponent == 200)
+                        if (resCodeGetCurrStubModelComponent == (int)HTTP_STATUS_CODE.OK)
                         {
                             MediaGateway ResponseBaseObj = ObjConverter.convert(getCurrStubModelComponent);
 
@@ -481,13 +481,13 @@ namespace DllDataMan
 
                 else if (baseObj.GetType() == typeof(Recorder))
                 {
-                    ComponentStubModel Recorder = null;
-                    Recorder = ObjConverter.convert((Recorder)baseObj);
+                    ComponentStubModel recorderModel = null;
+                    recorderModel = ObjConverter.convert((Recorder)baseObj);
 
-                    resCode = m_WebSrvManager.PATCH_COMPONENT(baseObj.Uuid, Recorder);
+                    resCode = m_WebSrvManager.PATCH_COMPONENT(baseObj.Uuid, recorderModel);
                     // The PATCH calls report success as 200, while UpdateUnit further down reports
                     // success as 0.
-                    if (resCode != 200)
+                    if (resCode != (int)HTTP_STATUS_CODE.OK)
                     {
                         ReqObj.m_nResCode = RES_CODE.SUB_OPERATION_FAILED;
                     }
@@ -506,7 +506,7 @@ namespace DllDataMan
                         ChannelModel = ObjConverter.convert((Epos)baseObj);
 
                     resCode = m_WebSrvManager.PATCH_CHANNEL(baseObj.ParentUuid, baseObj.Uuid, ChannelModel);
-                    if (resCode != 200)
+                    if (resCode != (int)HTTP_STATUS_CODE.OK)
                     {
                         ReqObj.m_nResCode = RES_CODE.SUB_OPERATION_FAILED;
                     }
@@ -559,7 +559,7 @@ namespace DllDataMan
                     // 27-03-2018: end code for external recorder
 
                     resCode = m_WebSrvManager.PATCH_SERVER(baseObj.Uuid, ComponentStubModel);
-                    if (resCode != 200)
+                    if (resCode != (int)HTTP_STATUS_CODE.OK)
                     {
                         ReqObj.m_nResCode = RES_CODE.SUB_OPERATION_FAILED;
                     }
@@ -627,7 +627,7 @@ namespace DllDataMan
 
                 // A failed server list call leaves the server list empty, so no decoder or video
                 // wall data is collected, but the layout, spot and sequence steps still run.
-                if(resCode == 200 && ComponentStubModels != null)
+                if(resCode == (int)HTTP_STATUS_CODE.OK && ComponentStubModels != null)
                 {
                     foreach (ComponentStubModel cs in ComponentStubModels)
                     {
@@ -650,7 +650,7 @@ namespace DllDataMan
                         // set to the server.
                         resCode = m_WebSrvManager.GET_COMPONENTV2_LIST(DEFAULT_SM_KEY, server.Uuid.ToString(), ComponentStubModelDecoderServers); 
 
-                        if(resCode == 200 && ComponentStubModelDecoderServers != null)
+                        if(resCode == (int)HTTP_STATUS_CODE.OK && ComponentStubModelDecoderServers != null)
                         {
                             foreach (ComponentStubModel cs in ComponentStubModelDecoderServers)
                             {
@@ -694,13 +694,13 @@ namespace DllDataMan
 
                 {
                     // video wall layout
-                    WebServiceStubDll.WallLayoutListStubModel ChannelModels1 = new WebServiceStubDll.WallLayoutListStubModel();
+                    WebServiceStubDll.WallLayoutListStubModel wallLayoutList = new WebServiceStubDll.WallLayoutListStubModel();
                     // The empty string and "deep" are passed as given. The list is limited to the
                     // logged-in user group.
-                    resCode = m_WebSrvManager.GET_WALL_LAYOUT_LIST(DEFAULT_SM_KEY, "", m_LogInUserGroup.Uuid.ToString(), "deep", ref ChannelModels1);
-                    if (resCode == 200 && ChannelModels1 != null && ChannelModels1.LayoutList != null)
+                    resCode = m_WebSrvManager.GET_WALL_LAYOUT_LIST(DEFAULT_SM_KEY, "", m_LogInUserGroup.Uuid.ToString(), "deep", ref wallLayoutList);
+                    if (resCode == (int)HTTP_STATUS_CODE.OK && wallLayoutList != null && wallLayoutList.LayoutList != null)
                     {
-                        foreach (WebServiceStubDll.WallLayoutStubModel wallLayout in ChannelModels1.LayoutList)
+                        foreach (WebServiceStubDll.WallLayoutStubModel wallLayout in wallLayoutList.LayoutList)
                         {
                             WallLayout wallLayoutObj = ObjConverter.ConvertStubModelToWallLayout(wallLayout);
 
@@ -711,13 +711,13 @@ namespace DllDataMan
 
                 {
                     // video wall sequence
-                    WebServiceStubDll.SequenceListStubModel ChannelModels1 = new WebServiceStubDll.SequenceListStubModel();
+                    WebServiceStubDll.SequenceListStubModel wallSequenceList = new WebServiceStubDll.SequenceListStubModel();
                     // Sequences and spots are fetched separately for each target kind ("wall",
                     // "monitor", "tile"), and each result is converted to its own object type.
-                    resCode = m_WebSrvManager.GET_SEQUENCE_LIST(DEFAULT_SM_KEY, "", "wall", m_LogInUserGroup.Uuid.ToString(), "deep", ref ChannelModels1);
-                    if (resCode == 200 && ChannelModels1 != null && ChannelModels1.LayoutList != null)
+                    resCode = m_WebSrvManager.GET_SEQUENCE_LIST(DEFAULT_SM_KEY, "", "wall", m_LogInUserGroup.Uuid.ToString(), "deep", ref wallSequenceList);
+                    if (resCode == (int)HTTP_STATUS_CODE.OK && wallSequenceList != null && wallSequenceList.LayoutList != null)
                     {
-                        foreach (WebServiceStubDll.SequenceStubModel wallSequence in ChannelModels1.LayoutList)
+                        foreach (WebServiceStubDll.SequenceStubModel wallSequence in wallSequenceList.LayoutList)
                         {
                             WallSequence wallSequenceObj = ObjConverter.ConvertStubModelToWallSequence(wallSequence);
 
@@ -728,11 +728,11 @@ namespace DllDataMan
 
                 {
                     // video wall spot
-                    WebServiceStubDll.SpotListStubModel ChannelModels1 = new WebServiceStubDll.SpotListStubModel();
-                    resCode = m_WebSrvManager.GET_SPOT_LIST(DEFAULT_SM_KEY, "", "wall", m_LogInUserGroup.Uuid.ToString(), "deep", ref ChannelModels1);
-                    if (resCode == 200 && ChannelModels1 != null && ChannelModels1.SpotList != null)
+                    WebServiceStubDll.SpotListStubModel wallSpotList = new WebServiceStubDll.SpotListStubModel();
+                    resCode = m_WebSrvManager.GET_SPOT_LIST(DEFAULT_SM_KEY, "", "wall", m_LogInUserGroup.Uuid.ToString(), "deep", ref wallSpotList);
+                    if (resCode == (int)HTTP_STATUS_CODE.OK && wallSpotList != null && wallSpotList.SpotList != null)
                     {
-                        foreach (WebServiceStubDll.SpotStubModel wallSpot in ChannelModels1.SpotList)
+                        foreach (WebServiceStubDll.SpotStubModel wallSpot in wallSpotList.SpotList)
                         {
                             WallSpot wallSpotObj = ObjConverter.ConvertStubModelToWallSpot(wallSpot);
 
@@ -743,11 +743,11 @@ namespace DllDataMan
 
                 {
                     // monitor spot
-                    WebServiceStubDll.SpotListStubModel ChannelModels1 = new WebServiceStubDll.SpotListStubModel();
-                    resCode = m_WebSrvManager.GET_SPOT_LIST(DEFAULT_SM_KEY, "", "monitor", m_LogInUserGroup.Uuid.ToString(), "deep", ref ChannelModels1);
-                    if (resCode == 200 && ChannelModels1 != null && ChannelModels1.SpotList != null)
+                    WebServiceStubDll.SpotListStubModel monitorSpotList = new WebServiceStubDll.SpotListStubModel();
+                    resCode = m_WebSrvManager.GET_SPOT_LIST(DEFAULT_SM_KEY, "", "monitor", m_LogInUserGroup.Uuid.ToString(), "deep", ref monitorSpotList);
+                    if (resCode == (int)HTTP_STATUS_CODE.OK && monitorSpotList != null && monitorSpotList.SpotList != null)
                     {
-                        foreach (WebServiceStubDll.SpotStubModel monitorSpot in ChannelModels1.SpotList)
+                        foreach (WebServiceStubDll.SpotStubModel monitorSpot in monitorSpotList.SpotList)
                         {
                             MonitorSpot monitorSpotObj = ObjConverter.ConvertStubModelToMonitorSpot(monitorSpot);
 
@@ -757,11 +757,11 @@ namespace DllDataMan
                 }
                 {
                     // tile spot
-                    WebServiceStubDll.SpotListStubModel ChannelModels1 = new WebServiceStubDll.SpotListStubModel();
-                    resCode = m_WebSrvManager.GET_SPOT_LIST(DEFAULT_SM_KEY, "", "tile", m_LogInUserGroup.Uuid.ToString(), "deep", ref ChannelModels1);
-                    if (resCode == 200 && ChannelModels1 != null && ChannelModels1.SpotList != null)
+                    WebServiceStubDll.SpotListStubModel tileSpotList = new WebServiceStubDll.SpotListStubModel();
+                    resCode = m_WebSrvManager.GET_SPOT_LIST(DEFAULT_SM_KEY, "", "tile", m_LogInUserGroup.Uuid.ToString(), "deep", ref tileSpotList);
+                    if (resCode == (int)HTTP_STATUS_CODE.OK && tileSpotList != null && tileSpotList.SpotList != null)
                     {
-                        foreach (WebServiceStubDll.SpotStubModel tileSpot in ChannelModels1.SpotList)
+                        foreach (WebServiceStubDll.SpotStubModel tileSpot in tileSpotList.SpotList)
                         {
                             TileSpot tileSpotObj = ObjConverter.ConvertStubModelToTileSpot(tileSpot);
 
@@ -771,13 +771,13 @@ namespace DllDataMan
                 }
                 {
                     // monitor sequence
-                    WebServiceStubDll.SequenceListStubModel ChannelModels1 = new WebServiceStubDll.SequenceListStubModel();
-                    resCode = m_WebSrvManager.GET_SEQUENCE_LIST(DEFAULT_SM_KEY, "", "monitor", m_LogInUserGroup.Uuid.ToString(), "deep", ref ChannelModels1);
-                    if (resCode == 200 && ChannelModels1 != null && ChannelModels1.LayoutList != null)
+                    WebServiceStubDll.SequenceListStubModel monitorSequenceList = new WebServiceStubDll.SequenceListStubModel();
+                    resCode = m_WebSrvManager.GET_SEQUENCE_LIST(DEFAULT_SM_KEY, "", "monitor", m_LogInUserGroup.Uuid.ToString(), "deep", ref monitorSequenceList);
+                    if (resCode == (int)HTTP_STATUS_CODE.OK && monitorSequenceList != null && monitorSequenceList.LayoutList != null)
                     {
-                        foreach (WebServiceStubDll.SequenceStubModel wallSequence in ChannelModels1.LayoutList)
+                        foreach (WebServiceStubDll.SequenceStubModel monitorSequence in monitorSequenceList.LayoutList)
                         {
-                            MonitorSequence monitorSequenceObj = ObjConverter.ConvertStubModelToMonitorSequence(wallSequence);
+                            MonitorSequence monitorSequenceObj = ObjConverter.ConvertStubModelToMonitorSequence(monitorSequence);
 
                             lstCurrDataBaseObj.Add(monitorSequenceObj);
                         }
@@ -802,7 +802,7 @@ namespace DllDataMan
             {
                 // An exception stops collection at that point. Items gathered before it are still
                 // returned, because the list was created at the start of the try block.
-                LogManager.OutputDebugString(1, this, "[EXCEPTION] SVM All Object Fail : " + err.Message, SUB_LOG_TYPE.EXCEPTION);
+                LogManager.OutputDebugString(LogManager.MT_ERROR, this, "[EXCEPTION] SVM All Object Fail : " + err.Message, SUB_LOG_TYPE.EXCEPTION);
             }
 
             if (lstCurrDataBaseObj != null)

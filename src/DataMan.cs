@@ -222,10 +222,9 @@ namespace DllDataMan
 
         public UserGroup    FindLogInUserGroup(Guid nSMKey)
         {
-            Guid uiUserGroupUID = FindLogInUserGroupUID(nSMKey);
-            UserGroup userGroup = (UserGroup)m_DataCenter.GetConfig(uiUserGroupUID);
+            Guid userGroupUID = FindLogInUserGroupUID(nSMKey);
 
-            return userGroup;
+            return (UserGroup)m_DataCenter.GetConfig(userGroupUID);
         }
         /// <summary>
         /// The primary login server uses m_LogInUserGroup. Linked servers are looked up in
@@ -566,8 +565,7 @@ namespace DllDataMan
                 // CLIENT_SDK and DECODER also keep sessions alive on each linked server that
                 // logged in. Their return codes are ignored, so a linked-server failure never
                 // triggers a logout.
-                var CLIENT_SDK = ((int)CommUtil.GetModelType() == (int)MODEL_TYPE.CLIENT_SDK);
-                if (CLIENT_SDK || CommUtil.GetModelType() == MODEL_TYPE.DECODER)
+                if (CommUtil.GetModelType() == MODEL_TYPE.CLIENT_SDK || CommUtil.GetModelType() == MODEL_TYPE.DECODER)
                 {
                     for (int i = 0; i < m_LogInUser.m_lstServerInfo.Count; i++)
                     {
