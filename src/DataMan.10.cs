@@ -77,12 +77,12 @@ namespace DllDataMan
                     int nResult = 0;
                     string strMacAddress = "";
                     uint SSLStatus = 0;
-                    int nSSLIsAlive = 0;
+                    int nSSLPort = 0;
 
                     // A WRONG_FORMAT result aborts the login. A result of 0 means the configured
-                    // port answered as plain. Any other result means nSSLIsAlive holds the port to
+                    // port answered as plain. Any other result means nSSLPort holds the port to
                     // use, and it replaces nOAMSPort in the following calls.
-                    nResult = m_WebSrvManager.IsAliveServer_withSSL(DEFAULT_SM_KEY, strOAMSIP, nOAMSPort, ref nSSLIsAlive);                    
+                    nResult = m_WebSrvManager.IsAliveServer_withSSL(DEFAULT_SM_KEY, strOAMSIP, nOAMSPort, ref nSSLPort);                    
                     if (nResult == (int)RES_CODE.WRONG_FORMAT)
                     {						
                         ReqObj.m_nResCode = (RES_CODE)nResult;
@@ -104,13 +104,13 @@ namespace DllDataMan
                         {
                             SSLStatus = 1;
 
-                            // The SSL port from nSSLIsAlive overrides the port that
+                            // The SSL port from nSSLPort overrides the port that
                             // SetWebServerInfo was given just above.
-                            m_WebSrvManager.SetWebServerInfo(DEFAULT_SM_KEY, strOAMSIP, nSSLIsAlive);
+                            m_WebSrvManager.SetWebServerInfo(DEFAULT_SM_KEY, strOAMSIP, nSSLPort);
                             m_WebSrvManager.SetWebServerSSLInfo(DEFAULT_SM_KEY, SSLStatus);
                             CommUtil.ConvertbyteOIDTostrOID(ref strMacAddress, CommUtil.GetOIDFromBaseUnit(m_VMDInfo));
-                            m_WebSrvManager.SetVMDWebServiceStubInfo(strOAMSIP, string.Format("{0}", nSSLIsAlive), "", strMacAddress, "");
-                            m_LogInFunc.SetServerInfo(false, strOAMSIP, nSSLIsAlive);
+                            m_WebSrvManager.SetVMDWebServiceStubInfo(strOAMSIP, string.Format("{0}", nSSLPort), "", strMacAddress, "");
+                            m_LogInFunc.SetServerInfo(false, strOAMSIP, nSSLPort);
                         }
 
                     }
@@ -152,8 +152,8 @@ namespace DllDataMan
                         return (int)RES_CODE.WRONG_FORMAT;
                     }
 
-                    string strIP = m_VMDInfo.Uuid.ToString();
-                    m_WebSrvManager.SetAuthorizationKeyInfo(strIP, strMacAddress);
+                    string strVMDUuid = m_VMDInfo.Uuid.ToString();
+                    m_WebSrvManager.SetAuthorizationKeyInfo(strVMDUuid, strMacAddress);
 
                     nResult = m_WebSrvManager.ServerComponentMapping(m_VMDInfo);
                     if (nResult != 0)
@@ -195,11 +195,11 @@ namespace DllDataMan
                         return OnResponseEx(ReqObj);
                     }
 
-                    string OutszAdapterName = "";
-                    uint OutnAdapterNameLen = 0;
+                    string strClientIP = "";
+                    uint nClientPort = 0;
                     // The message broker is reached on the SM host at the fixed port 61616. The
-                    // adapter name it returns is kept as the client IP and passed to SetSessionID.
-                    bool ret = m_MQManager.InitMOMStub(DEFAULT_SM_ZERO, strOAMSIP, 61616, ref OutszAdapterName, ref OutnAdapterNameLen);
+                    // client IP it returns is kept and passed to SetSessionID.
+                    bool ret = m_MQManager.InitMOMStub(DEFAULT_SM_ZERO, strOAMSIP, 61616, ref strClientIP, ref nClientPort);
                     if (ret == false)
                     {
                         ReqObj.m_nResCode = RES_CODE.WRONG_FORMAT;                        
@@ -207,7 +207,7 @@ namespace DllDataMan
                         return OnResponseEx(ReqObj);
                     }
 
-                    m_strClientIP = OutszAdapterName;
+                    m_strClientIP = strClientIP;
 
                     // nResult is 0 at this point, because every non-zero result has already
                     // returned, so the response code reads as success.
@@ -221,9 +221,9 @@ namespace DllDataMan
                     m_WebSrvManager.SelectMgmt(DEFAULT_SM_KEY, ref pOutMgmt, ref pOutClientConfig, ref pOutGISServerInfo);
 
                     /// Session ID 조회
-                    m_LogInFunc.SetServerInfo(false, strOAMSIP, SSLStatus == 1 ? nSSLIsAlive : nOAMSPort);
+                    m_LogInFunc.SetServerInfo(false, strOAMSIP, SSLStatus == 1 ? nSSLPort : nOAMSPort);
                     m_strSessionID = m_WebSrvManager.GetSeesionID();
-                    m_MQManager.SetSessionID(DEFAULT_SM_ZERO, OutszAdapterName, m_strSessionID, m_VMDInfo.Uuid, nLoginUserGroupUID);
+                    m_MQManager.SetSessionID(DEFAULT_SM_ZERO, strClientIP, m_strSessionID, m_VMDInfo.Uuid, nLoginUserGroupUID);
                     // This moves the MQ session from the temporary key to the default key. It must
                     // come after SetSessionID, which still addresses DEFAULT_SM_ZERO.
                     m_MQManager.ChangeSMKey(DEFAULT_SM_ZERO, DEFAULT_SM_KEY);
@@ -278,8 +278,8 @@ namespace DllDataMan
                     string strMacAddress = "";
                     uint SSLStatus = 0;
 
-                    int nSSLIsAlive = 0;
-                    nResult = m_WebSrvManager.IsAliveServer_withSSL(DEFAULT_SM_KEY, strOAMSIP, nOAMSPort, ref nSSLIsAlive);
+                    int nSSLPort = 0;
+                    nResult = m_WebSrvManager.IsAliveServer_withSSL(DEFAULT_SM_KEY, strOAMSIP, nOAMSPort, ref nSSLPort);
                     if (nResult == (int)RES_CODE.WRONG_FORMAT)
                     {                       
                         ReqObj.m_nResCode = (RES_CODE)nResult;
@@ -301,11 +301,11 @@ namespace DllDataMan
                         {
                             SSLStatus = 1;
 
-                            m_WebSrvManager.SetWebServerInfo(DEFAULT_SM_KEY, strOAMSIP, nSSLIsAlive);
+                            m_WebSrvManager.SetWebServerInfo(DEFAULT_SM_KEY, strOAMSIP, nSSLPort);
                             m_WebSrvManager.SetWebServerSSLInfo(DEFAULT_SM_KEY, SSLStatus);
                             CommUtil.ConvertbyteOIDTostrOID(ref strMacAddress, CommUtil.GetOIDFromBaseUnit(m_VMDInfo));
-                            m_WebSrvManager.SetVMDWebServiceStubInfo(strOAMSIP, string.Format("{0}", nSSLIsAlive), "", strMacAddress, "");
-                            m_LogInFunc.SetServerInfo(false, strOAMSIP, nSSLIsAlive);
+                            m_WebSrvManager.SetVMDWebServiceStubInfo(strOAMSIP, string.Format("{0}", nSSLPort), "", strMacAddress, "");
+                            m_LogInFunc.SetServerInfo(false, strOAMSIP, nSSLPort);
                         }
                     }
 
@@ -324,11 +324,11 @@ namespace DllDataMan
                         return OnResponseEx(ReqObj);
                     }
 
-                    string strIP = m_VMDInfo.Uuid.ToString();
-                    m_WebSrvManager.SetAuthorizationKeyInfo(strIP, strMacAddress);
+                    string strVMDUuid = m_VMDInfo.Uuid.ToString();
+                    m_WebSrvManager.SetAuthorizationKeyInfo(strVMDUuid, strMacAddress);
 
                     // LogIn 관련 정보 설정
-                    m_LogInInfo.m_strID = strIP;
+                    m_LogInInfo.m_strID = strVMDUuid;
                     m_strPlainPassword = strMacAddress;
 
 
@@ -342,16 +342,16 @@ namespace DllDataMan
                         return OnResponseEx(ReqObj);
                     }
 
-                    string OutszAdapterName = "";
-                    uint OutnAdapterNameLen = 0;
-                    bool ret = m_MQManager.InitMOMStub(DEFAULT_SM_ZERO, strOAMSIP, 61616, ref OutszAdapterName, ref OutnAdapterNameLen);
+                    string strClientIP = "";
+                    uint nClientPort = 0;
+                    bool ret = m_MQManager.InitMOMStub(DEFAULT_SM_ZERO, strOAMSIP, 61616, ref strClientIP, ref nClientPort);
                     if (ret == false)
                     {
                         ReqObj.m_nResCode = RES_CODE.WRONG_FORMAT;
                         Monitor.Exit(m_VMDLogInLockObj);
                         return OnResponseEx(ReqObj);
                     }
-                    m_strClientIP = OutszAdapterName;
+                    m_strClientIP = strClientIP;
 
                     ReqObj.m_nResCode = (RES_CODE)nResult;
 
@@ -363,7 +363,7 @@ namespace DllDataMan
 
                     /// Session ID 조회
                     m_strSessionID = m_WebSrvManager.GetSeesionID();
-                    m_MQManager.SetSessionID(DEFAULT_SM_ZERO, OutszAdapterName, m_strSessionID, m_VMDInfo.Uuid, nLoginUserGroupUID);
+                    m_MQManager.SetSessionID(DEFAULT_SM_ZERO, strClientIP, m_strSessionID, m_VMDInfo.Uuid, nLoginUserGroupUID);
                     m_MQManager.ChangeSMKey(DEFAULT_SM_ZERO, DEFAULT_SM_KEY);
                     m_LogInVMDUuid = m_VMDInfo.Uuid;
 
@@ -374,25 +374,25 @@ namespace DllDataMan
                     // below run outside it.
                     Monitor.Exit(m_VMDLogInLockObj);
 
-                    int ret1 = m_WebSrvManager.FileDownload(CommonLib.DEF_VALUE.CERTIFICATION_VMD_FILENAME, "", FILE_TYPE.FILE_TYPE_VMD_CERTIFICATION, "");
+                    int nCertDownloadRes = m_WebSrvManager.FileDownload(CommonLib.DEF_VALUE.CERTIFICATION_VMD_FILENAME, "", FILE_TYPE.FILE_TYPE_VMD_CERTIFICATION, "");
                     // The management info, with its SSL flag and certificate file name, is added
                     // to the response only when the certificate download returned 0.
-                    if (ret1 == 0)
+                    if (nCertDownloadRes == 0)
                     {
                         pOutMgmt.NetInfo.m_bUseSSL = (SSLStatus == 1 ? true : false);
                         pOutMgmt.m_strCertFileName = CommonLib.DEF_VALUE.CERTIFICATION_VMD_FILENAME;
                         ReqObj.m_lstData.Add(pOutMgmt);
                     }
 
-                    DecoderServer bc = null;
+                    DecoderServer decoderInfo = null;
                     ComponentStubModel _stmodel = new ComponentStubModel();
                     m_WebSrvManager.GET_COMPONENT(DEFAULT_SM_KEY, m_VMDInfo.Uuid, ref _stmodel);
-                    bc = ObjConverter.ConvertDecoderServer(_stmodel);
+                    decoderInfo = ObjConverter.ConvertDecoderServer(_stmodel);
                     
                     // A device whose component has no parent is deleted from the server, and the
                     // login is then reported as failed even though the session is already set up;
                     // it no longer counts as logged in, so a later registration is not refused.
-                    if (bc.ParentUuid == System.Guid.Empty)
+                    if (decoderInfo.ParentUuid == System.Guid.Empty)
                     {
                         RequestObj reqObj = new RequestObj(REQ_TYPE.DELETE_OBJECT, SUB_REQ_TYPE.DELETE_OBJECT_ALL);
                         reqObj.m_lstData.Add(m_VMDInfo);
@@ -596,11 +596,11 @@ namespace DllDataMan
                 this.OnEvent(EvtObj);
             }     
             {   
-                EventObj EvtObj2 = new EventObj(EVENT_TYPE.SITE_CONTROL, SUB_EVENT_TYPE.EVENT_SITE_REMOVE_CHANNEL);
-                EvtObj2.m_nParam = DEF_VALUE.SERVER_LOGIN_FLAG;
+                EventObj EvtObj = new EventObj(EVENT_TYPE.SITE_CONTROL, SUB_EVENT_TYPE.EVENT_SITE_REMOVE_CHANNEL);
+                EvtObj.m_nParam = DEF_VALUE.SERVER_LOGIN_FLAG;
                 siteTableObj.Uuid = DEF_VALUE.DEFAULT_SITE_UID;
-                EvtObj2.m_lstData.Add(siteTableObj);
-                this.OnEvent(EvtObj2);
+                EvtObj.m_lstData.Add(siteTableObj);
+                this.OnEvent(EvtObj);
             }
             {
                 EventObj EvtObj = new EventObj(EVENT_TYPE.DEVICE, SUB_EVENT_TYPE.DELETE_OBJECT);
@@ -613,9 +613,9 @@ namespace DllDataMan
                 }
             }
 
-            EventObj EvtObj3 = new EventObj((EVENT_TYPE)DB_NOTI_FEDERATION_CHANGE);
-            EvtObj3.m_nParam = DEF_VALUE.SERVER_LOGIN_FLAG;
-            OnEvent(EvtObj3);
+            EventObj federationChangeEvent = new EventObj((EVENT_TYPE)DB_NOTI_FEDERATION_CHANGE);
+            federationChangeEvent.m_nParam = DEF_VALUE.SERVER_LOGIN_FLAG;
+            OnEvent(federationChangeEvent);
             
             return 0;            
         }
@@ -672,7 +672,7 @@ namespace DllDataMan
                 // when it is the same group.
                 if (m_LogInUserGroup.Uuid == pChangedUserGroup.Uuid)
                 {
-                    m_LogInUserGroup = (UserGroup)pChangedUserGroup.Copy();
+                    m_LogInUserGroup = pChangedUserGroup.Copy();
                 }
                 evtObj.m_lstData.Add(pChangedUserGroup);
                 OnEvent(evtObj);
@@ -682,16 +682,12 @@ namespace DllDataMan
 
         public List<Guid> CheckRemoveDevice(UserGroup userGroupInfo, UserGroup oldUserGroup)
         {
-            List<Guid> deleteRecorders = new List<Guid>();
-
-            return deleteRecorders;
+            return new List<Guid>();
         }
 
         public List<Guid> CheckRemoveLayout(UserGroup userGroupInfo, UserGroup oldUserGroupInfo)
         {
-            List<Guid> deleteLayouts = new List<Guid>();
-
-            return deleteLayouts;
+            return new List<Guid>();
         }
 
 #endregion

@@ -37,7 +37,7 @@ namespace DllDataMan {
                     Guid.TryParse(pDBUpdateInfo.parent_uid, out evt_obj.m_ParentUuid);
                 }
             } catch (System.Exception ex) {
-                LogManager.OutputDebugString(1, this, String.Format("NotifySMDBUpdate exception :  operation({0}), parent_uid({1}), uid({2}), request_uid({3}),  uid_type({4}) ", pDBUpdateInfo.operation, pDBUpdateInfo.parent_uid, pDBUpdateInfo.uid, pDBUpdateInfo.request_uid, pDBUpdateInfo.uid_type) + ex.Message, SUB_LOG_TYPE.COMM);
+                LogManager.OutputDebugString(LogManager.MT_ERROR, this, String.Format("NotifySMDBUpdate exception :  operation({0}), parent_uid({1}), uid({2}), request_uid({3}),  uid_type({4}) ", pDBUpdateInfo.operation, pDBUpdateInfo.parent_uid, pDBUpdateInfo.uid, pDBUpdateInfo.request_uid, pDBUpdateInfo.uid_type) + ex.Message, SUB_LOG_TYPE.COMM);
                 return 0;
             }
 
@@ -46,13 +46,13 @@ namespace DllDataMan {
             // objects.
             evt_obj.m_nParam = (uint)PARAM_TYPE.TO_LOCAL;
 
-            if (pDBUpdateInfo.operation == 1) {
+            if (pDBUpdateInfo.operation == (int)JH_CMS_DB_UPDATE_OPERATION_TYPE.JH_CMS_DB_CREATE) {
                 evt_obj.m_nCommand = EVENT_TYPE.ON_ADD;
                 
-            } else if (pDBUpdateInfo.operation == 2) {
+            } else if (pDBUpdateInfo.operation == (int)JH_CMS_DB_UPDATE_OPERATION_TYPE.JH_CMS_DB_UPDATE) {
                 evt_obj.m_nCommand = EVENT_TYPE.ON_UPDATE;
                 
-            } else if (pDBUpdateInfo.operation == 4) {
+            } else if (pDBUpdateInfo.operation == (int)JH_CMS_DB_UPDATE_OPERATION_TYPE.JH_CMS_DB_DELETE) {
                 evt_obj.m_nCommand = EVENT_TYPE.ON_DEL;
 
                 // A delete carrying a unit list is handled entirely here and never reaches the
@@ -75,13 +75,13 @@ namespace DllDataMan {
                             }
                             else {
                                 // NO DATA
-                                LogManager.OutputDebugString(1, this, string.Format("Delete notification from SM - cannot find the unit {0}", delChannelUid), SUB_LOG_TYPE.COMM);
+                                LogManager.OutputDebugString(LogManager.MT_ERROR, this, string.Format("Delete notification from SM - cannot find the unit {0}", delChannelUid), SUB_LOG_TYPE.COMM);
                             }
                         }
                     }
                     return 0;
                 }
-            } else if (pDBUpdateInfo.operation == 8) {
+            } else if (pDBUpdateInfo.operation == (int)JH_CMS_DB_UPDATE_OPERATION_TYPE.JH_CMS_DB_INITIALIZE) {
                 evt_obj.m_nCommand = EVENT_TYPE.ON_STATUS;
                 evt_obj.m_nSubCommand = SUB_EVENT_TYPE.EVENT_ONLY_DELETE;
                 // m_nStatus is set to UNLOADED before the event is raised, so handlers already see
@@ -89,7 +89,7 @@ namespace DllDataMan {
                 // are skipped once it is set.
                 m_nStatus = SERVICE_STATUS.UNLOADED;
                 return OnEvent(evt_obj);
-            } else if (pDBUpdateInfo.operation == 16) {
+            } else if (pDBUpdateInfo.operation == (int)JH_CMS_DB_UPDATE_OPERATION_TYPE.JH_CMS_DB_IMPORT) {
                 evt_obj.m_nCommand = EVENT_TYPE.ON_STATUS;
                 evt_obj.m_nSubCommand = SUB_EVENT_TYPE.EVENT_STOP_BROADCASTING;
                 m_nStatus = SERVICE_STATUS.UNLOADED;
@@ -141,33 +141,33 @@ namespace DllDataMan {
                 // its origin.
                 if (CommUtil.GetModelType() == MODEL_TYPE.VMD) {
                     EventObj vmd_evt = new EventObj();
-                    ManagementServer manger_obj = new ManagementServer(Guid.Empty, Guid.Empty);
+                    ManagementServer mgmt_obj = new ManagementServer(Guid.Empty, Guid.Empty);
                     ClientConfig client_config_obj = new ClientConfig(Guid.Empty, Guid.Empty);
                     GISServerInfo gis_server_obj = new GISServerInfo();
 
-                    m_WebSrvManager.SelectMgmt(DEFAULT_SM_KEY, ref manger_obj, ref client_config_obj, ref gis_server_obj);
+                    m_WebSrvManager.SelectMgmt(DEFAULT_SM_KEY, ref mgmt_obj, ref client_config_obj, ref gis_server_obj);
 
                     if (bSSL == true) {
                         // The certificate is downloaded only when SSL is on. The management object
                         // is marked as using SSL only if the download returns 0.
-                        int js = m_WebSrvManager.FileDownload(DEF_VALUE.CERTIFICATION_VMD_FILENAME, "", FILE_TYPE.FILE_CERTIFICATION, "");
-                        if (js == 0) {
-                            manger_obj.NetInfo.m_bUseSSL = true;
-                            manger_obj.m_strCertFileName = DEF_VALUE.CERTIFICATION_VMD_FILENAME;
+                        int download_ret = m_WebSrvManager.FileDownload(DEF_VALUE.CERTIFICATION_VMD_FILENAME, "", FILE_TYPE.FILE_CERTIFICATION, "");
+                        if (download_ret == 0) {
+                            mgmt_obj.NetInfo.m_bUseSSL = true;
+                            mgmt_obj.m_strCertFileName = DEF_VALUE.CERTIFICATION_VMD_FILENAME;
                         }else {
                             vmd_evt.m_nResCode = RES_CODE.tcp_ssl_fail;
                         }
                     }
                     else {
-                        manger_obj.NetInfo.m_bUseSSL = false;
-                        manger_obj.m_strCertFileName = "";
+                        mgmt_obj.NetInfo.m_bUseSSL = false;
+                        mgmt_obj.m_strCertFileName = "";
                     }
 
                     // The result code sent to the VMD is the raw liveness status cast to RES_CODE,
                     // unless the certificate download failed.
                     if (vmd_evt.m_nResCode != RES_CODE.tcp_ssl_fail)
                         vmd_evt.m_nResCode = (RES_CODE)wl_status;
-                    vmd_evt.m_lstData.Add(manger_obj);
+                    vmd_evt.m_lstData.Add(mgmt_obj);
                     vmd_evt.m_nCommand = EVENT_TYPE.ON_UPDATE;
                     vmd_evt.m_nSubCommand = SUB_EVENT_TYPE.EVENT_SM;
                     vmd_evt.m_nParam = (uint)PARAM_TYPE.RETURN_EVENT_TO_ORIGIN;
@@ -286,13 +286,13 @@ namespace DllDataMan {
 
             } else if (pDBUpdateInfo.operation == DB_NOTI_EXTERNAL_DEVICE_ADD) {
                 evt_obj.m_nCommand = EVENT_TYPE.ON_ADD;
-            } else if (pDBUpdateInfo.operation == 1024) {
+            } else if (pDBUpdateInfo.operation == DB_NOTI_EXTERNAL_DEVICE_DELETE) {
                 evt_obj.m_nCommand = EVENT_TYPE.ON_DEL;
             } else if (pDBUpdateInfo.operation == DB_NOTI_MG_CHANGED) {
                 if (CommUtil.GetModelType() == MODEL_TYPE.FMS) {
                     List<BaseObj> device_list = m_WebSrvManager.SelectDeviceListInfo(nSMKey, new Guid(pDBUpdateInfo.uid));
                     if (device_list == null) {
-                        LogLib.LogManager.OutputDebugString(1, (object)this, "MESSAGE DB_NOTI_MG_CHANGED : Device + Camera + Alarm + EPOS Info Loading fail!!!", SUB_LOG_TYPE.COMM);
+                        LogLib.LogManager.OutputDebugString(LogManager.MT_ERROR, this, "MESSAGE DB_NOTI_MG_CHANGED : Device + Camera + Alarm + EPOS Info Loading fail!!!", SUB_LOG_TYPE.COMM);
                         return 0;
                     }
                     if (device_list != null) {
@@ -302,11 +302,11 @@ namespace DllDataMan {
                         // device and the new gateway.
                         Recorder rec = new Recorder(new Guid(), new Guid(), RECORDER_TYPE.RECORDER_DVR);
                        
-                        foreach (BaseObj obj in device_list) {
+                        foreach (BaseObj device in device_list) {
                             // GetType() == typeof(Recorder) matches the exact type only, so
                             // subclasses of Recorder are skipped. Only the first match is used.
-                            if ((obj).GetType() == typeof(Recorder)){
-                                rec = (Recorder)obj;
+                            if (device.GetType() == typeof(Recorder)){
+                                rec = (Recorder)device;
                                 break;
                             }
                         }
@@ -376,8 +376,7 @@ namespace DllDataMan {
                         if (lstTSEvent != null) {
 
                             for (int k = 0; k < lstTSEvent.Count; k++) {
-                                BaseUnit obj = lstTSEvent[k];
-                                obj.Status = (ENTITY_STATUS)ETC_TYPE.FLAG_STRING_FALSE;
+                                lstTSEvent[k].Status = (ENTITY_STATUS)ETC_TYPE.FLAG_STRING_FALSE;
                             }
                         }
 
@@ -415,7 +414,7 @@ namespace DllDataMan {
                 ComponentStubModel stubModel = new ComponentStubModel();
                 int res = m_WebSrvManager.GET_SERVER(nSMKey, new Guid(pDBUpdateInfo.uid), ref stubModel);
                 if(res != (int)HTTP_STATUS_CODE.OK) {
-                    LogManager.OutputDebugString(1, (object)this, "MESSAGE : Media Gateway Info Loading fail...!!!", SUB_LOG_TYPE.COMM);
+                    LogManager.OutputDebugString(LogManager.MT_ERROR, this, "MESSAGE : Media Gateway Info Loading fail...!!!", SUB_LOG_TYPE.COMM);
                     return 0;
                 }
                 mediagateway_info = ObjConverter.convert(stubModel);
@@ -450,7 +449,7 @@ namespace DllDataMan {
                 ComponentStubModel stubModel = new ComponentStubModel();
                 int res = m_WebSrvManager.GET_SERVER(nSMKey, new Guid(pDBUpdateInfo.uid), ref stubModel);
                 if (res != (int)HTTP_STATUS_CODE.OK) {
-                    LogManager.OutputDebugString(1, (object)this, "MESSAGE : TransactionServer Info Loading fail...!!!", SUB_LOG_TYPE.COMM);
+                    LogManager.OutputDebugString(LogManager.MT_ERROR, this, "MESSAGE : TransactionServer Info Loading fail...!!!", SUB_LOG_TYPE.COMM);
                     return 0;
                 }
 
@@ -508,7 +507,7 @@ namespace DllDataMan {
                 }
 
                 if (mgmt_obj == null) {
-                    LogManager.OutputDebugString(1, (object)this, "MESSAGE : Mgmt Info Loading fail...!!!", SUB_LOG_TYPE.COMM);
+                    LogManager.OutputDebugString(LogManager.MT_ERROR, this, "MESSAGE : Mgmt Info Loading fail...!!!", SUB_LOG_TYPE.COMM);
                     return 0;
                 }
 
@@ -529,7 +528,7 @@ namespace DllDataMan {
                 Site site = (Site)m_WebSrvManager.SelectUnit(nSMKey, new Guid(pDBUpdateInfo.uid), typeof(Site));
 
                 if (site == null) {
-                    LogManager.OutputDebugString(1, (object)this, "MESSAGE : Site Info Loading fail...!!!", SUB_LOG_TYPE.COMM);
+                    LogManager.OutputDebugString(LogManager.MT_ERROR, this, "MESSAGE : Site Info Loading fail...!!!", SUB_LOG_TYPE.COMM);
                     return 0;
                 }
                 
@@ -610,7 +609,7 @@ namespace DllDataMan {
                                 BaseUnit CHinfo = m_DataCenter.GetChannel(new Guid(pDBUpdateInfo.request_uid));
 
                         if (CHinfo != null && CHinfo is TransactionServer) {
-                                    LogManager.OutputDebugString(1, (object)this, string.Format("TS channel added ({0})", pDBUpdateInfo.uid), SUB_LOG_TYPE.COMM);
+                                    LogManager.OutputDebugString(1, this, string.Format("TS channel added ({0})", pDBUpdateInfo.uid), SUB_LOG_TYPE.COMM);
                         }else {
                             return 0;
                         } 
@@ -624,7 +623,7 @@ namespace DllDataMan {
                 ChannelStubModel stubModel = new ChannelStubModel();
                 int res = m_WebSrvManager.GET_CHANNEL(nSMKey, new Guid(pDBUpdateInfo.uid), ref stubModel);
                 if (res != (int)HTTP_STATUS_CODE.OK) {
-                    LogManager.OutputDebugString(1, (object)this, "MESSAGE : Camera Info Loading fail...!!!", SUB_LOG_TYPE.COMM);
+                    LogManager.OutputDebugString(LogManager.MT_ERROR, this, "MESSAGE : Camera Info Loading fail...!!!", SUB_LOG_TYPE.COMM);
                     return 0;
                 }
                 camera_info = ObjConverter.convertCamera(stubModel);
@@ -667,7 +666,7 @@ namespace DllDataMan {
                         BaseUnit CHinfo = m_DataCenter.GetChannel(new Guid(pDBUpdateInfo.request_uid));
 
                         if (CHinfo != null && CHinfo is TransactionServer) {
-                            LogManager.OutputDebugString(1, (object)this, string.Format("TS channel added ({0})", pDBUpdateInfo.uid), SUB_LOG_TYPE.COMM);
+                            LogManager.OutputDebugString(1, this, string.Format("TS channel added ({0})", pDBUpdateInfo.uid), SUB_LOG_TYPE.COMM);
                         } else {
                             return 0;
                         }
@@ -682,7 +681,7 @@ namespace DllDataMan {
                 ChannelStubModel stubModel = new ChannelStubModel();
                 int res = m_WebSrvManager.GET_CHANNEL(nSMKey, new Guid(pDBUpdateInfo.uid), ref stubModel);
                 if (res != (int)HTTP_STATUS_CODE.OK) {
-                    LogManager.OutputDebugString(1, (object)this, "MESSAGE : Info Loading fail...!!!", SUB_LOG_TYPE.COMM);
+                    LogManager.OutputDebugString(LogManager.MT_ERROR, this, "MESSAGE : Info Loading fail...!!!", SUB_LOG_TYPE.COMM);
                     return 0;
                 }
                 sensor_info = ObjConverter.convertSensor(stubModel);
@@ -700,7 +699,7 @@ namespace DllDataMan {
                         BaseUnit CHinfo = m_DataCenter.GetChannel(new Guid(pDBUpdateInfo.request_uid));
 
                         if (CHinfo != null && CHinfo is TransactionServer) {
-                            LogManager.OutputDebugString(1, (object)this, string.Format("TS channel added ({0})", pDBUpdateInfo.uid), SUB_LOG_TYPE.COMM);
+                            LogManager.OutputDebugString(1, this, string.Format("TS channel added ({0})", pDBUpdateInfo.uid), SUB_LOG_TYPE.COMM);
                         } else {
                             return 0;
                         }
@@ -715,7 +714,7 @@ namespace DllDataMan {
                 ChannelStubModel stubModel = new ChannelStubModel();
                 int res = m_WebSrvManager.GET_CHANNEL(nSMKey, new Guid(pDBUpdateInfo.uid), ref stubModel);
                 if (res != (int)HTTP_STATUS_CODE.OK) {
-                    LogManager.OutputDebugString(1, (object)this, "MESSAGE : AlarmIn Info Loading fail...!!!", SUB_LOG_TYPE.COMM);
+                    LogManager.OutputDebugString(LogManager.MT_ERROR, this, "MESSAGE : AlarmIn Info Loading fail...!!!", SUB_LOG_TYPE.COMM);
                     return 0;
                 }
                 relay_info = ObjConverter.convertRelay(stubModel);
@@ -751,7 +750,7 @@ namespace DllDataMan {
                 ChannelStubModel stubModel = new ChannelStubModel();
                 int res = m_WebSrvManager.GET_CHANNEL(nSMKey, new Guid(pDBUpdateInfo.uid), ref stubModel);
                 if (res != (int)HTTP_STATUS_CODE.OK) {
-                    LogManager.OutputDebugString(1, (object)this, "MESSAGE : Epos Info Loading fail...!!!", SUB_LOG_TYPE.COMM);
+                    LogManager.OutputDebugString(LogManager.MT_ERROR, this, "MESSAGE : Epos Info Loading fail...!!!", SUB_LOG_TYPE.COMM);
                     return 0;
                 }
                 epos_info = ObjConverter.convertEpos(stubModel);
@@ -809,7 +808,7 @@ namespace DllDataMan {
                 }
 
                 if (layout_info == null) {
-                    LogManager.OutputDebugString(1, (object)this, "MESSAGE : Layout Info Loading fail...!!!", SUB_LOG_TYPE.COMM);
+                    LogManager.OutputDebugString(LogManager.MT_ERROR, this, "MESSAGE : Layout Info Loading fail...!!!", SUB_LOG_TYPE.COMM);
                     return 0;
                 }
 
@@ -824,7 +823,7 @@ namespace DllDataMan {
 
                 Email email_info = (Email)m_WebSrvManager.SelectUnit(nSMKey, new Guid(pDBUpdateInfo.uid), typeof(Email));
                 if (email_info == null) {
-                    LogManager.OutputDebugString(1, (object)this, "MESSAGE : Email Info Loading fail...!!!", SUB_LOG_TYPE.COMM);
+                    LogManager.OutputDebugString(LogManager.MT_ERROR, this, "MESSAGE : Email Info Loading fail...!!!", SUB_LOG_TYPE.COMM);
                     return 0;
                 }
 
@@ -837,7 +836,7 @@ namespace DllDataMan {
 
                 List<BaseObj> lstEventActionTable = m_WebSrvManager.SelectEventActionTable(nSMKey, new Guid(pDBUpdateInfo.uid));
                 if (lstEventActionTable == null) {
-                    LogManager.OutputDebugString(1, (object)this, "MESSAGE : EventActionTable Info Loading fail...!!!", SUB_LOG_TYPE.COMM);
+                    LogManager.OutputDebugString(LogManager.MT_ERROR, this, "MESSAGE : EventActionTable Info Loading fail...!!!", SUB_LOG_TYPE.COMM);
                     return 0;
                 }
 
@@ -878,7 +877,7 @@ namespace DllDataMan {
                         EventTable event_table = new EventTable();
                         for(int i = 0; i < lstEventTable.Count; i++)
                         {
-                            EventInfo item = (EventInfo)lstEventTable[i];
+                            EventInfo item = lstEventTable[i];
                             event_table.Add(item);
                         }
 
@@ -888,17 +887,17 @@ namespace DllDataMan {
                 else if (evt_obj.m_nCommand == EVENT_TYPE.ON_ADD) {
                     evt_obj.m_nCommand = EVENT_TYPE.ON_SELECT_EVENT_TYPE;
 
-                    List<EventInfo> lisEventType = new List<EventInfo>();
+                    List<EventInfo> lstEventType = new List<EventInfo>();
 
                     // For event types, uid is not a GUID but a numeric id. Add parses it as uint,
                     // and delete parses it as int and sends it as a log type.
-                    lisEventType = m_WebSrvManager.SelectEventType(nSMKey, uint.Parse(pDBUpdateInfo.uid));
-                    if (lisEventType != null)
+                    lstEventType = m_WebSrvManager.SelectEventType(nSMKey, uint.Parse(pDBUpdateInfo.uid));
+                    if (lstEventType != null)
                     {
                         EventTable event_table = new EventTable();
-                        for (int i = 0; i < lisEventType.Count; i++)
+                        for (int i = 0; i < lstEventType.Count; i++)
                         {
-                            EventInfo item = (EventInfo)lisEventType[i];
+                            EventInfo item = lstEventType[i];
                             event_table.Add(item);
                         }
 
@@ -952,7 +951,7 @@ namespace DllDataMan {
                         }
                         UserGroup user_group = (UserGroup)m_WebSrvManager.SelectUnit(nSMKey, new Guid(pDBUpdateInfo.uid), typeof(UserGroup));
                         if (user_group == null) {
-                            LogManager.OutputDebugString(1, (object)this, "MESSAGE : UserGroup Info Loading fail...!!!", SUB_LOG_TYPE.COMM);
+                            LogManager.OutputDebugString(LogManager.MT_ERROR, this, "MESSAGE : UserGroup Info Loading fail...!!!", SUB_LOG_TYPE.COMM);
                             return 0;
                         }
                         evt_obj.m_lstData.Add(user_group);
@@ -961,7 +960,7 @@ namespace DllDataMan {
                     UserGroup user_group = (UserGroup)m_WebSrvManager.SelectUnit(nSMKey, new Guid(pDBUpdateInfo.uid), typeof(UserGroup));
 
                     if (user_group == null) {
-                        LogManager.OutputDebugString(1, (object)this, "MESSAGE : UserGroup Info Loading fail...!!!", SUB_LOG_TYPE.COMM);
+                        LogManager.OutputDebugString(LogManager.MT_ERROR, this, "MESSAGE : UserGroup Info Loading fail...!!!", SUB_LOG_TYPE.COMM);
                         return 0;
                     }
 
@@ -1005,7 +1004,7 @@ namespace DllDataMan {
                 User user_info = (User)m_WebSrvManager.SelectUnit(nSMKey, new Guid(pDBUpdateInfo.uid), typeof(User));
 
                 if (user_info == null) {
-                    LogManager.OutputDebugString(1, (object)this, "MESSAGE : User Info Loading fail...!!!", SUB_LOG_TYPE.COMM);
+                    LogManager.OutputDebugString(LogManager.MT_ERROR, this, "MESSAGE : User Info Loading fail...!!!", SUB_LOG_TYPE.COMM);
                     return 0;
                 }
                 // m_LogInUser is replaced under m_lockSMInfo so other threads never see a
@@ -1044,7 +1043,7 @@ namespace DllDataMan {
                         List<BaseObj> lstDeviceInfo = null;
                         lstDeviceInfo = m_WebSrvManager.SelectDeviceListInfo(nSMKey, new Guid(pDBUpdateInfo.uid));
                         if (lstDeviceInfo == null) {
-                            LogManager.OutputDebugString(1, (object)this, "MESSAGE : Device + Camera + Alarm Info Loading fail!!!", SUB_LOG_TYPE.COMM);
+                            LogManager.OutputDebugString(LogManager.MT_ERROR, this, "MESSAGE : Device + Camera + Alarm Info Loading fail!!!", SUB_LOG_TYPE.COMM);
                             return 0;
                         }
 
@@ -1052,15 +1051,15 @@ namespace DllDataMan {
                         // recorder, re-parented to the notice's parent. An empty list would throw
                         // at index 0.
                         if (lstDeviceInfo[0] is Recorder) {
-                            Recorder rder = (lstDeviceInfo[0] as Recorder);
-                            if (rder.RecorderType != RECORDER_TYPE.RECORDER_MG) {
+                            Recorder recorder = (lstDeviceInfo[0] as Recorder);
+                            if (recorder.RecorderType != RECORDER_TYPE.RECORDER_MG) {
                                 return 0;
                             }
-                            rder.ParentUuid = new Guid(pDBUpdateInfo.parent_uid);
+                            recorder.ParentUuid = new Guid(pDBUpdateInfo.parent_uid);
                         }
 
                         if (lstDeviceInfo != null) {
-                            evt_obj.m_lstData.AddRange(lstDeviceInfo.Cast<BaseObj>().ToList());
+                            evt_obj.m_lstData.AddRange(lstDeviceInfo);
                         }
 
                         return OnEvent(evt_obj);
@@ -1072,13 +1071,13 @@ namespace DllDataMan {
                     List<BaseObj> lstDeviceInfo = null;
                     lstDeviceInfo = m_WebSrvManager.SelectDeviceListInfo(nSMKey, new Guid(pDBUpdateInfo.uid));
                     if (lstDeviceInfo == null) {
-                        LogManager.OutputDebugString(1, (object)this, "MESSAGE : Device + Camera + Alarm Info Loading fail!!!", SUB_LOG_TYPE.COMM);
+                        LogManager.OutputDebugString(LogManager.MT_ERROR, this, "MESSAGE : Device + Camera + Alarm Info Loading fail!!!", SUB_LOG_TYPE.COMM);
                         return 0;
                     }
 
                     if (lstDeviceInfo != null && lstDeviceInfo.Count > 0) {
                         Recorder recorder_temp = (Recorder)lstDeviceInfo[0];
-                        evt_obj.m_lstData.AddRange(lstDeviceInfo.Cast<BaseObj>().ToList());
+                        evt_obj.m_lstData.AddRange(lstDeviceInfo);
 
                         return OnEvent(evt_obj);
                     }
@@ -1089,11 +1088,11 @@ namespace DllDataMan {
                 dev_list = m_WebSrvManager.SelectDeviceListInfo(nSMKey, new Guid(pDBUpdateInfo.uid));
 
                 if (dev_list == null) {
-                    LogManager.OutputDebugString(1, (object)this, "MESSAGE : Device + Camera + Alarm Info Loading fail!!!", SUB_LOG_TYPE.COMM);
+                    LogManager.OutputDebugString(LogManager.MT_ERROR, this, "MESSAGE : Device + Camera + Alarm Info Loading fail!!!", SUB_LOG_TYPE.COMM);
                     return 0;
                 }
                 if (dev_list != null) {
-                    evt_obj.m_lstData.AddRange(dev_list.Cast<BaseObj>().ToList());
+                    evt_obj.m_lstData.AddRange(dev_list);
                 }
 
                 return OnEvent(evt_obj);
@@ -1309,7 +1308,7 @@ else if (pDBUpdateInfo.uid_type == (int)UID_TYPE.UID_MQ_CH_LIVE_VIDEO) {
                 Guid liveUuid = new Guid(pDBUpdateInfo.uid);
                 int res = m_WebSrvManager.SelectEntity(nSMKey, liveUuid, ref stubModel);
                 if (res != (int)RES_CODE.SUCCESS) {
-                    LogManager.OutputDebugString(1, (object)this, "MESSAGE : Live Video Entity  Loading fail...!!!", SUB_LOG_TYPE.COMM);
+                    LogManager.OutputDebugString(LogManager.MT_ERROR, this, "MESSAGE : Live Video Entity  Loading fail...!!!", SUB_LOG_TYPE.COMM);
                     return 0;
                 }
                 LiveVideoEntity entity = ObjConverter.convertLiveVideoEntity(stubModel);
@@ -1320,7 +1319,7 @@ else if (pDBUpdateInfo.uid_type == (int)UID_TYPE.UID_MQ_CH_LIVE_VIDEO) {
                 Guid playUuid = new Guid(pDBUpdateInfo.uid);
                 int res = m_WebSrvManager.SelectEntity(nSMKey, playUuid, ref stubModel);
                 if (res != (int)RES_CODE.SUCCESS) {
-                    LogManager.OutputDebugString(1, (object)this, "MESSAGE : Playback Video Entity  Loading fail...!!!", SUB_LOG_TYPE.COMM);
+                    LogManager.OutputDebugString(LogManager.MT_ERROR, this, "MESSAGE : Playback Video Entity  Loading fail...!!!", SUB_LOG_TYPE.COMM);
                     return 0;
                 }
                 PlaybackVideoEntity entity = ObjConverter.convertPlaybackVideoEntity(stubModel);
@@ -1331,7 +1330,7 @@ else if (pDBUpdateInfo.uid_type == (int)UID_TYPE.UID_MQ_CH_LIVE_VIDEO) {
                 Guid talkUuid = new Guid(pDBUpdateInfo.uid);
                 int res = m_WebSrvManager.SelectEntity(nSMKey, talkUuid, ref stubModel);
                 if (res != (int)RES_CODE.SUCCESS) {
-                    LogManager.OutputDebugString(1, (object)this, "MESSAGE : Talk Entity  Loading fail...!!!", SUB_LOG_TYPE.COMM);
+                    LogManager.OutputDebugString(LogManager.MT_ERROR, this, "MESSAGE : Talk Entity  Loading fail...!!!", SUB_LOG_TYPE.COMM);
                     return 0;
                 }
                 TalkEntity entity = ObjConverter.convertTalkEntity(stubModel);

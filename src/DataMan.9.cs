@@ -39,7 +39,7 @@ namespace DllDataMan
             }
 
             BaseChannel channel;
-            Guid parentUuid2;
+            Guid channelParentUuid;
 
             List<ChannelStubModel> stubList = new List<ChannelStubModel>();
 
@@ -47,7 +47,7 @@ namespace DllDataMan
 
             // An UPDATE event is raised even when the lookup fails or finds nothing. In that case
             // it carries an empty data list.
-            if (res_val == 200)
+            if (res_val == (int)HTTP_STATUS_CODE.OK)
             {
                 if (stubList != null)
                 {
@@ -74,13 +74,13 @@ namespace DllDataMan
                             channel = ObjConverter.convertEpos(stub);
                         }
 
-                        parentUuid2 = Guid.Empty;
+                        channelParentUuid = Guid.Empty;
                         // The parent comes from the change notice, not from the stub. Channels
                         // whose uuid was not in the notice keep the parent the converter gave
                         // them.
-                        if (channel != null && cameraChannelList.TryGetValue(channel.Uuid, out parentUuid2))
+                        if (channel != null && cameraChannelList.TryGetValue(channel.Uuid, out channelParentUuid))
                         {
-                            channel.ParentUuid = parentUuid2;
+                            channel.ParentUuid = channelParentUuid;
                         }
 
                         if (channel != null)
@@ -102,9 +102,9 @@ namespace DllDataMan
 
             foreach (var info in dbUpdateInfoList)
             {
-                Guid cameraUuid = new Guid(info.uid);
+                Guid entityUuid = new Guid(info.uid);
 
-                uuidList.Add(cameraUuid);
+                uuidList.Add(entityUuid);
             }
 
             BaseEntity entity;
@@ -113,7 +113,7 @@ namespace DllDataMan
 
             int res_val = m_WebSrvManager.GET_ENTITY_GUID_LIST(DEFAULT_SM_KEY, uuidList, stubList);
 
-            if (res_val == 200)
+            if (res_val == (int)HTTP_STATUS_CODE.OK)
             {
                 if (stubList != null)
                 {
@@ -211,13 +211,13 @@ namespace DllDataMan
         public void CallBackFromWebServMan(int FuncNo, UInt32 nProgress, int nErrorCode)
         {
             // Export
-            if (FuncNo == 0)
+            if (FuncNo == (int)CALLBACK.CALLBACK_NOTIFY_FILE_DOWNLOAD_PROGRESS)
             {
                 NotifyExportFileDownloadProgress(nProgress);
             }
 
             // Import
-            else if (FuncNo == 1)
+            else if (FuncNo == (int)CALLBACK.CALLBACK_NOTIFY_FILE_UPLOAD_PROGRESS)
             {
                 NotifyImportFileUploadProgress(nProgress, nErrorCode);
             }
@@ -407,10 +407,10 @@ namespace DllDataMan
                 // MOM 서버 접속
 
                 string clientIP = "";
-                uint nSessionID = 0;
+                uint nClientPort = 0;
                 // The broker connection always uses port 7676 on the server address, whatever the
                 // configured web service port is.
-                bool bRes = m_MQManager.InitMOMStub(DEFAULT_SM_ZERO, strSMAddress, 7676, ref clientIP, ref nSessionID);
+                bool bRes = m_MQManager.InitMOMStub(DEFAULT_SM_ZERO, strSMAddress, 7676, ref clientIP, ref nClientPort);
                 if (!bRes)
                 {
                     Monitor.Exit(m_VMDLogInLockObj);
@@ -528,8 +528,8 @@ namespace DllDataMan
                 // MOM 서버 접속
 
                 string clientIP = "";
-                uint nSessionID = 0;
-                bool bRes = m_MQManager.InitMOMStub(DEFAULT_SM_ZERO, strSMAddress, 7676, ref clientIP, ref nSessionID);
+                uint nClientPort = 0;
+                bool bRes = m_MQManager.InitMOMStub(DEFAULT_SM_ZERO, strSMAddress, 7676, ref clientIP, ref nClientPort);
                 if (!bRes)
                 {
                     Monitor.Exit(m_VMDLogInLockObj);
