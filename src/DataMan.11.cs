@@ -142,7 +142,7 @@ namespace DllDataMan
 
                     if (CommUtil.GetModelType() == MODEL_TYPE.VISION_ADVANCED)
                     {
-                        int nRetCodeSMget = 0, nServerCompType = 0, nSMPort = 0;
+                        int nRetCodeSMget = 0, nSSLPort = 0, nSMPort = 0;
                         if (CommUtil.GetModelType() == MODEL_TYPE.VISION_ADVANCED)
                         {
                             // The SM port comes from the registry. If the value cannot be read it
@@ -150,11 +150,11 @@ namespace DllDataMan
                             CommUtil.GetRegValue("SVM(VMD)" + "\\" + "SMPort", ref nSMPort);
                         }
 
-                        nRetCodeSMget = m_WebSrvManager.IsAliveServer_withSSL(DataMan.DEFAULT_SM_KEY, m_LogInFunc.GetServerIp(), nSMPort, ref nServerCompType);
+                        nRetCodeSMget = m_WebSrvManager.IsAliveServer_withSSL(DataMan.DEFAULT_SM_KEY, m_LogInFunc.GetServerIp(), nSMPort, ref nSSLPort);
                         // A return code of 1 from the SSL probe marks the management server as
                         // using SSL with the VMD certificate file. Any other code leaves the SSL
                         // settings unchanged.
-                        if (nRetCodeSMget == 1)
+                        if (nRetCodeSMget == (int)RESPONSE_CODE.RESULT_NORMAL)
                         {
                             mgmt.NetInfo.m_bUseSSL = true;
                             mgmt.m_strCertFileName = DEF_VALUE.CERTIFICATION_VMD_FILENAME;                            
@@ -788,7 +788,7 @@ namespace DllDataMan
                                 {
                                     scheduleInfo.m_lstSchedule.Add(new CommonLib.Channels.ScheduleInfo.DailySchedule());
                                 }
-                                lstNewScheduleList.Add((BaseObj)scheduleInfo);
+                                lstNewScheduleList.Add(scheduleInfo);
                             }
                         }
 

@@ -58,7 +58,7 @@ namespace DllDataMan
                     // with the VMD certificate file.
                     ssl_result = m_WebSrvManager.IsAliveServer_withSSL(DataMan.DEFAULT_SM_KEY, m_LogInFunc.GetServerIp(), port, ref ssl_result);
 
-                    if (ssl_result == 1)
+                    if (ssl_result == (int)RESPONSE_CODE.RESULT_NORMAL)
                     {
                         newMgmt.NetInfo.m_bUseSSL = true;
                         newMgmt.m_strCertFileName = CommonLib.DEF_VALUE.CERTIFICATION_VMD_FILENAME;
@@ -150,12 +150,12 @@ namespace DllDataMan
                     {
                         tableSite.AddNode((BaseUnit)siteList[i]);
 
-                        List<AssignStubModel> lstSite = new List<AssignStubModel>();
+                        List<AssignStubModel> lstSiteAssign = new List<AssignStubModel>();
 
 #region DEBUG-STOP-WATCH
                         System.Diagnostics.Trace.WriteLine($"[성능 측정] {System.DateTime.Now.ToString("hh:mm:ss.fff")} 사이트 할당정보 획득 시작");
 #endregion
-                        m_WebSrvManager.SelectSiteAssignInfo(siteList[i].Uuid, ref lstSite);
+                        m_WebSrvManager.SelectSiteAssignInfo(siteList[i].Uuid, ref lstSiteAssign);
 #region DEBUG-STOP-WATCH
                         System.Diagnostics.Trace.WriteLine($"[성능 측정] {System.DateTime.Now.ToString("hh:mm:ss.fff")} 사이트 할당정보 획득 끝");
 #endregion
@@ -163,9 +163,9 @@ namespace DllDataMan
 #region DEBUG-STOP-WATCH
                         System.Diagnostics.Trace.WriteLine($"[성능 측정] {System.DateTime.Now.ToString("hh:mm:ss.fff")} 사이트 테이블 노드 추가 시작");
 #endregion
-                        if (lstSite != null)
+                        if (lstSiteAssign != null)
                         {
-                            foreach (AssignStubModel item in lstSite)
+                            foreach (AssignStubModel item in lstSiteAssign)
                             {
                                 // componentGuid is parsed but not used for the site table; a
                                 // malformed Guid string throws FormatException and fails the whole
@@ -184,14 +184,14 @@ namespace DllDataMan
                     container.Add(tableSite);
 
                     List<BaseObj> lstSiteNew = new List<BaseObj>();
-                    SortedSet<Guid> logger = new SortedSet<Guid>();
-                    Dictionary<Guid, Guid> dicTest = new Dictionary<Guid, Guid>();
+                    SortedSet<Guid> componentGuidSet = new SortedSet<Guid>();
+                    Dictionary<Guid, Guid> channelComponentMap = new Dictionary<Guid, Guid>();
                     SiteTable tableUserGroup = new SiteTable(m_LogInUserGroup.Uuid, newMgmt.Uuid);
-                    List<AssignStubModel> lstUserGroup = new List<AssignStubModel>();
+                    List<AssignStubModel> lstUserGroupAssign = new List<AssignStubModel>();
 #region DEBUG-STOP-WATCH
                     System.Diagnostics.Trace.WriteLine($"[성능 측정] {System.DateTime.Now.ToString("hh:mm:ss.fff")} 유저그룹 할당정보 획득 시작");
 #endregion
-                    m_WebSrvManager.SelectUserGroupAssignInfo(m_LogInUserGroup.Uuid, ref lstUserGroup);
+                    m_WebSrvManager.SelectUserGroupAssignInfo(m_LogInUserGroup.Uuid, ref lstUserGroupAssign);
 #region DEBUG-STOP-WATCH
                     System.Diagnostics.Trace.WriteLine($"[성능 측정] {System.DateTime.Now.ToString("hh:mm:ss.fff")} 유저그룹 할당정보 획득 끝");
 #endregion
@@ -199,9 +199,9 @@ namespace DllDataMan
 #region DEBUG-STOP-WATCH
                     System.Diagnostics.Trace.WriteLine($"[성능 측정] {System.DateTime.Now.ToString("hh:mm:ss.fff")} 유저그룹 테이블 노드 추가 시작");
 #endregion
-                    if (lstUserGroup != null)
+                    if (lstUserGroupAssign != null)
                     {
-                        foreach (AssignStubModel item in lstUserGroup)
+                        foreach (AssignStubModel item in lstUserGroupAssign)
                         {
                             Guid channelGuid = new Guid(item.channelGuid);
                             CommonLib.CHANNEL_TYPE channelType = (CommonLib.CHANNEL_TYPE)item.channelType;
@@ -212,14 +212,14 @@ namespace DllDataMan
                             // channel is also skipped below because GetNode returns null.
                             Guid parentSiteGuid = tableSite.GetNode(channelGuid)?.m_LParentUuid ?? Guid.Empty;
 
-                            logger.Add(componentGuid);
+                            componentGuidSet.Add(componentGuid);
                             // Only the first component seen for a channel is kept; a channel
                             // listed again with another component keeps its first mapping. The
-                            // logger set, by contrast, collects every distinct component Guid in
+                            // componentGuidSet, by contrast, collects every distinct component Guid in
                             // sorted order.
-                            if (dicTest.ContainsKey(channelGuid) == false)
+                            if (channelComponentMap.ContainsKey(channelGuid) == false)
                             {
-                                dicTest.Add(channelGuid, componentGuid);
+                                channelComponentMap.Add(channelGuid, componentGuid);
                             }
                             SiteTable.ChannelNode node = tableSite.GetNode(channelGuid);
                             if (node != null)
@@ -320,22 +320,22 @@ namespace DllDataMan
                                     lstSiteNew.AddRange(tempRecorderList);
                                 }
 
-                                foreach (var temps in tempRecorderList)
+                                foreach (var recorderItem in tempRecorderList)
                                 {
                                     BaseChannel oChannel = null;
                                     List<BaseObj> oChannelList = new List<BaseObj>();
                                     List<BaseObj> entityList = new List<BaseObj>();
-                                    List<ChannelStubModel> tempStub = new List<ChannelStubModel>();
-                                    ret = m_WebSrvManager.GET_CHANNELV2_LIST(nSMKey, temps.Uuid.ToString(), tempStub);
+                                    List<ChannelStubModel> lstChannelStub = new List<ChannelStubModel>();
+                                    ret = m_WebSrvManager.GET_CHANNELV2_LIST(nSMKey, recorderItem.Uuid.ToString(), lstChannelStub);
 
                                     if (ret == (int)ENUM_RESPONSE_CODE.RESPONSE_SUCCESS)
                                     {
-                                        foreach (var channel in tempStub)
+                                        foreach (var channel in lstChannelStub)
                                         {
                                             if ((CHANNEL_TYPE)channel.type == CHANNEL_TYPE.CAMERA)
                                             {
                                                 oChannel = ObjConverter.convertCamera(channel);
-                                                oChannel.ParentUuid = temps.Uuid;
+                                                oChannel.ParentUuid = recorderItem.Uuid;
                                                 oChannelList.Add(oChannel);
 
                                                 // Entities are collected only for cameras and
@@ -346,19 +346,19 @@ namespace DllDataMan
                                             else if ((CHANNEL_TYPE)channel.type == CHANNEL_TYPE.SENSOR)
                                             {
                                                 oChannel = ObjConverter.convertSensor(channel);
-                                                oChannel.ParentUuid = temps.Uuid;
+                                                oChannel.ParentUuid = recorderItem.Uuid;
                                                 oChannelList.Add(oChannel);
                                             }
                                             else if ((CHANNEL_TYPE)channel.type == CHANNEL_TYPE.RELAY)
                                             {
                                                 oChannel = ObjConverter.convertRelay(channel);
-                                                oChannel.ParentUuid = temps.Uuid;
+                                                oChannel.ParentUuid = recorderItem.Uuid;
                                                 oChannelList.Add(oChannel);
                                             }
                                             else if ((CHANNEL_TYPE)channel.type == CHANNEL_TYPE.EPOS)
                                             {
                                                 oChannel = ObjConverter.convertEpos(channel);
-                                                oChannel.ParentUuid = temps.Uuid;
+                                                oChannel.ParentUuid = recorderItem.Uuid;
                                                 oChannelList.Add(oChannel);
                                             }
                                         }
@@ -371,11 +371,9 @@ namespace DllDataMan
                     }
 
                     // Recorders and channels reached through the user group are loaded in one
-                    // batch here, after all sites and servers, because it needs the full dicTest
-                    // and logger built above.
-                    List<BaseObj> tempContainer  = GetUnitsByRecorderGuidList(nSMKey, dicTest, logger.ToList());
-
-                    lstSiteNew.AddRange(tempContainer);
+                    // batch here, after all sites and servers, because it needs the full
+                    // channelComponentMap and componentGuidSet built above.
+                    lstSiteNew.AddRange(GetUnitsByRecorderGuidList(nSMKey, channelComponentMap, componentGuidSet.ToList()));
 
                     return lstSiteNew;
                 };
@@ -414,18 +412,18 @@ namespace DllDataMan
                     foreach (var guidStr in guidList)
                     {
                         Layout newLayout = null;
-                        List<BaseObj> containerChoices = null;
+                        List<BaseObj> childLayouts = null;
                         // The layout source must match what was added to containerTemp above, so
                         // filtered-out layouts are never placed in the table.
                         if (CommonLib.CommUtil.GetModelType() == MODEL_TYPE.VMD)
                         {
                             newLayout = (Layout)lstReceiveLayout.Find(l => l.Uuid.ToString() == guidStr);
-                            containerChoices = lstReceiveLayout.FindAll(l => l.ParentUuid.ToString() == guidStr);
+                            childLayouts = lstReceiveLayout.FindAll(l => l.ParentUuid.ToString() == guidStr);
                         }
                         else
                         {
                             newLayout = (Layout)lstLayout.Find(l => l.Uuid.ToString() == guidStr);
-                            containerChoices = lstLayout.FindAll(l => l.ParentUuid.ToString() == guidStr);
+                            childLayouts = lstLayout.FindAll(l => l.ParentUuid.ToString() == guidStr);
                         }
 
                         
@@ -439,7 +437,7 @@ namespace DllDataMan
 
                         // The cast assumes every child under a layout Uuid is a Layout; any other
                         // object type would throw InvalidCastException and fail the layout task.
-                        foreach (Layout choice in containerChoices)
+                        foreach (Layout choice in childLayouts)
                         {
                             table.AddNode(choice.Uuid, choice.ParentUuid, choice.m_nScreenMode);
                         }
@@ -454,10 +452,7 @@ namespace DllDataMan
                 Func<List<BaseObj>> addSchedules = () =>
                 {
                     // nSMKey is passed for both arguments.
-                    List<BaseObj> schList = m_WebSrvManager.SelectScheduleList(nSMKey, nSMKey);
-                    
-
-                    return schList;
+                    return m_WebSrvManager.SelectScheduleList(nSMKey, nSMKey);
                 };
 
                 Func<List<BaseObj>> addFavoriteList = () =>
@@ -465,8 +460,7 @@ namespace DllDataMan
                     //EIT 만 즐겨찾기 담기 때문에
                     if (CommonLib.CommUtil.GetModelType() == MODEL_TYPE.EIT)
                     {
-                        List<BaseObj> lstFavorite = m_WebSrvManager.SelectFavoriteList(nSMKey, m_LogInUser.Uuid);
-                        return lstFavorite;
+                        return m_WebSrvManager.SelectFavoriteList(nSMKey, m_LogInUser.Uuid);
                     }
                     return null;
                 };
@@ -489,7 +483,7 @@ namespace DllDataMan
                     LogLib.LogManager.OutputDebugString((int)LogType.LOG_TYPE_COMMON, this, "\nThe following exceptions have been thrown by WaitAll()");
                     for(int i = 0; i < aex.InnerExceptions.Count; ++i)
                     {
-                        LogLib.LogManager.OutputDebugString((int)LogType.LOG_TYPE_COMMON, this, string.Format("\n-------------------------------------------------\n{0}", ((AggregateException)aex).InnerExceptions[i].ToString()));
+                        LogLib.LogManager.OutputDebugString((int)LogType.LOG_TYPE_COMMON, this, string.Format("\n-------------------------------------------------\n{0}", aex.InnerExceptions[i].ToString()));
                     }
                 }
 

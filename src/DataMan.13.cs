@@ -197,36 +197,36 @@ namespace DllDataMan
                                 Guid componentGuid = new Guid(nodeInfo.componentGuid);
 
                                 // Floating 이슈 해결에 필요한 로직
-                                SiteTable.ChannelNode nTableNode = tempSiteTable.GetNode(channelGuid);
+                                SiteTable.ChannelNode tableNode = tempSiteTable.GetNode(channelGuid);
 
-                                List<SiteTable.ChannelNode> lstChildren = new List<SiteTable.ChannelNode>();
+                                List<SiteTable.ChannelNode> lstParentNodes = new List<SiteTable.ChannelNode>();
 
                                 // A channel assigned to the user group but missing from every site
                                 // assignment cannot be placed and is skipped.
-                                if (nTableNode == null) 
+                                if (tableNode == null) 
                                 {    LogManager.OutputDebugString(LOG_LEVEL.DEBUG, this, string.Format("Cannot find channel on SiteTable : {0}", channelGuid));
                                     continue;
                                 }
 
-                                Guid parentUuid = nTableNode.m_LParentUuid;
+                                Guid parentUuid = tableNode.m_LParentUuid;
 
-                                FindParentNodes(tempSiteTable, nTableNode.m_LParentUuid, ref lstChildren);
+                                FindParentNodes(tempSiteTable, tableNode.m_LParentUuid, ref lstParentNodes);
 
-                                if (lstChildren.Count > 0)
+                                if (lstParentNodes.Count > 0)
                                 {
                                     // The list is walked from the end so ancestors are added
                                     // before their children; GetNode skips sites already added for
                                     // an earlier channel of the same group.
-                                    for (int j = lstChildren.Count - 1; j >= 0; j--)  // 중복 체크를 하는게 좋은 방법은 아니지만 로직을 수정하지 않을 경우 가장 간단한 방법임.
+                                    for (int j = lstParentNodes.Count - 1; j >= 0; j--)  // 중복 체크를 하는게 좋은 방법은 아니지만 로직을 수정하지 않을 경우 가장 간단한 방법임.
                                     {
-                                        if (tempUG_SiteTable.GetNode(lstChildren[j].m_Uuid) == null)
+                                        if (tempUG_SiteTable.GetNode(lstParentNodes[j].m_Uuid) == null)
                                         {
                                             // The top site is hung under the user group itself, so
                                             // each user-group table has the group as its root.
-                                            if(lstChildren[j].m_Uuid == topSite?.Uuid)
-                                                tempUG_SiteTable.AddNode(lstChildren[j].m_Uuid, ug.Uuid, 0, lstChildren[j].m_nChannelType); // 사이트의 경우 : ParentUuid를 UserGroup의 Uuid로 설정
+                                            if(lstParentNodes[j].m_Uuid == topSite?.Uuid)
+                                                tempUG_SiteTable.AddNode(lstParentNodes[j].m_Uuid, ug.Uuid, 0, lstParentNodes[j].m_nChannelType); // 사이트의 경우 : ParentUuid를 UserGroup의 Uuid로 설정
                                             else
-                                                tempUG_SiteTable.AddNode(lstChildren[j].m_Uuid, lstChildren[j].m_LParentUuid, 0, lstChildren[j].m_nChannelType);
+                                                tempUG_SiteTable.AddNode(lstParentNodes[j].m_Uuid, lstParentNodes[j].m_LParentUuid, 0, lstParentNodes[j].m_nChannelType);
                                         }
                                     }
                                 }
@@ -354,7 +354,7 @@ namespace DllDataMan
 
                 Task<List<BaseObj>> componentTask = Task.Factory.StartNew(() =>
                 {
-                    List<BaseObj> lstRecorderUserGroup = new List<BaseObj>();
+                    List<BaseObj> lstRecorderChannel = new List<BaseObj>();
                     SortedSet<Guid> recorderList = new SortedSet<Guid>();
 
                     List<ChannelStubModel> lstChannels = new List<ChannelStubModel>();
@@ -408,11 +408,11 @@ namespace DllDataMan
                     }
 
                     // 카메라 중 parentGuid가 recorder임. recorder 가져오기
-                    List<BaseObj> recoderList = GetUnitsByRecorderGuidList(nSMKey, recorderList.ToList());
-                    lstRecorderUserGroup.AddRange(recoderList);
-                    lstRecorderUserGroup.AddRange(lstConverted);
+                    List<BaseObj> lstRecorder = GetUnitsByRecorderGuidList(nSMKey, recorderList.ToList());
+                    lstRecorderChannel.AddRange(lstRecorder);
+                    lstRecorderChannel.AddRange(lstConverted);
 
-                    return lstRecorderUserGroup;
+                    return lstRecorderChannel;
                 });
 
                 Task<List<BaseObj>> layoutTask = Task.Factory.StartNew(() =>
@@ -431,7 +431,7 @@ namespace DllDataMan
                     // 각 UserGroup 별 레이아웃 로드 (Stub 1회 콜)
                     foreach (UserGroup ug in userGroupList)
                     {
-                        LayoutTable tempSiteTable = new LayoutTable(ug.Uuid, mgmt.Uuid);
+                        LayoutTable tempLayoutTable = new LayoutTable(ug.Uuid, mgmt.Uuid);
 
                         // 레이아웃GUID - 유저그룹GUID 할당 정보
                         Dictionary<string, string> assignTable = new Dictionary<string, string>();
@@ -444,9 +444,9 @@ namespace DllDataMan
                         {
                             // Layouts filtered out above are not found here, so their assignment
                             // adds no node, but their children are still looked up.
-                            Layout nTableNode = (Layout)baseObjList.Find(l => l.Uuid.ToString() == guidStr);
-                            if (nTableNode != null)
-                                tempSiteTable.AddNode(new Guid(guidStr), new Guid(assignTable[guidStr]), nTableNode.m_nScreenMode);
+                            Layout assignedLayout = (Layout)baseObjList.Find(l => l.Uuid.ToString() == guidStr);
+                            if (assignedLayout != null)
+                                tempLayoutTable.AddNode(new Guid(guidStr), new Guid(assignTable[guidStr]), assignedLayout.m_nScreenMode);
 
                             // Child layouts are matched by parent Guid string, so both sides use
                             // Guid.ToString() format.
@@ -455,10 +455,10 @@ namespace DllDataMan
                             // other object would throw and fault the layout task.
                             foreach (Layout layout in lstLayoutModel)
                             {
-                                tempSiteTable.AddNode(layout.Uuid, layout.ParentUuid, layout.m_nScreenMode);
+                                tempLayoutTable.AddNode(layout.Uuid, layout.ParentUuid, layout.m_nScreenMode);
                             }
                         }
-                        tempRootObj.Add(tempSiteTable);
+                        tempRootObj.Add(tempLayoutTable);
                     }
 
                     return tempRootObj;
@@ -485,26 +485,22 @@ namespace DllDataMan
 
                 Task<List<BaseObj>> scheduleTask = Task.Factory.StartNew(() =>
                 {
-                    List<BaseObj> lstTemp = m_WebSrvManager.SelectScheduleList(nSMKey, nSMKey);
-                    return lstTemp;
+                    return m_WebSrvManager.SelectScheduleList(nSMKey, nSMKey);
                 });
 
                 Task<List<BaseObj>> recordScheduleTask = Task.Factory.StartNew(() =>
                 {
-                    List<BaseObj> lstTemp = m_WebSrvManager.SelectRecordScheduleList(nSMKey);
-                    return lstTemp;
+                    return m_WebSrvManager.SelectRecordScheduleList(nSMKey);
                 });                
 
                 Task<List<BaseObj>> emailConfigTask = Task.Factory.StartNew(() =>
                 {
-                    List<BaseObj> lstTemp = m_WebSrvManager.SelectEmailList();
-                    return lstTemp;
+                    return m_WebSrvManager.SelectEmailList();
                 });
 
                 Task<List<BaseObj>> ldapConfigTask = Task.Factory.StartNew(() =>
                 {
-                    List<BaseObj> lstTemp = m_WebSrvManager.SelectLDAP(nSMKey);
-                    return lstTemp;
+                    return m_WebSrvManager.SelectLDAP(nSMKey);
                 });
 
                 // Results are merged in the order the tasks are listed here, not the order they

@@ -35,7 +35,7 @@ namespace DllDataMan
 
             String strIPAddr = "127.0.0.1";
             int nPort = 9999;
-            Guid uuserGroupUuid = Guid.Empty;
+            Guid userGroupUuid = Guid.Empty;
 
             BaseObj baseobj = ReqObj.m_lstData[0];
 
@@ -58,8 +58,8 @@ namespace DllDataMan
                 // InitMOMStub without this call.
                 m_MQManager.AddMQSession(DEFAULT_SM_ZERO);
 
-                nRetVal = m_WebSrvManager.DeviceLogin(LoginVmg, ref uuserGroupUuid);
-                LoginVmg.m_UserGroupUuid = uuserGroupUuid;
+                nRetVal = m_WebSrvManager.DeviceLogin(LoginVmg, ref userGroupUuid);
+                LoginVmg.m_UserGroupUuid = userGroupUuid;
                 ReqObj.m_nResCode = (RES_CODE)nRetVal;
                 // On failure the response goes out at once and the MQ session is not started; on
                 // success the list is reduced to the logged-in gateway so the reply carries the
@@ -87,8 +87,8 @@ namespace DllDataMan
                 m_WebSrvManager.AddWebSession(DEFAULT_SM_KEY);
                 m_WebSrvManager.SetWebServerInfo(DEFAULT_SM_KEY, strIPAddr, nPort);
 
-                nRetVal = m_WebSrvManager.DeviceLogin(LoginDeco, ref uuserGroupUuid);
-                LoginDeco.m_UserGroupUuid = uuserGroupUuid;
+                nRetVal = m_WebSrvManager.DeviceLogin(LoginDeco, ref userGroupUuid);
+                LoginDeco.m_UserGroupUuid = userGroupUuid;
 
                 ReqObj.m_nResCode = (RES_CODE)nRetVal;
                 ReqObj.m_lstData.Clear();
@@ -101,9 +101,9 @@ namespace DllDataMan
                 }
             }
 
-            Guid smKey = FindSMKey(uuserGroupUuid); // 지정된 User Group 으로 Select Unit
+            Guid smKey = FindSMKey(userGroupUuid); // 지정된 User Group 으로 Select Unit
 
-            m_LogInUserGroup = (UserGroup)m_WebSrvManager.SelectUnit(smKey, uuserGroupUuid, typeof(UserGroup));
+            m_LogInUserGroup = (UserGroup)m_WebSrvManager.SelectUnit(smKey, userGroupUuid, typeof(UserGroup));
 
             String strClientIP = "";
             UInt32 nClientPort = 0;
@@ -120,14 +120,14 @@ namespace DllDataMan
 
             m_strClientIP = strClientIP;
 
-            m_LogInUserGroup.Uuid = uuserGroupUuid;
+            m_LogInUserGroup.Uuid = userGroupUuid;
             m_LogInFunc.SetServerInfo(false, strIPAddr, nPort);
 
             m_strSessionID = m_WebSrvManager.GetSeesionID();
 
             // Must follow GetSeesionID and the MQ init, since it binds the web session ID, client
             // IP, device Uuid and user group to the MQ session.
-            m_MQManager.SetSessionID(DEFAULT_SM_ZERO, strClientIP, m_strSessionID, baseobj.Uuid, uuserGroupUuid);
+            m_MQManager.SetSessionID(DEFAULT_SM_ZERO, strClientIP, m_strSessionID, baseobj.Uuid, userGroupUuid);
 
             return OnResponse(ReqObj);
         }
@@ -144,9 +144,9 @@ namespace DllDataMan
 
 
             UInt32 nOpID = 0;
-            BaseObj basedobj = ReqObj.m_lstData[0];
+            BaseObj baseobj = ReqObj.m_lstData[0];
 
-            nRetVal = m_WebSrvManager.DeviceLogout(basedobj);
+            nRetVal = m_WebSrvManager.DeviceLogout(baseobj);
 
             ReqObj.m_nResCode = (RES_CODE)nRetVal;
 
