@@ -42,7 +42,7 @@ namespace DllDataMan
                 // In list mode Uuid is the device id and ParentUuid is ignored.
                 nResponseCode = (int)m_WebServiceStub.GET_SPOT_LIST(Uuid.ToString(), "wall", "", "deep", out WSStubModel);
 
-                if (nResponseCode == 200)
+                if (nResponseCode == (int)HTTP_STATUS_CODE.OK)
                 {
                     if (WSStubModel != null)
                     {
@@ -66,7 +66,7 @@ namespace DllDataMan
                 
                 nResponseCode = (int)m_WebServiceStub.GET_SPOT(ParentUuid.ToString(), Uuid.ToString(), "deep", out WSStubModel);
 
-                if (nResponseCode == 200 && WSStubModel != null)
+                if (nResponseCode == (int)HTTP_STATUS_CODE.OK && WSStubModel != null)
                 {
                     BaseObj Obj = ObjConverter.ConvertStubModelToWallSpot(WSStubModel);
                     lstSpot.Add(Obj);
@@ -80,7 +80,7 @@ namespace DllDataMan
         /// Same rules as GetWallSpotList, except spots are requested as type "tile" and converted
         /// to TileSpot.
         /// </summary>
-        public List<BaseObj> GetTileSpotList(string strType, Guid ParentuUuid, Guid Uuid) 
+        public List<BaseObj> GetTileSpotList(string strType, Guid ParentUuid, Guid Uuid) 
         {
             if (m_WebServerURL == null || m_WebServerURL.Length == 0)
                 return null;
@@ -98,7 +98,7 @@ namespace DllDataMan
 
                 nResponseCode = (int)m_WebServiceStub.GET_SPOT_LIST(Uuid.ToString(), "tile", "", "deep", out WSStubModel);
 
-                if (nResponseCode == 200)
+                if (nResponseCode == (int)HTTP_STATUS_CODE.OK)
                 {
                     if (WSStubModel != null)
                     {
@@ -120,9 +120,9 @@ namespace DllDataMan
                 List<BaseObj> lstSpot = new List<BaseObj>();
                 WebServiceStubDll.SpotStubModel WSStubModel = new WebServiceStubDll.SpotStubModel();
 
-                nResponseCode = (int)m_WebServiceStub.GET_SPOT(ParentuUuid.ToString(), Uuid.ToString(), "deep", out WSStubModel);
+                nResponseCode = (int)m_WebServiceStub.GET_SPOT(ParentUuid.ToString(), Uuid.ToString(), "deep", out WSStubModel);
 
-                if (nResponseCode == 200 && WSStubModel != null)
+                if (nResponseCode == (int)HTTP_STATUS_CODE.OK && WSStubModel != null)
                 {
                     BaseObj Obj = ObjConverter.ConvertStubModelToTileSpot(WSStubModel);
                     lstSpot.Add(Obj);
@@ -148,13 +148,13 @@ namespace DllDataMan
             if (strType == "list")
             {
 
-                List<BaseObj> lstSpot = new List<BaseObj>();
+                List<BaseObj> lstSequence = new List<BaseObj>();
 
                 WebServiceStubDll.SequenceListStubModel WSStubModel = new WebServiceStubDll.SequenceListStubModel();
 
                 nResponseCode = (int)m_WebServiceStub.GET_SEQUENCE_LIST(Uuid.ToString(), "monitor", "", "deep", out WSStubModel);
 
-                if (nResponseCode == 200)
+                if (nResponseCode == (int)HTTP_STATUS_CODE.OK)
                 {
                     if (WSStubModel != null)
                     {
@@ -163,10 +163,10 @@ namespace DllDataMan
                         {
                             foreach (WebServiceStubDll.SequenceStubModel ssmL in WSStubModel.LayoutList)
                             {
-                                CommonLib.Channels.MonitorSequence Spot = ObjConverter.ConvertMonitorLayoutSeq(ssmL);
-                                lstSpot.Add(Spot);
+                                CommonLib.Channels.MonitorSequence Sequence = ObjConverter.ConvertMonitorLayoutSeq(ssmL);
+                                lstSequence.Add(Sequence);
                             }
-                            return lstSpot;
+                            return lstSequence;
                         }
                     }
                 }
@@ -174,16 +174,16 @@ namespace DllDataMan
             }
             else
             {
-                List<BaseObj> lstSpot = new List<BaseObj>();
+                List<BaseObj> lstSequence = new List<BaseObj>();
                 WebServiceStubDll.SequenceStubModel WSStubModel = new WebServiceStubDll.SequenceStubModel();
 
                 nResponseCode = (int)m_WebServiceStub.GET_SEQUENCE(ParentUuid.ToString(), Uuid.ToString(), "deep", out WSStubModel);
 
-                if (nResponseCode == 200 && WSStubModel != null)
+                if (nResponseCode == (int)HTTP_STATUS_CODE.OK && WSStubModel != null)
                 {
                     BaseObj Obj = ObjConverter.ConvertStubModelToMonitorSequence(WSStubModel);
-                    lstSpot.Add(Obj);
-                    return lstSpot;
+                    lstSequence.Add(Obj);
+                    return lstSequence;
                 }
                 return null;
             }
@@ -269,7 +269,7 @@ namespace DllDataMan
             // decoder's own Uuid is replaced by the server's Uuid.
             nResponseCode = CheckRegistration(ref DecoderUuid, CommonLib.CommUtil.GetOIDFromBaseUnit(dec));
 
-            if (nResponseCode == 0 && DecoderUuid != Guid.Empty)
+            if (nResponseCode == AdaptorErrors.ERR_ADAPTOR_SUCCESS && DecoderUuid != Guid.Empty)
             {
                 LogManager.OutputDebugString((int)Log_Const.LOG_INFORMATION, this, string.Format("------------------------------------------------------------"));
                 LogManager.OutputDebugString((int)Log_Const.LOG_INFORMATION, this, string.Format("MESSAGE       : VMD Uuid get from SM OK  {0}...!!!", DecoderUuid));
@@ -308,7 +308,7 @@ namespace DllDataMan
                 uint nSession = 0;
                 nResponseCode = (int)m_WebServiceStub.POST_SESSION(false, DecoderUuid.ToString(),
                                 strDecoderOID, "0", 4098, "127.0.0.1/GetSession", ref nToken, ref nSession, ref ssmS);
-                if (nResponseCode == 200)
+                if (nResponseCode == (int)HTTP_STATUS_CODE.OK)
                 {
                     string ssmURI = "";
                     string userGroup = "";

@@ -116,11 +116,11 @@ namespace DllDataMan
                 {
                     // The server's error body is left in strResponseBuffer so the caller can read
                     // it.
-                    Stream receiveStream1 = ex.Response.GetResponseStream();
-                    StreamReader myStreamReader1 = new StreamReader(receiveStream1);
-                    strResponseBuffer = myStreamReader1.ReadToEnd();
-                    if (receiveStream1 != null) receiveStream1.Close();
-                    if (myStreamReader1 != null) myStreamReader1.Close();
+                    Stream errorStream = ex.Response.GetResponseStream();
+                    StreamReader errorReader = new StreamReader(errorStream);
+                    strResponseBuffer = errorReader.ReadToEnd();
+                    if (errorStream != null) errorStream.Close();
+                    if (errorReader != null) errorReader.Close();
                     
                     // The error body must be JSON with a code field. An empty body, or one without
                     // a code, is NW_ERR_SERVER_INTERNAL; a body that is not JSON throws out of this
@@ -131,9 +131,7 @@ namespace DllDataMan
                     // Only the part after the last dash counts. For example, a code of "ERR-404"
                     // gives 404. A last part that is not a number leaves nErrorCode at 0.
                     string[] sValue = oStubModel.code.Split('-');
-                    int nValue;
-                    int.TryParse(sValue[sValue.Length - 1], out nValue);
-                    nErrorCode = nValue;
+                    int.TryParse(sValue[sValue.Length - 1], out nErrorCode);
                     // Only 401 and 601 are folded into NW_ERR_SERVER_INTERNAL. Every other server
                     // number is returned raw, so callers compare against server numbers as well as
                     // RES_CODE values.

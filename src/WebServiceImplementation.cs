@@ -22,7 +22,7 @@ namespace DllDataMan
         public int UpdaeteAnnouncement(AnnouncementInfo obj)
         {
             byte[] Data = null;
-            string JasonData = null;
+            string JsonData = null;
             int nRes = 0;
             Announcement announcement = new Announcement();
 
@@ -58,14 +58,14 @@ namespace DllDataMan
             }
 
 
-            JasonData = JsonConvert.SerializeObject(announcement);
-            Data = Encoding.UTF8.GetBytes(JasonData);
-            nRes = WebServerRequest_JSON(m_strHttp + m_WebServerURL + ":" + m_nV1Port + "/V1/Domain/Announcement/" + obj.m_nAnnouncementID, ref JasonData, Data, true);
+            JsonData = JsonConvert.SerializeObject(announcement);
+            Data = Encoding.UTF8.GetBytes(JsonData);
+            nRes = WebServerRequest_JSON(m_strHttp + m_WebServerURL + ":" + m_nV1Port + "/V1/Domain/Announcement/" + obj.m_nAnnouncementID, ref JsonData, Data, true);
             // Transport success alone is not enough; the response body still decides the result
             // through GetResult. A transport failure returns the raw request code instead of an
             // adaptor error.
             if (nRes == 0)
-                return GetResult(JasonData);
+                return GetResult(JsonData);
             return nRes;
 
         }
@@ -90,17 +90,17 @@ namespace DllDataMan
         public List<BaseObj> SelectDeviceListByUID(List<Guid> ltUID, bool bExternal)
         {
             List<BaseObj> objs = new List<BaseObj>();
-            List<ComponentStubModel> m_stubs = new List<ComponentStubModel>();
-            int err = (int)m_WebServiceStub.GET_DEVICE_BY_UIDLIST(ltUID, out m_stubs);
+            List<ComponentStubModel> deviceStubs = new List<ComponentStubModel>();
+            int err = (int)m_WebServiceStub.GET_DEVICE_BY_UIDLIST(ltUID, out deviceStubs);
 
             // A failed device request gives an empty list, not null. So callers cannot tell a
             // failure from no devices.
-            if (err == (int)HTTP_STATUS_CODE.OK && m_stubs != null)
+            if (err == (int)HTTP_STATUS_CODE.OK && deviceStubs != null)
             {
-                foreach (ComponentStubModel m_stub in m_stubs)
+                foreach (ComponentStubModel deviceStub in deviceStubs)
                 {
                     //external case.
-                    Recorder recorder = ObjConverter.ConvertRecorder(m_stub);
+                    Recorder recorder = ObjConverter.ConvertRecorder(deviceStub);
                     // Extension recorders are relabelled as external network decoders before being
                     // added, so callers see them with that type and status.
                     if (recorder.Extension)
@@ -121,31 +121,31 @@ namespace DllDataMan
                     HTTP_STATUS_CODE code = m_WebServiceStub.GET_CHANNELV2_LIST(recorder.Uuid.ToString(), out channel_stubs);
                     if (code == HTTP_STATUS_CODE.OK)
                     {
-                        foreach (ChannelStubModel m_channel_stub in channel_stubs)
+                        foreach (ChannelStubModel channelStub in channel_stubs)
                         {
                             // Only camera, sensor, relay and POS channels are converted. Channels
                             // of any other type are skipped.
-                            if (m_channel_stub.type == (long)EntityType.Camera)
+                            if (channelStub.type == (long)EntityType.Camera)
                             {
-                                channel = ObjConverter.convertCamera(m_channel_stub);
+                                channel = ObjConverter.convertCamera(channelStub);
                                 channel.ParentUuid = recorder.Uuid;
                                 objs_channel.Add(channel);
                             }
-                            else if (m_channel_stub.type == (long)EntityType.Sensor)
+                            else if (channelStub.type == (long)EntityType.Sensor)
                             {
-                                channel = ObjConverter.convertSensor(m_channel_stub);
+                                channel = ObjConverter.convertSensor(channelStub);
                                 channel.ParentUuid = recorder.Uuid;
                                 objs_channel.Add(channel);
                             }
-                            else if (m_channel_stub.type == (long)EntityType.Relay)
+                            else if (channelStub.type == (long)EntityType.Relay)
                             {
-                                channel = ObjConverter.convertRelay(m_channel_stub);
+                                channel = ObjConverter.convertRelay(channelStub);
                                 channel.ParentUuid = recorder.Uuid;
                                 objs_channel.Add(channel);
                             }
-                            else if (m_channel_stub.type == (long)EntityType.Pos)
+                            else if (channelStub.type == (long)EntityType.Pos)
                             {
-                                channel = ObjConverter.convertEpos(m_channel_stub);
+                                channel = ObjConverter.convertEpos(channelStub);
                                 channel.ParentUuid = recorder.Uuid;
                                 objs_channel.Add(channel);
                             }
@@ -222,7 +222,7 @@ namespace DllDataMan
         {
 
             HTTP_STATUS_CODE err = HTTP_STATUS_CODE.OK;
-            EventTypeListStubModel _stubSend = ObjConverter.convert((EventInfo)Obj);
+            EventTypeListStubModel _stubSend = ObjConverter.convert(Obj);
 
 
             EventTypeListStubModel _stubReceive = new EventTypeListStubModel();
@@ -247,8 +247,7 @@ namespace DllDataMan
             err = m_WebServiceStub.GET_EVENT_TYPE_LIST(out stub);
             if (err == HTTP_STATUS_CODE.OK)
             {
-                List<EventInfo> lstEventInfo = ObjConverter.ConvertEventInfoList(stub);
-                return lstEventInfo;
+                return ObjConverter.ConvertEventInfoList(stub);
             }
             else
                 return null;
@@ -261,8 +260,7 @@ namespace DllDataMan
             err = m_WebServiceStub.GET_EVENT_TYPE(nLogUID, out stub);
             if (err == HTTP_STATUS_CODE.OK)
             {
-                List<EventInfo> lstEventInfo = ObjConverter.ConvertEventInfoList(stub);
-                return lstEventInfo;
+                return ObjConverter.ConvertEventInfoList(stub);
             }
             else
                 return null;
@@ -356,12 +354,10 @@ namespace DllDataMan
 
             // The body is a fixed placeholder string. The option itself travels in the query
             // string.
-            string JasonData = "SSL";
-            byte[] Data = Encoding.UTF8.GetBytes(JasonData);
+            string JsonBody = "SSL";
+            byte[] Data = Encoding.UTF8.GetBytes(JsonBody);
             string strRes = null;
-            int err = 0;
-            err = WebServerRequest_SSLOption(strCmd, ref strRes, Data, true);
-            return (uint)err;
+            return (uint)WebServerRequest_SSLOption(strCmd, ref strRes, Data, true);
         }
 
         #endregion
@@ -392,8 +388,8 @@ namespace DllDataMan
         {
             byte[] Data = null;
             MediaGatewayMappingStubModel mediaGatewayMapping = ObjConverter.ConvertMediaGatewayMapping(changeMediagatewayInfo);
-            string JasonData = JsonConvert.SerializeObject(mediaGatewayMapping);
-            Data = Encoding.UTF8.GetBytes(JasonData);
+            string JsonBody = JsonConvert.SerializeObject(mediaGatewayMapping);
+            Data = Encoding.UTF8.GetBytes(JsonBody);
             string JsonData = null;
             int nRes = 0;
 
@@ -417,7 +413,7 @@ namespace DllDataMan
 
         public int UpdateCameraMask(CameraMask cameraMaskInfo)
         {
-            List<string> maskRlast = new List<string>();
+            List<string> maskList = new List<string>();
             if (cameraMaskInfo.m_ltMask != null)
             {
                 foreach (MaskRect mask in cameraMaskInfo.m_ltMask)
@@ -430,13 +426,13 @@ namespace DllDataMan
                     string strmask = string.Format(maskInfo, new object[]{ mask.m_lstPoints[0].X, mask.m_lstPoints[0].Y, mask.m_lstPoints[1].X, mask.m_lstPoints[1].Y, mask.m_lstPoints[2].X,
                         mask.m_lstPoints[2].Y, mask.m_lstPoints[3].X, mask.m_lstPoints[3].Y,mask.sizeOrg.Height,mask.sizeOrg.Width });
 
-                    maskRlast.Add(strmask);
+                    maskList.Add(strmask);
                 }
             }
             // A null mask list still sends an empty JSON array "[]". That replaces the stored
             // masks with none.
-            string JasonData = JsonConvert.SerializeObject(maskRlast);
-            byte[] Data = Encoding.UTF8.GetBytes(JasonData);
+            string JsonBody = JsonConvert.SerializeObject(maskList);
+            byte[] Data = Encoding.UTF8.GetBytes(JsonBody);
             string JsonData = null;
             int nRes = 0;
 
@@ -457,38 +453,38 @@ namespace DllDataMan
 
             // A failed request returns early above, so JsonData is only parsed on success. A body
             // that is not a JSON string array makes DeserializeObject throw.
-            List<string> maskRlast = JsonConvert.DeserializeObject <List<string>>(JsonData);
+            List<string> maskList = JsonConvert.DeserializeObject <List<string>>(JsonData);
             // The existing masks are cleared only after a successful request. On a network error,
             // the caller's list is left untouched.
             cameraMaskInfo.m_ltMask.Clear();
 
-            foreach (string maskLast in maskRlast)
+            foreach (string maskString in maskList)
             {
                 MaskRect maskTemp = new MaskRect();
-                string[] vd = maskLast.Split('*');
+                string[] fields = maskString.Split('*');
                 
 
                 // Each mask string must carry at least ten '*'-separated fields: four X/Y point
                 // pairs, then height, then width. Shorter entries are dropped without any error.
                 // Any non-numeric field makes int.Parse throw out of this method.
-                if (vd != null && vd.Length > 9)
+                if (fields != null && fields.Length > 9)
                 {
-                    Point point0 = new Point(int.Parse(vd[0]), int.Parse(vd[1]));
+                    Point point0 = new Point(int.Parse(fields[0]), int.Parse(fields[1]));
                     maskTemp.m_lstPoints.Add(point0);
 
-                    Point point1 = new Point(int.Parse(vd[2]), int.Parse(vd[3]));
+                    Point point1 = new Point(int.Parse(fields[2]), int.Parse(fields[3]));
                     maskTemp.m_lstPoints.Add(point1);
 
-                    Point point2 = new Point(int.Parse(vd[4]), int.Parse(vd[5]));
+                    Point point2 = new Point(int.Parse(fields[4]), int.Parse(fields[5]));
                     maskTemp.m_lstPoints.Add(point2);
 
-                    Point point3 = new Point(int.Parse(vd[6]), int.Parse(vd[7]));
+                    Point point3 = new Point(int.Parse(fields[6]), int.Parse(fields[7]));
                     maskTemp.m_lstPoints.Add(point3);
 
                     // The field order matches UpdateCameraMask: index 8 is height and index 9 is
                     // width. Swapping either side alone would transpose the stored size.
-                    maskTemp.sizeOrg.Height = int.Parse(vd[8]);
-                    maskTemp.sizeOrg.Width = int.Parse(vd[9]);
+                    maskTemp.sizeOrg.Height = int.Parse(fields[8]);
+                    maskTemp.sizeOrg.Width = int.Parse(fields[9]);
                     cameraMaskInfo.m_ltMask.Add(maskTemp);
                 }
             }
@@ -528,7 +524,7 @@ namespace DllDataMan
             int err = 0;
             try
             {
-                uint nAccount = 0;
+                uint nLogInFailCnt = 0;
                 // The length limits are checked before any network call. 4096 means the ID is
                 // longer than 64 characters, and 4097 means the password is longer than 32. These
                 // codes are distinct from the adaptor error codes. A null ID or password throws
@@ -543,16 +539,16 @@ namespace DllDataMan
                 }
 
                 // No body is sent here; the credentials are not placed in this payload.
-                byte[] strJson = null;
+                byte[] btBody = null;
 
                 string retJsonData = "";
-                err = WebServerLogInRequest(m_strHttp + m_WebServerURL + ":" + m_nV1Port + "/V1/Session/approval", ref retJsonData, strJson, false, ref nAccount);
+                err = WebServerLogInRequest(m_strHttp + m_WebServerURL + ":" + m_nV1Port + "/V1/Session/approval", ref retJsonData, btBody, false, ref nLogInFailCnt);
             }
             catch (Exception ex)
             {
                 // Any exception, including a null field on loginInfo, is logged and mapped to a
                 // network error rather than propagated.
-                LogManager.OutputDebugString(1, this, String.Format("[CONSOLE]{0}  : {1} ", "LogInRequest function exception", ex.Message), SUB_LOG_TYPE.ADAPTOR_LOG);
+                LogManager.OutputDebugString(LogManager.MT_ERROR, this, String.Format("[CONSOLE]{0}  : {1} ", "LogInRequest function exception", ex.Message), SUB_LOG_TYPE.ADAPTOR_LOG);
                 return AdaptorErrors.ERR_ADAPTOR_NETWORK_ERROR;
             }
             return err;
@@ -759,8 +755,8 @@ namespace DllDataMan
                 {
                     foreach (WallLayoutStubModel stub in stubList.LayoutList)
                     {
-                        WallLayout _videoWall = ObjConverter.ConvertWallLayout(stub);
-                        objs.Add(_videoWall);
+                        WallLayout wallLayout = ObjConverter.ConvertWallLayout(stub);
+                        objs.Add(wallLayout);
                     }
 
                     return objs;
@@ -770,15 +766,15 @@ namespace DllDataMan
             }
             else if (strType == "total" || strType == "single")
             {
-                List<BaseObj> videowall = new List<BaseObj>();
+                List<BaseObj> wallLayouts = new List<BaseObj>();
 
                 WallLayoutStubModel stub = new WallLayoutStubModel();
                 nRes = (int)m_WebServiceStub.GET_WALL_LAYOUT(ParentUuid.ToString(), Uuid.ToString(), "deep", out stub);
                 if (nRes == (int)HTTP_STATUS_CODE.OK && stub != null)
                 {
-                    BaseObj videowall_stubmodel = ObjConverter.ConvertStubModelToWallLayout(stub);
-                    videowall.Add(videowall_stubmodel);
-                    return videowall;
+                    BaseObj wallLayout = ObjConverter.ConvertStubModelToWallLayout(stub);
+                    wallLayouts.Add(wallLayout);
+                    return wallLayouts;
                 }
                 else
                     return null;
@@ -851,8 +847,8 @@ namespace DllDataMan
                 {
                     foreach (SpotStubModel stub in stubList.SpotList)
                     {
-                        MonitorSpot wallSequence = ObjConverter.ConvertMonitorSpot(stub);
-                        objs.Add(wallSequence);
+                        MonitorSpot monitorSpot = ObjConverter.ConvertMonitorSpot(stub);
+                        objs.Add(monitorSpot);
                     }
 
                     return objs;
@@ -862,14 +858,14 @@ namespace DllDataMan
             }
             else if (strType == "total" || strType == "single")
             {
-                List<BaseObj> MonitorSpot = new List<BaseObj>();
+                List<BaseObj> monitorSpots = new List<BaseObj>();
                 SpotStubModel stub = new SpotStubModel();
                 nRes = (int)m_WebServiceStub.GET_SPOT(ParentUuid.ToString(), Uuid.ToString(), "deep", out stub);
                 if (nRes == (int)HTTP_STATUS_CODE.OK && stub != null)
                 {
                     BaseObj MonitorSpot_stubmodel = ObjConverter.ConvertStubModelToMonitorSpot(stub);
-                    MonitorSpot.Add(MonitorSpot_stubmodel);
-                    return MonitorSpot;
+                    monitorSpots.Add(MonitorSpot_stubmodel);
+                    return monitorSpots;
                 }
                 else
                     return null;
