@@ -3,7 +3,7 @@ using System;
 namespace DllDataMan
 {
     /// <summary>
-    /// Parameters a and b are passed through unnamed; nErrorCode carries the call's outcome.
+    /// nFuncNo (0 export, 1 import) and nProgress are passed through; nErrorCode carries the call's outcome.
     /// </summary>
-    public delegate void Dele_WebServCallBack(int a, UInt32 b, int nErrorCode);
+    public delegate void Dele_WebServCallBack(int nFuncNo, UInt32 nProgress, int nErrorCode);
 }

@@ -303,7 +303,7 @@ namespace DllDataMan
 
         private static int ToResCode(int nResult)
         {
-            if (nResult == 0 || nResult == (int)RES_CODE.SUCCESS)
+            if (nResult == (int)RES_CODE.SUCCESS)
                 return (int)RES_CODE.RES_CODE_SUCCESS;
             // HTTP 401/403: the server refused the id or the password; the lock warning is a
             // refused password with the account not locked yet.

@@ -32,7 +32,6 @@ namespace DllDataMan
         public string m_strSessionVal = "";
         public string m_strAuthorizationUserName = "";
         public string m_strAuthorizationUserPassword = "";
-        public int m_nStatus;
 
         private Guid m_nSMKey;
         private Dele_WebServCallBack m_fnCallBack;
@@ -231,10 +230,7 @@ namespace DllDataMan
             body["confirm_password"] = strConfirmPassword;
 
             string strRes = "";
-            int nRes = WebServerPwdChangeRequest(Url("/V1/Password"), ref strRes, Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(body)), true);
-            if (nRes == (int)RES_CODE.SUCCESS)
-                return 0;
-            return nRes;
+            return WebServerPwdChangeRequest(Url("/V1/Password"), ref strRes, Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(body)), true);
         }
 
         #endregion
@@ -474,8 +470,7 @@ namespace DllDataMan
             int nRes = SendJson("/v2/components/" + uid + "/ddns/" + ddns_type, ddns, true, ref strRes);
             if (nRes != 0)
                 return nRes;
-            DDNSStubModel answer = ObjConverter.FromJson<DDNSStubModel>(strRes);
-            response = answer ?? ddns;
+            response = ObjConverter.FromJson<DDNSStubModel>(strRes) ?? ddns;
             return (int)HTTP_STATUS_CODE.OK;
         }
 
@@ -878,10 +873,10 @@ namespace DllDataMan
 
         #region PTZ, presets, light
 
-        public List<PtzCtrl.ListItem> SelectCameraPreset(Guid nPrarentUID, Guid nUID)
+        public List<PtzCtrl.ListItem> SelectCameraPreset(Guid nParentUID, Guid nUID)
         {
             string strJson;
-            if (GetJson(PresetRoute(nPrarentUID, nUID), out strJson) != 0)
+            if (GetJson(PresetRoute(nParentUID, nUID), out strJson) != 0)
                 return null;
             return ObjConverter.FromJson<List<PtzCtrl.ListItem>>(strJson);
         }
@@ -1151,7 +1146,7 @@ namespace DllDataMan
             if (lstInfo != null)
             {
                 foreach (AnnouncementInfo info in lstInfo)
-                    nMax = Math.Max(nMax, Convert.ToInt64(info.m_nAnnouncementID));
+                    nMax = Math.Max(nMax, info.m_nAnnouncementID);
             }
             ObjConverter.SetAnnouncementID(obj, nMax + 1);
             return UpdaeteAnnouncement(obj);
@@ -1187,7 +1182,7 @@ namespace DllDataMan
                 }
                 catch (Exception ex)
                 {
-                    LogManager.OutputDebugString((int)Log_Const.LOG_INFORMATION, this, "[EXCEPTION] DBExportExcute : " + ex.Message, SUB_LOG_TYPE.LOG_TYPE_NETWORK);
+                    LogManager.OutputDebugString(Log_Const.LOG_INFORMATION, this, "[EXCEPTION] DBExportExcute : " + ex.Message, SUB_LOG_TYPE.LOG_TYPE_NETWORK);
                     nRes = AdaptorErrors.ERR_ADAPTOR_NETWORK_ERROR;
                 }
             }
@@ -1209,7 +1204,7 @@ namespace DllDataMan
             }
             catch (Exception ex)
             {
-                LogManager.OutputDebugString((int)Log_Const.LOG_INFORMATION, this, "[EXCEPTION] DBImportExcute : " + ex.Message, SUB_LOG_TYPE.LOG_TYPE_NETWORK);
+                LogManager.OutputDebugString(Log_Const.LOG_INFORMATION, this, "[EXCEPTION] DBImportExcute : " + ex.Message, SUB_LOG_TYPE.LOG_TYPE_NETWORK);
                 CallBack(1, 0, (int)RES_CODE.ERR_MEMORY_ALLOCATION_FAILED);
                 return (int)RES_CODE.ERR_MEMORY_ALLOCATION_FAILED;
             }
@@ -1231,10 +1226,10 @@ namespace DllDataMan
         /// <summary>
         /// Uploads the local file strFilePath (the callers pass the whole path) under the name
         /// strFileName (its own name when empty): PUT /V1/File/{type}/{index} {"FileName", "Data"
-        /// (base64)}. A file without an index gets a new one, written to nFileIndex and registered
+        /// (base64)}. A file without an index gets a new one, written to strFileIndex and registered
         /// under the file name (/V1/File/index/{name}).
         /// </summary>
-        public int FileUpload(string strFilePath, string strFileName, FILE_TYPE nFileType, ref string nFileIndex, string queryString)
+        public int FileUpload(string strFilePath, string strFileName, FILE_TYPE nFileType, ref string strFileIndex, string queryString)
         {
             string strPath = LocalPath(strFilePath);
             FileRecord record = new FileRecord();
@@ -1245,17 +1240,17 @@ namespace DllDataMan
             }
             catch (Exception ex)
             {
-                LogManager.OutputDebugString((int)Log_Const.LOG_INFORMATION, this, "[EXCEPTION] FileUpload : " + ex.Message, SUB_LOG_TYPE.LOG_TYPE_NETWORK);
+                LogManager.OutputDebugString(Log_Const.LOG_INFORMATION, this, "[EXCEPTION] FileUpload : " + ex.Message, SUB_LOG_TYPE.LOG_TYPE_NETWORK);
                 return (int)RES_CODE.ERR_MEMORY_ALLOCATION_FAILED;
             }
 
-            if (string.IsNullOrEmpty(nFileIndex))
-                nFileIndex = ((int)((DateTime.UtcNow.Ticks / TimeSpan.TicksPerMillisecond) % int.MaxValue)).ToString();
+            if (string.IsNullOrEmpty(strFileIndex))
+                strFileIndex = ((int)((DateTime.UtcNow.Ticks / TimeSpan.TicksPerMillisecond) % int.MaxValue)).ToString();
 
             string strRes = null;
-            int nRes = WebServerRequest(Url("/V1/File/" + nFileType + "/" + nFileIndex + (queryString ?? "")), ref strRes, ToBytes(record), true);
+            int nRes = WebServerRequest(Url("/V1/File/" + nFileType + "/" + strFileIndex + (queryString ?? "")), ref strRes, ToBytes(record), true);
             if (nRes == 0)
-                nRes = WebServerRequest(Url("/V1/File/index/" + Uri.EscapeDataString(record.FileName)), ref strRes, Encoding.UTF8.GetBytes(nFileIndex), true);
+                nRes = WebServerRequest(Url("/V1/File/index/" + Uri.EscapeDataString(record.FileName)), ref strRes, Encoding.UTF8.GetBytes(strFileIndex), true);
             return nRes;
         }
 
@@ -1264,9 +1259,9 @@ namespace DllDataMan
         /// registered for the file name) and writes it to the local path strFilePath (the callers
         /// pass the whole path). 0 on success.
         /// </summary>
-        public int FileDownload(string strFilePath, string strFileName, FILE_TYPE nFileType, string nFileIndex)
+        public int FileDownload(string strFilePath, string strFileName, FILE_TYPE nFileType, string strFileIndex)
         {
-            string strKey = nFileIndex;
+            string strKey = strFileIndex;
             if (string.IsNullOrEmpty(strKey))
             {
                 string strName = string.IsNullOrEmpty(strFileName) ? Path.GetFileName(strFilePath) : strFileName;
@@ -1291,7 +1286,7 @@ namespace DllDataMan
             }
             catch (Exception ex)
             {
-                LogManager.OutputDebugString((int)Log_Const.LOG_INFORMATION, this, "[EXCEPTION] FileDownload : " + ex.Message, SUB_LOG_TYPE.LOG_TYPE_NETWORK);
+                LogManager.OutputDebugString(Log_Const.LOG_INFORMATION, this, "[EXCEPTION] FileDownload : " + ex.Message, SUB_LOG_TYPE.LOG_TYPE_NETWORK);
                 return (int)RES_CODE.ERR_MEMORY_ALLOCATION_FAILED;
             }
             return 0;
@@ -1375,8 +1370,7 @@ namespace DllDataMan
             body["component"] = Obj.Uuid.ToString();
             body["server"] = m_nSMKey.ToString();
             string strRes = null;
-            int nRes = WebServerRequest(Url("/v2/components/" + Obj.Uuid + "/mapping"), ref strRes, ToBytes(body), true);
-            return nRes;
+            return WebServerRequest(Url("/v2/components/" + Obj.Uuid + "/mapping"), ref strRes, ToBytes(body), true);
         }
 
         #endregion

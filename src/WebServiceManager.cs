@@ -73,10 +73,9 @@ namespace DllDataMan
         /// list the indexer throws ArgumentOutOfRangeException, and an unknown key among several
         /// servers resolves to index 0.
         /// </summary>
-        public void SetWebSessionInfo(Guid nSMSMKey, Dele_WebServCallBack d, MQManager stwMan, string strName, string strSessionID, string strUserName, string strPassword, Guid nUserGroupUID, Guid nUserUID)
+        public void SetWebSessionInfo(Guid nSMKey, Dele_WebServCallBack d, MQManager stwMan, string strName, string strSessionID, string strUserName, string strPassword, Guid nUserGroupUID, Guid nUserUID)
         {
-            int nIndex = 0;
-            nIndex = GetWebSessionIndex(nSMSMKey);
+            int nIndex = GetWebSessionIndex(nSMKey);
 
             // Despite the name, this hands the callback to the connection; it does not read one
             // back.
@@ -98,8 +97,7 @@ namespace DllDataMan
 
             for (int i = 0; i < ltSMServerInfo.Count; i++)
             {
-                bool bTemp = ltSMServerInfo[i].IsSMKey(nSMKey);
-                if (bTemp == true) return true;
+                if (ltSMServerInfo[i].IsSMKey(nSMKey) == true) return true;
             }
             return false;
         }
@@ -109,18 +107,18 @@ namespace DllDataMan
         /// so calling this again never replaces or resets the existing connection or its session
         /// state.
         /// </summary>
-        public void AddWebSession(Guid nSMSMKey)
+        public void AddWebSession(Guid nSMKey)
         {
-            if (IsExistWebSession(nSMSMKey) == false)
+            if (IsExistWebSession(nSMKey) == false)
             {
                 // The connection is appended before the info entry so that Count - 1 below is the
                 // index this new connection just took. For example, with two connections already
                 // present, the new one lands at index 2 and the info entry records 2.
-                ltWebserviceImpl.Add(new WebServiceImplementation(nSMSMKey));
+                ltWebserviceImpl.Add(new WebServiceImplementation(nSMKey));
 
                 // The stored index mirrors the list position. Nothing removes a single entry, so
                 // the two lists grow in step and stay aligned until Release clears both of them.
-                SMServerInfo newItem = new SMServerInfo((UInt32)(ltWebserviceImpl.Count - 1), nSMSMKey);
+                SMServerInfo newItem = new SMServerInfo((UInt32)(ltWebserviceImpl.Count - 1), nSMKey);
                 ltSMServerInfo.Add(newItem);
             }
         }
@@ -144,8 +142,7 @@ namespace DllDataMan
             // appending to both lists together.
             for (int i = 0; i < ltSMServerInfo.Count; i++)
             {
-                bool bTemp = ltSMServerInfo[i].IsSMKey(nSMKey);
-                if (bTemp == true) 
+                if (ltSMServerInfo[i].IsSMKey(nSMKey) == true) 
                 {
                     nIndex = i;
                     break;
@@ -547,17 +544,14 @@ namespace DllDataMan
         /// </summary>
         public string HealthCheckInfo(Guid nSMKey, string HealthCheckType)
         {
-            string strResult = "";
-            if (ltWebserviceImpl.Count == 0) return strResult;
+            if (ltWebserviceImpl.Count == 0) return "";
             int nIndex = GetWebSessionIndex(nSMKey);
-            strResult = ltWebserviceImpl[nIndex].HealthCheckInfo(HealthCheckType);
-            return strResult;
+            return ltWebserviceImpl[nIndex].HealthCheckInfo(HealthCheckType);
         }
 
         public string GetRaidStorageInfo()
         {
-            string str = ltWebserviceImpl[CommonLib.DEF_VALUE.LOGIN_MASTER_SESSION].GetRaidStorageInfo();
-            return str;
+            return ltWebserviceImpl[CommonLib.DEF_VALUE.LOGIN_MASTER_SESSION].GetRaidStorageInfo();
         }
 
         public List<BaseObj> SelectSiteList(Guid nSMKey)
@@ -626,9 +620,9 @@ namespace DllDataMan
             return ltWebserviceImpl[nIndex].SelectDeviceListInfo(nUID);
         }
 
-        public List<CommonLib.Control.PtzCtrl.ListItem> SelectCameraPreset(Guid nPrarentUID, Guid nUID)
+        public List<CommonLib.Control.PtzCtrl.ListItem> SelectCameraPreset(Guid nParentUID, Guid nUID)
         {
-            return ltWebserviceImpl[CommonLib.DEF_VALUE.LOGIN_MASTER_SESSION].SelectCameraPreset(nPrarentUID, nUID);
+            return ltWebserviceImpl[CommonLib.DEF_VALUE.LOGIN_MASTER_SESSION].SelectCameraPreset(nParentUID, nUID);
         }
 
         public int UpdateUnit(BaseObj Obj)
