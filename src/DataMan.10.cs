@@ -222,7 +222,7 @@ namespace DllDataMan
 
                     /// Session ID 조회
                     m_LogInFunc.SetServerInfo(false, strOAMSIP, SSLStatus == 1 ? nSSLPort : nOAMSPort);
-                    m_strSessionID = m_WebSrvManager.GetSeesionID();
+                    m_strSessionID = m_WebSrvManager.GetSessionID();
                     m_MQManager.SetSessionID(DEFAULT_SM_ZERO, strClientIP, m_strSessionID, m_VMDInfo.Uuid, nLoginUserGroupUID);
                     // This moves the MQ session from the temporary key to the default key. It must
                     // come after SetSessionID, which still addresses DEFAULT_SM_ZERO.
@@ -362,7 +362,7 @@ namespace DllDataMan
                     m_WebSrvManager.SelectMgmt(DEFAULT_SM_KEY, ref pOutMgmt, ref pOutClientConfig, ref pOutGISServerInfo);
 
                     /// Session ID 조회
-                    m_strSessionID = m_WebSrvManager.GetSeesionID();
+                    m_strSessionID = m_WebSrvManager.GetSessionID();
                     m_MQManager.SetSessionID(DEFAULT_SM_ZERO, strClientIP, m_strSessionID, m_VMDInfo.Uuid, nLoginUserGroupUID);
                     m_MQManager.ChangeSMKey(DEFAULT_SM_ZERO, DEFAULT_SM_KEY);
                     m_LogInVMDUuid = m_VMDInfo.Uuid;

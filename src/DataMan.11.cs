@@ -43,7 +43,7 @@ namespace DllDataMan
             #endregion
 
             #region Login Session 관련 추가 - Conn Proxy Session Map에 추가하고 - Session Function에 Register 날림
-            m_strSessionID = m_LogInFunc.GetSeesionID();
+            m_strSessionID = m_LogInFunc.GetSessionID();
             String strLogInSessionName = m_LogInFunc.GetSessionName();
 
             // The session entry must exist under DEFAULT_SM_KEY before the session, server and SSL

@@ -123,9 +123,9 @@ namespace DllDataMan
             m_LogInUserGroup.Uuid = userGroupUuid;
             m_LogInFunc.SetServerInfo(false, strIPAddr, nPort);
 
-            m_strSessionID = m_WebSrvManager.GetSeesionID();
+            m_strSessionID = m_WebSrvManager.GetSessionID();
 
-            // Must follow GetSeesionID and the MQ init, since it binds the web session ID, client
+            // Must follow GetSessionID and the MQ init, since it binds the web session ID, client
             // IP, device Uuid and user group to the MQ session.
             m_MQManager.SetSessionID(DEFAULT_SM_ZERO, strClientIP, m_strSessionID, baseobj.Uuid, userGroupUuid);
 

@@ -550,7 +550,7 @@ namespace DllDataMan
                 LogQueryObj.m_tEnd = LogQueryObj.m_tEnd.ToUniversalTime();
             }
 
-            nRes = m_WebSrvManager.LogQueryExcute(LogQueryObj.m_nSMKey, ref LogQueryObj);
+            nRes = m_WebSrvManager.LogQueryExecute(LogQueryObj.m_nSMKey, ref LogQueryObj);
             ReqObj.m_nResCode = (RES_CODE)nRes;
             return ReqObj;
         }

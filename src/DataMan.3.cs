@@ -229,7 +229,7 @@ namespace DllDataMan
                     eo.m_nResCode = RES_CODE.RES_CODE_ACCOUNT_LOCKED;
                     return OnEvent(eo);
                 }
-                m_strSessionID = m_LogInFunc.GetSeesionID();
+                m_strSessionID = m_LogInFunc.GetSessionID();
                 m_strPlainPassword = m_LogInFunc.m_strPlainPassword;
                 string strSessionName = m_LogInFunc.GetSessionName();
                 m_WebSrvManager.SetSessionInfo(m_LogInUser.m_nLogInSMKey, strSessionName, m_strSessionID);
@@ -301,12 +301,12 @@ namespace DllDataMan
 
                 m_nLogInUserUID = m_LogInUser.Uuid;
 
-                m_strUserUID = m_nLogInUserUID;
-                m_strLoginUserGroupUID = m_LogInUserGroup.Uuid;
+                m_UserUID = m_nLogInUserUID;
+                m_LoginUserGroupUID = m_LogInUserGroup.Uuid;
                 //IP, 사용자ID, 비번, 이름
                 ADD_SMSessions();
 
-                m_MQManager.PostLogin(m_LogInUser.m_nLogInSMKey, m_strUserUID, m_strLoginUserGroupUID, m_strGroupLevel);
+                m_MQManager.PostLogin(m_LogInUser.m_nLogInSMKey, m_UserUID, m_LoginUserGroupUID, m_strGroupLevel);
                 // Heartbeat 정보 갱신
                 SetHeartBeatInfo();
 
@@ -340,7 +340,7 @@ namespace DllDataMan
                     return INVALID_SERVER;
                 }
 
-                string strSessionID = smLogInFunc.GetSeesionID();
+                string strSessionID = smLogInFunc.GetSessionID();
                 string strSessionName = smLogInFunc.GetSessionName();
                 User smUser = new User(Guid.Empty, Guid.Empty);
                 smUser = smLogInFunc.m_LogInUser.Copy();
@@ -522,12 +522,12 @@ namespace DllDataMan
                 ReqObj.m_nParam = m_LogInFunc.m_SelectedViewer;
 
                 m_nLogInUserUID = m_LogInUser.Uuid;
-                m_strUserUID = m_nLogInUserUID;
-                m_strLoginUserGroupUID = m_LogInUserGroup.Uuid;
+                m_UserUID = m_nLogInUserUID;
+                m_LoginUserGroupUID = m_LogInUserGroup.Uuid;
                 m_strGroupLevel = "";
                 //IP, 사용자ID, 비번, 이름
                 ADD_SMSessions();
-                m_MQManager.PostLogin(m_LogInUser.m_nLogInSMKey, m_strUserUID, m_strLoginUserGroupUID, m_strGroupLevel);
+                m_MQManager.PostLogin(m_LogInUser.m_nLogInSMKey, m_UserUID, m_LoginUserGroupUID, m_strGroupLevel);
 
                 // Heartbeat 정보 갱신
                 SetHeartBeatInfo();
@@ -604,13 +604,13 @@ namespace DllDataMan
 
                 ReqObj.m_nParam = m_LogInFunc.m_SelectedViewer;
                 m_nLogInUserUID = m_LogInUser.Uuid;
-                m_strUserUID = m_nLogInUserUID;
-                m_strLoginUserGroupUID = m_LogInUserGroup.Uuid;
+                m_UserUID = m_nLogInUserUID;
+                m_LoginUserGroupUID = m_LogInUserGroup.Uuid;
                 m_strGroupLevel = "";
                 //IP, 사용자ID, 비번, 이름
                 ADD_SMSessions();
 
-                m_MQManager.PostLogin(m_LogInUser.m_nLogInSMKey, m_strUserUID, m_strLoginUserGroupUID, m_strGroupLevel);
+                m_MQManager.PostLogin(m_LogInUser.m_nLogInSMKey, m_UserUID, m_LoginUserGroupUID, m_strGroupLevel);
                 SetHeartBeatInfo();
             }
 

@@ -340,7 +340,7 @@ namespace DllDataMan
 					{
 						if (baseObj.GetType() == typeof(FederationSiteInfo))
 						{
-							int resCode2 = this.m_WebSrvManager.MannualSyncFederatedSite(baseObj);
+							int resCode2 = this.m_WebSrvManager.ManualSyncFederatedSite(baseObj);
 							ReqObj.m_nResCode = (RES_CODE)resCode2;
 						}
 					}

@@ -73,7 +73,7 @@ namespace DllDataMan
 
             CfgImport cfginfo = (CfgImport)ReqObj.m_lstData[0];
             
-            ReqObj.m_nResCode = (RES_CODE)m_WebSrvManager.DBImportExcute(cfginfo.m_strFileName);
+            ReqObj.m_nResCode = (RES_CODE)m_WebSrvManager.DBImportExecute(cfginfo.m_strFileName);
                        
             return OnResponseEx(ReqObj);
         }
@@ -86,7 +86,7 @@ namespace DllDataMan
 
             CfgExport cfginfo = (CfgExport)ReqObj.m_lstData[0];
             
-            ReqObj.m_nResCode = (RES_CODE)m_WebSrvManager.DBExportExcute(cfginfo.m_strFileName);
+            ReqObj.m_nResCode = (RES_CODE)m_WebSrvManager.DBExportExecute(cfginfo.m_strFileName);
             
             return OnResponseEx(ReqObj);
         }
@@ -531,7 +531,7 @@ namespace DllDataMan
             AnnouncementInfo announceInfo = (AnnouncementInfo)ReqObj.m_lstData[0];
             Guid nLoginUUID = m_LogInUser.m_nLogInSMKey;
             
-            int nRes = m_WebSrvManager.UpdaeteAnnouncement(nLoginUUID, announceInfo);
+            int nRes = m_WebSrvManager.UpdateAnnouncement(nLoginUUID, announceInfo);
             ReqObj.m_nResCode = (RES_CODE)nRes;
             return OnResponse(ReqObj);
         }
@@ -824,7 +824,7 @@ namespace DllDataMan
         /// <summary>
         /// Handles a child federation assignment update. A null message is ignored.
         /// </summary>
-        public int NotifyChildFederationAssginUpdate(Guid nSMKey, StwChildFederationAssignUpdateMsg pDBUpdateInfo)
+        public int NotifyChildFederationAssignUpdate(Guid nSMKey, StwChildFederationAssignUpdateMsg pDBUpdateInfo)
         {
 
             if (pDBUpdateInfo == null)
@@ -957,7 +957,7 @@ namespace DllDataMan
         #endregion MAPPING_UPDATE_LIST [Client<-Service]
 
         #region DB_SYNC_START_END [Client<-Service]
-        public int NotifyAssginUpdate(Guid nSMKey, StwDBUpdateMsg pDBUpdateInfo)
+        public int NotifyAssignUpdate(Guid nSMKey, StwDBUpdateMsg pDBUpdateInfo)
         {
             if (pDBUpdateInfo == null)
             {
@@ -973,7 +973,7 @@ namespace DllDataMan
                     return (int)RES_CODE.SUCCESS;
                 }
 
-                if (pDBUpdateInfo.m_nRequestUid == m_strUserUID.ToString())
+                if (pDBUpdateInfo.m_nRequestUid == m_UserUID.ToString())
                 {
                     return (int)RES_CODE.SUCCESS;
                 }

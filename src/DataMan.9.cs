@@ -229,7 +229,7 @@ namespace DllDataMan
             // line is never used.
             Dele_WebServCallBack funcPtr = new Dele_WebServCallBack(CallBackFromWebServMan);
             IntPtr intptrDelegate = Marshal.GetFunctionPointerForDelegate(funcPtr);
-            m_WebSrvManager.GetCallBackFunc(funcPtr);
+            m_WebSrvManager.SetCallBackFunc(funcPtr);
         }
 
         public void NotifyExportFileDownloadProgress(UInt32 nProgress)
@@ -426,7 +426,7 @@ namespace DllDataMan
                 m_WebSrvManager.SelectMgmt(DEFAULT_SM_KEY, ref mgmt, ref clientConfig, ref gisInfo);
 
                 m_LogInFunc.SetServerInfo(false, strSMAddress, nSMPort);
-                m_strSessionID = m_WebSrvManager.GetSeesionID();
+                m_strSessionID = m_WebSrvManager.GetSessionID();
                 m_MQManager.SetSessionID(DEFAULT_SM_ZERO, clientIP, m_strSessionID, m_VMDInfo.Uuid, smKey);
                 // The broker session starts under DEFAULT_SM_ZERO and is rekeyed to DEFAULT_SM_KEY
                 // only after its session id is set. PostLogin below then uses DEFAULT_SM_KEY.
@@ -545,7 +545,7 @@ namespace DllDataMan
                 m_WebSrvManager.SelectMgmt(DEFAULT_SM_KEY, ref mgmt, ref clientConfig, ref gisInfo);
 
                 m_LogInFunc.SetServerInfo(false, strSMAddress, nSMPort);
-                m_strSessionID = m_WebSrvManager.GetSeesionID();
+                m_strSessionID = m_WebSrvManager.GetSessionID();
                 m_MQManager.SetSessionID(DEFAULT_SM_ZERO, clientIP, m_strSessionID, vmdInfo.Uuid, smKey);
                 m_MQManager.ChangeSMKey(DEFAULT_SM_ZERO, DEFAULT_SM_KEY);
 

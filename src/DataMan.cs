@@ -76,8 +76,8 @@ namespace DllDataMan
         private RequestObj          m_DBInitReqObj;
         private string              m_strSessionID;
         private string              m_strPlainPassword;
-        private Guid                m_strUserUID;
-        private Guid                m_strLoginUserGroupUID;
+        private Guid                m_UserUID;
+        private Guid                m_LoginUserGroupUID;
         private string              m_strGroupLevel;
         private bool                m_bImporting;
         private bool                m_bInitializing;
@@ -623,7 +623,7 @@ namespace DllDataMan
             {
                 Monitor.Enter(m_lockObj);
 
-                m_MQManager.PostLogin(nSMKey, m_strUserUID, m_strLoginUserGroupUID, m_strGroupLevel);
+                m_MQManager.PostLogin(nSMKey, m_UserUID, m_LoginUserGroupUID, m_strGroupLevel);
 
                 if (m_WebSrvManager == null)
                 {

@@ -131,7 +131,7 @@ namespace DllDataMan
             return m_strClientIP;
         }
 
-        public string GetSeesionID()
+        public string GetSessionID()
         {
             return m_strSessionID;
         }

@@ -407,7 +407,7 @@ namespace DllDataMan
                     m_DataMan.NotifyUpdateChannels(ToDBUpdateList(body));
                     break;
                 case MQWire.ASSIGN_UPDATE:
-                    m_DataMan.NotifyAssginUpdate(nSMKey, body.ToObject<StwDBUpdateMsg>(m_Serializer));
+                    m_DataMan.NotifyAssignUpdate(nSMKey, body.ToObject<StwDBUpdateMsg>(m_Serializer));
                     break;
                 case MQWire.MAPPING_UPDATE:
                     {
@@ -417,7 +417,7 @@ namespace DllDataMan
                         break;
                     }
                 case MQWire.CHILD_FEDERATION_ASSIGN:
-                    m_DataMan.NotifyChildFederationAssginUpdate(nSMKey, body.ToObject<StwChildFederationAssignUpdateMsg>(m_Serializer));
+                    m_DataMan.NotifyChildFederationAssignUpdate(nSMKey, body.ToObject<StwChildFederationAssignUpdateMsg>(m_Serializer));
                     break;
                 case MQWire.ANNOUNCEMENT:
                     m_DataMan.NotifyAnnouncement(nSMKey, (string)body["id"], (string)body["date"]);

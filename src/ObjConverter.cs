@@ -304,7 +304,7 @@ namespace DllDataMan
         #region Announcements
 
         /// <summary>
-        /// The client form of an announcement (the reverse of WebServiceImplementation.UpdaeteAnnouncement).
+        /// The client form of an announcement (the reverse of WebServiceImplementation.UpdateAnnouncement).
         /// </summary>
         public static AnnouncementInfo ConvertAnnouncement(Announcement announcement)
         {

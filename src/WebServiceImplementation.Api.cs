@@ -61,7 +61,7 @@ namespace DllDataMan
         /// <summary>
         /// Keeps the callback that reports export (FuncNo 0) and import (FuncNo 1) progress.
         /// </summary>
-        public void GetCallBackFunc(Dele_WebServCallBack d)
+        public void SetCallBackFunc(Dele_WebServCallBack d)
         {
             m_fnCallBack = d;
         }
@@ -109,7 +109,7 @@ namespace DllDataMan
             m_WebServiceStub.ADDRESS = StubAddress();
         }
 
-        public string GetSeesionID()
+        public string GetSessionID()
         {
             return m_strSessionVal;
         }
@@ -416,7 +416,7 @@ namespace DllDataMan
         /// <summary>
         /// Looks an entity up in the channels' entity lists. SUCCESS when found.
         /// </summary>
-        public int SelectEntitiy(Guid EntityUID, ref EntityStubModel entityModel)
+        public int SelectEntity(Guid EntityUID, ref EntityStubModel entityModel)
         {
             List<EntityStubModel> lstAll;
             if (GetAllEntities(out lstAll) != (int)HTTP_STATUS_CODE.OK)
@@ -984,7 +984,7 @@ namespace DllDataMan
         }
 
         public int UpdateFederationSiteInfo(BaseObj Obj) { return FederationRequest("/V1/Federation/Site/" + Obj.Uuid, Obj, true); }
-        public int MannualSyncFederation(BaseObj Obj) { return FederationRequest("/V1/Federation/Site/" + Obj.Uuid + "/sync", Obj, true); }
+        public int ManualSyncFederation(BaseObj Obj) { return FederationRequest("/V1/Federation/Site/" + Obj.Uuid + "/sync", Obj, true); }
         public int FederationRequestApprovalRejection(BaseObj Obj) { return FederationRequest("/V1/Federation/Request/" + Obj.Uuid, Obj, true); }
         public int DeleteFederation(BaseObj Obj) { return DeleteRoute("/V1/Federation/Site/" + Obj.Uuid); }
         public int DeleteFederatingSite(BaseObj Obj) { return DeleteRoute("/V1/Federation/Request/" + Obj.Uuid); }
@@ -1064,7 +1064,7 @@ namespace DllDataMan
         /// Runs a log query (POST /V1/Log/query with the query); the answer, the query with its
         /// results, is read back into logQuery.
         /// </summary>
-        public int LogQueryExcute(ref LogQuery logQuery)
+        public int LogQueryExecute(ref LogQuery logQuery)
         {
             string strRes = null;
             int nRes = WebServerRequest(Url("/V1/Log/query"), ref strRes, ToBytes(logQuery), false);
@@ -1149,7 +1149,7 @@ namespace DllDataMan
                     nMax = Math.Max(nMax, info.m_nAnnouncementID);
             }
             ObjConverter.SetAnnouncementID(obj, nMax + 1);
-            return UpdaeteAnnouncement(obj);
+            return UpdateAnnouncement(obj);
         }
 
         #endregion
@@ -1169,7 +1169,7 @@ namespace DllDataMan
         /// Downloads the server's configuration (GET /V1/Config/export) into strExportPath,
         /// reporting progress 0 and 100 through the callback (FuncNo 0).
         /// </summary>
-        public int DBExportExcute(string strExportPath)
+        public int DBExportExecute(string strExportPath)
         {
             CallBack(0, 0, 0);
             string strJson;
@@ -1182,7 +1182,7 @@ namespace DllDataMan
                 }
                 catch (Exception ex)
                 {
-                    LogManager.OutputDebugString(Log_Const.LOG_INFORMATION, this, "[EXCEPTION] DBExportExcute : " + ex.Message, SUB_LOG_TYPE.LOG_TYPE_NETWORK);
+                    LogManager.OutputDebugString(Log_Const.LOG_INFORMATION, this, "[EXCEPTION] DBExportExecute : " + ex.Message, SUB_LOG_TYPE.LOG_TYPE_NETWORK);
                     nRes = AdaptorErrors.ERR_ADAPTOR_NETWORK_ERROR;
                 }
             }
@@ -1194,7 +1194,7 @@ namespace DllDataMan
         /// Uploads a configuration file (PUT /V1/Config/import), reporting progress through the
         /// callback (FuncNo 1).
         /// </summary>
-        public int DBImportExcute(string strImportPath)
+        public int DBImportExecute(string strImportPath)
         {
             CallBack(1, 0, 0);
             byte[] data;
@@ -1204,7 +1204,7 @@ namespace DllDataMan
             }
             catch (Exception ex)
             {
-                LogManager.OutputDebugString(Log_Const.LOG_INFORMATION, this, "[EXCEPTION] DBImportExcute : " + ex.Message, SUB_LOG_TYPE.LOG_TYPE_NETWORK);
+                LogManager.OutputDebugString(Log_Const.LOG_INFORMATION, this, "[EXCEPTION] DBImportExecute : " + ex.Message, SUB_LOG_TYPE.LOG_TYPE_NETWORK);
                 CallBack(1, 0, (int)RES_CODE.ERR_MEMORY_ALLOCATION_FAILED);
                 return (int)RES_CODE.ERR_MEMORY_ALLOCATION_FAILED;
             }

@@ -19,7 +19,7 @@ namespace DllDataMan
     {
         ///////////////////////////////////////////////////////////////
         #region Announcement control
-        public int UpdaeteAnnouncement(AnnouncementInfo obj)
+        public int UpdateAnnouncement(AnnouncementInfo obj)
         {
             byte[] Data = null;
             string JsonData = null;

@@ -77,9 +77,7 @@ namespace DllDataMan
         {
             int nIndex = GetWebSessionIndex(nSMKey);
 
-            // Despite the name, this hands the callback to the connection; it does not read one
-            // back.
-            ltWebserviceImpl[nIndex].GetCallBackFunc(d);
+            ltWebserviceImpl[nIndex].SetCallBackFunc(d);
             ltWebserviceImpl[nIndex].SetActiveMQMan(stwMan);
             ltWebserviceImpl[nIndex].SetSessionInfo(strName, strSessionID);
             ltWebserviceImpl[nIndex].SetAuthorizationKeyInfo(strUserName, strPassword);
@@ -160,9 +158,9 @@ namespace DllDataMan
             ltWebserviceImpl[CommonLib.DEF_VALUE.LOGIN_MASTER_SESSION].SetActiveMQMan(stwMan);
         }
 
-        public void GetCallBackFunc(Dele_WebServCallBack d)
+        public void SetCallBackFunc(Dele_WebServCallBack d)
         {
-            ltWebserviceImpl[CommonLib.DEF_VALUE.LOGIN_MASTER_SESSION].GetCallBackFunc(d);
+            ltWebserviceImpl[CommonLib.DEF_VALUE.LOGIN_MASTER_SESSION].SetCallBackFunc(d);
         }
 
         public void SetWebServerInfo(Guid nSMKey, string URL, int nPort)
@@ -190,9 +188,9 @@ namespace DllDataMan
             }
         }
 
-        public string GetSeesionID()
+        public string GetSessionID()
         {
-            return ltWebserviceImpl[CommonLib.DEF_VALUE.LOGIN_MASTER_SESSION].GetSeesionID();
+            return ltWebserviceImpl[CommonLib.DEF_VALUE.LOGIN_MASTER_SESSION].GetSessionID();
         }
 
         public string GetSessionName()
@@ -247,9 +245,9 @@ namespace DllDataMan
             return ltWebserviceImpl[CommonLib.DEF_VALUE.LOGIN_MASTER_SESSION].GetFileIndex(strFileName);
         }
 
-        public int DBImportExcute(string strImportPath)
+        public int DBImportExecute(string strImportPath)
         {
-            return ltWebserviceImpl[CommonLib.DEF_VALUE.LOGIN_MASTER_SESSION].DBImportExcute(strImportPath);
+            return ltWebserviceImpl[CommonLib.DEF_VALUE.LOGIN_MASTER_SESSION].DBImportExecute(strImportPath);
         }
 
         public int DBImportRestart()
@@ -257,9 +255,9 @@ namespace DllDataMan
             return ltWebserviceImpl[CommonLib.DEF_VALUE.LOGIN_MASTER_SESSION].DBImportRestart();
         }
 
-        public int DBExportExcute(string strExportPath)
+        public int DBExportExecute(string strExportPath)
         {
-            return ltWebserviceImpl[CommonLib.DEF_VALUE.LOGIN_MASTER_SESSION].DBExportExcute(strExportPath);
+            return ltWebserviceImpl[CommonLib.DEF_VALUE.LOGIN_MASTER_SESSION].DBExportExecute(strExportPath);
         }
 
         /// <summary>
@@ -599,7 +597,7 @@ namespace DllDataMan
         public int SelectEntity(Guid nSMKey, Guid EntityUID, ref WebServiceStubDll.EntityStubModel entityModel)
         {
             int nIndex = GetWebSessionIndex(nSMKey);
-            return ltWebserviceImpl[nIndex].SelectEntitiy(EntityUID, ref entityModel);
+            return ltWebserviceImpl[nIndex].SelectEntity(EntityUID, ref entityModel);
         }
 
         public int SelectDDNS(Guid nSMKey, ref string strDDNS, ref bool bDDNS, ref bool bActive)
@@ -671,9 +669,9 @@ namespace DllDataMan
         {
             return ltWebserviceImpl[CommonLib.DEF_VALUE.LOGIN_MASTER_SESSION].DeleteFederatingSite(Obj);
         }
-        public int MannualSyncFederatedSite(BaseObj Obj)
+        public int ManualSyncFederatedSite(BaseObj Obj)
         {
-            return ltWebserviceImpl[CommonLib.DEF_VALUE.LOGIN_MASTER_SESSION].MannualSyncFederation(Obj);
+            return ltWebserviceImpl[CommonLib.DEF_VALUE.LOGIN_MASTER_SESSION].ManualSyncFederation(Obj);
         }
 
         public int UpdateFederationSiteInfo(BaseObj Obj)
@@ -811,10 +809,10 @@ namespace DllDataMan
             return ltWebserviceImpl[CommonLib.DEF_VALUE.LOGIN_MASTER_SESSION].UpdateEventActionTable(Obj);
         }
 
-        public int LogQueryExcute(Guid nSMKey, ref LogQuery logQuery)
+        public int LogQueryExecute(Guid nSMKey, ref LogQuery logQuery)
         {
             int nIndex = GetWebSessionIndex(nSMKey);
-            return ltWebserviceImpl[nIndex].LogQueryExcute(ref logQuery);
+            return ltWebserviceImpl[nIndex].LogQueryExecute(ref logQuery);
         }
 
         public List<BaseObj> GetEventAction(Guid nSMKey, Log logInfo)
@@ -1036,10 +1034,9 @@ namespace DllDataMan
         }
 
         /// <summary>
-        /// Forwards to InsertSchedule; the spelling of this method's own name differs from the call
-        /// it makes.
+        /// Forwards to the master session's InsertSchedule.
         /// </summary>
-        public int InserSchedule(BaseObj Obj, ref Guid nUID)
+        public int InsertSchedule(BaseObj Obj, ref Guid nUID)
         {
             return ltWebserviceImpl[CommonLib.DEF_VALUE.LOGIN_MASTER_SESSION].InsertSchedule(Obj, ref nUID);
         }
@@ -1102,10 +1099,10 @@ namespace DllDataMan
             return ltWebserviceImpl[nIndex].InsertAnnouncement( obj);
         }
 
-        public int UpdaeteAnnouncement(Guid nSMKey, CommonLib.Control.AnnouncementInfo obj)
+        public int UpdateAnnouncement(Guid nSMKey, CommonLib.Control.AnnouncementInfo obj)
         {
             int nIndex = GetWebSessionIndex(nSMKey);
-            return ltWebserviceImpl[nIndex].UpdaeteAnnouncement(obj);
+            return ltWebserviceImpl[nIndex].UpdateAnnouncement(obj);
         }
 
         public int DeleteAnnouncement(Guid nSMKey, CommonLib.Control.AnnouncementInfo obj)

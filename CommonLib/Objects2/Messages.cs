@@ -19,7 +19,7 @@ namespace CommonLib
     }
 
     /// <summary>
-    /// Broker message: an assignment (mapping) table changed (DataMan.NotifyAssginUpdate).
+    /// Broker message: an assignment (mapping) table changed (DataMan.NotifyAssignUpdate).
     /// The parent lists are read by the same index as the channel lists.
     /// </summary>
     public class StwDBUpdateMsg
@@ -35,7 +35,7 @@ namespace CommonLib
 
     /// <summary>
     /// Broker message: the assignment of a child federation changed
-    /// (DataMan.NotifyChildFederationAssginUpdate).
+    /// (DataMan.NotifyChildFederationAssignUpdate).
     /// </summary>
     public class StwChildFederationAssignUpdateMsg
     {
