@@ -111,7 +111,7 @@ namespace DllDataMan
             // The MQ broker is reached on the same host as the web server, using fixed port 61616
             // rather than the registry port; the client IP and port it reports are kept for the
             // session.
-            Boolean bRet = m_MQManager.InitMOMStub(DEFAULT_SM_ZERO, strIPAddr, 61616, ref strClientIP, ref nClientPort);
+            Boolean bRet = m_MQManager.InitMOMStub(DEFAULT_SM_ZERO, strIPAddr, LoginFunc.MOM_PORT, ref strClientIP, ref nClientPort);
 
             // An MQ failure returns an error code directly and skips OnResponse, so the caller
             // gets no response object for this request.

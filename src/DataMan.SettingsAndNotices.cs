@@ -5,7 +5,6 @@ using CommonLib.IManager;
 using LogLib;
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using WebServiceStubDll;
 
 namespace DllDataMan

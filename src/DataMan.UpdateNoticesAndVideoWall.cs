@@ -149,7 +149,7 @@ namespace DllDataMan
         {
             try
             {
-                List<Guid> lstSMSMKey = new List<Guid>();
+                List<Guid> lstSMKey = new List<Guid>();
                 List<User.ServerInfo> lstServerInfo = new List<CommonLib.Channels.User.ServerInfo>();
 
                 bool bFind = false;
@@ -187,14 +187,14 @@ namespace DllDataMan
 
                     if (bFind == false)
                     {
-                        lstSMSMKey.Add(oldServerInfo.m_nSMKey);
+                        lstSMKey.Add(oldServerInfo.m_nSMKey);
                     }
                 }
-                for (int nNotice = 0; nNotice < lstSMSMKey.Count; nNotice++)
+                for (int nNotice = 0; nNotice < lstSMKey.Count; nNotice++)
                 {
                     // 원격 서버에 로그아웃 메시지 전송
                     EventObj eventObj = new EventObj(EVENT_TYPE.CONNECTION, SUB_EVENT_TYPE.OPERATION_NOTICE);
-                    eventObj.m_Uuid = lstSMSMKey[nNotice];
+                    eventObj.m_Uuid = lstSMKey[nNotice];
                     eventObj.m_nParam = (int)FUNC_CODE.SERVER_LOGOUT;
                     OnEvent(eventObj);
                  }

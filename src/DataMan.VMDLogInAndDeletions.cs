@@ -199,7 +199,7 @@ namespace DllDataMan
                     uint nClientPort = 0;
                     // The message broker is reached on the SM host at the fixed port 61616. The
                     // client IP it returns is kept and passed to SetSessionID.
-                    bool ret = m_MQManager.InitMOMStub(DEFAULT_SM_ZERO, strOAMSIP, 61616, ref strClientIP, ref nClientPort);
+                    bool ret = m_MQManager.InitMOMStub(DEFAULT_SM_ZERO, strOAMSIP, LoginFunc.MOM_PORT, ref strClientIP, ref nClientPort);
                     if (ret == false)
                     {
                         ReqObj.m_nResCode = RES_CODE.WRONG_FORMAT;                        
@@ -344,7 +344,7 @@ namespace DllDataMan
 
                     string strClientIP = "";
                     uint nClientPort = 0;
-                    bool ret = m_MQManager.InitMOMStub(DEFAULT_SM_ZERO, strOAMSIP, 61616, ref strClientIP, ref nClientPort);
+                    bool ret = m_MQManager.InitMOMStub(DEFAULT_SM_ZERO, strOAMSIP, LoginFunc.MOM_PORT, ref strClientIP, ref nClientPort);
                     if (ret == false)
                     {
                         ReqObj.m_nResCode = RES_CODE.WRONG_FORMAT;
@@ -524,9 +524,9 @@ namespace DllDataMan
             {
                 SiteTableInfo siteTableObj = new SiteTableInfo();
                 siteTableObj.Operation = SiteTableInfo.OPERATION.CHANGE;
-                SiteTableInfo.ChannelAssignInfo removeCahnnelId = new SiteTableInfo.ChannelAssignInfo();
-                removeCahnnelId.ChannelNodeGuid = removeSiteGuid;
-                siteTableObj.ChannelNodeList.Add(removeCahnnelId);
+                SiteTableInfo.ChannelAssignInfo removeChannelId = new SiteTableInfo.ChannelAssignInfo();
+                removeChannelId.ChannelNodeGuid = removeSiteGuid;
+                siteTableObj.ChannelNodeList.Add(removeChannelId);
                 {
                     EventObj EvtObj = new EventObj(EVENT_TYPE.SITE_CONTROL, SUB_EVENT_TYPE.EVENT_SITE_CHANGE_SITETABLE);
                     EvtObj.m_nParam = DEF_VALUE.SERVER_LOGIN_FLAG;
@@ -582,9 +582,9 @@ namespace DllDataMan
             siteTableObj.Operation = SiteTableInfo.OPERATION.CHANGE;
             foreach (BaseUnit channel in stationInfo)
             {
-                SiteTableInfo.ChannelAssignInfo removeCahnnelId = new SiteTableInfo.ChannelAssignInfo();
-                removeCahnnelId.ChannelNodeGuid = channel.Uuid;
-                siteTableObj.ChannelNodeList.Add(removeCahnnelId);
+                SiteTableInfo.ChannelAssignInfo removeChannelId = new SiteTableInfo.ChannelAssignInfo();
+                removeChannelId.ChannelNodeGuid = channel.Uuid;
+                siteTableObj.ChannelNodeList.Add(removeChannelId);
             }
             {
                 EventObj EvtObj = new EventObj(EVENT_TYPE.SITE_CONTROL, SUB_EVENT_TYPE.EVENT_SITE_CHANGE_SITETABLE);

@@ -24,7 +24,7 @@ namespace DllDataMan
         /// <summary>
         /// Broker port of a user login (the system and device logins in DataMan use the same).
         /// </summary>
-        private const int MOM_PORT = 61616;
+        internal const int MOM_PORT = 61616;
 
         public User m_LogInUser;
         public UserGroup m_LogInUserGroup;
@@ -307,7 +307,7 @@ namespace DllDataMan
                 return (int)RES_CODE.RES_CODE_SUCCESS;
             // HTTP 401/403: the server refused the id or the password; the lock warning is a
             // refused password with the account not locked yet.
-            if (nResult == 401 || nResult == 403 || nResult == (int)RES_CODE.NW_ERR_LOGIN_LOCK_WARNING)
+            if (nResult == (int)HttpStatusCode.Unauthorized || nResult == (int)HttpStatusCode.Forbidden || nResult == (int)RES_CODE.NW_ERR_LOGIN_LOCK_WARNING)
                 return (int)RES_CODE.RES_CODE_INVALID_PASSWORD;
             if (nResult == (int)RES_CODE.NW_ERR_LOGIN_LOCK)
                 return (int)RES_CODE.RES_CODE_ACCOUNT_LOCKED;

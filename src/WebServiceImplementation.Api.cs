@@ -1171,7 +1171,7 @@ namespace DllDataMan
         /// </summary>
         public int DBExportExecute(string strExportPath)
         {
-            CallBack(0, 0, 0);
+            CallBack((int)CALLBACK.CALLBACK_NOTIFY_FILE_DOWNLOAD_PROGRESS, 0, 0);
             string strJson;
             int nRes = GetJson("/V1/Config/export", out strJson);
             if (nRes == 0)
@@ -1186,7 +1186,7 @@ namespace DllDataMan
                     nRes = AdaptorErrors.ERR_ADAPTOR_NETWORK_ERROR;
                 }
             }
-            CallBack(0, nRes == 0 ? 100u : 0u, nRes);
+            CallBack((int)CALLBACK.CALLBACK_NOTIFY_FILE_DOWNLOAD_PROGRESS, nRes == 0 ? 100u : 0u, nRes);
             return nRes;
         }
 
@@ -1196,7 +1196,7 @@ namespace DllDataMan
         /// </summary>
         public int DBImportExecute(string strImportPath)
         {
-            CallBack(1, 0, 0);
+            CallBack((int)CALLBACK.CALLBACK_NOTIFY_FILE_UPLOAD_PROGRESS, 0, 0);
             byte[] data;
             try
             {
@@ -1205,12 +1205,12 @@ namespace DllDataMan
             catch (Exception ex)
             {
                 LogManager.OutputDebugString(Log_Const.LOG_INFORMATION, this, "[EXCEPTION] DBImportExecute : " + ex.Message, SUB_LOG_TYPE.LOG_TYPE_NETWORK);
-                CallBack(1, 0, (int)RES_CODE.ERR_MEMORY_ALLOCATION_FAILED);
+                CallBack((int)CALLBACK.CALLBACK_NOTIFY_FILE_UPLOAD_PROGRESS, 0, (int)RES_CODE.ERR_MEMORY_ALLOCATION_FAILED);
                 return (int)RES_CODE.ERR_MEMORY_ALLOCATION_FAILED;
             }
             string strRes = null;
             int nRes = WebServerRequest(Url("/V1/Config/import"), ref strRes, data, true);
-            CallBack(1, nRes == 0 ? 100u : 0u, nRes);
+            CallBack((int)CALLBACK.CALLBACK_NOTIFY_FILE_UPLOAD_PROGRESS, nRes == 0 ? 100u : 0u, nRes);
             return nRes;
         }
 

@@ -429,7 +429,7 @@ namespace DllDataMan
             RES_CODE res = RES_CODE.OK;
 
             HttpWebRequest HttpWebRequest = (HttpWebRequest)WebRequest.Create(strURL);
-            HttpWebResponse HttpWebResponese = null;
+            HttpWebResponse HttpWebResponse = null;
             Stream stream = null;
 
             HttpWebRequest.Credentials = CredentialCache.DefaultCredentials;
@@ -460,7 +460,7 @@ namespace DllDataMan
                     requestStream.Close();
                 }
 
-                HttpWebResponese = (HttpWebResponse)HttpWebRequest.GetResponse();
+                HttpWebResponse = (HttpWebResponse)HttpWebRequest.GetResponse();
 
 
 
@@ -470,7 +470,7 @@ namespace DllDataMan
                 // when the status is 2xx.
                 if (HttpWebRequest.Address.Port == m_nV1Port)
                 {
-                    stream = HttpWebResponese.GetResponseStream();
+                    stream = HttpWebResponse.GetResponseStream();
                     // StreamReader defaults to UTF-8, which matches the charset declared in
                     // ContentType.
                     StreamReader reader = new StreamReader(stream);
@@ -479,13 +479,13 @@ namespace DllDataMan
                 }
                 else
                 {
-                    stream = HttpWebResponese.GetResponseStream();
+                    stream = HttpWebResponse.GetResponseStream();
                     StreamReader reader = new StreamReader(stream);
                     strResponseBuffer = reader.ReadToEnd();
                     reader.Close();
                 }
 
-                HttpWebResponese.Close();
+                HttpWebResponse.Close();
 
                 if (stream != null)
                     stream.Close();
@@ -494,8 +494,8 @@ namespace DllDataMan
             {
                 // The response may still be null when the failure happened while writing the body
                 // or waiting for the answer.
-                if (HttpWebResponese != null)
-                    HttpWebResponese.Close();
+                if (HttpWebResponse != null)
+                    HttpWebResponse.Close();
 
                 if (stream != null)
                     stream.Close();
@@ -535,7 +535,7 @@ namespace DllDataMan
             RES_CODE res = RES_CODE.OK;
 
             HttpWebRequest HttpWebRequest = (HttpWebRequest)WebRequest.Create(strURL);
-            HttpWebResponse HttpWebResponese = null;
+            HttpWebResponse HttpWebResponse = null;
             Stream stream = null;
 
             HttpWebRequest.Credentials = CredentialCache.DefaultCredentials;
@@ -560,25 +560,25 @@ namespace DllDataMan
                     requestStream.Close();
                 }
 
-                HttpWebResponese = (HttpWebResponse)HttpWebRequest.GetResponse();
+                HttpWebResponse = (HttpWebResponse)HttpWebRequest.GetResponse();
 
 
                 // On the V1 port the buffer only ever holds the status name, so the body is never
                 // read there. Other ports need a non-empty body.
                 if (HttpWebRequest.Address.Port == m_nV1Port)
                 {
-                    strResponseBuffer = String.Format("{0}", HttpWebResponese.StatusCode);
+                    strResponseBuffer = String.Format("{0}", HttpWebResponse.StatusCode);
                 }
                 else
                 {
-                    stream = HttpWebResponese.GetResponseStream();
+                    stream = HttpWebResponse.GetResponseStream();
                     StreamReader reader = new StreamReader(stream);
                     strResponseBuffer = reader.ReadToEnd();
                     reader.Close();
                 }
 
-                if (HttpWebResponese != null)
-                    HttpWebResponese.Close();
+                if (HttpWebResponse != null)
+                    HttpWebResponse.Close();
 
                 if (stream != null)
                     stream.Close();
@@ -588,8 +588,8 @@ namespace DllDataMan
             {
                 LogManager.OutputDebugString((int)Log_Const.LOG_INFORMATION, this, strURL + " : " + x.Message, SUB_LOG_TYPE.LOG_TYPE_NETWORK);
 
-                if (HttpWebResponese != null)
-                    HttpWebResponese.Close();
+                if (HttpWebResponse != null)
+                    HttpWebResponse.Close();
 
                 if (stream != null)
                     stream.Close();
@@ -621,7 +621,7 @@ namespace DllDataMan
             RES_CODE res = RES_CODE.OK;
 
             HttpWebRequest HttpWebRequest = (HttpWebRequest)WebRequest.Create(strURL);
-            HttpWebResponse HttpWebResponese = null;
+            HttpWebResponse HttpWebResponse = null;
             Stream stream = null;
 
             HttpWebRequest.Credentials = CredentialCache.DefaultCredentials;
@@ -656,14 +656,14 @@ namespace DllDataMan
                     requestStream.Close();
                 }
 
-                HttpWebResponese = (HttpWebResponse)HttpWebRequest.GetResponse();
+                HttpWebResponse = (HttpWebResponse)HttpWebRequest.GetResponse();
 
-                stream = HttpWebResponese.GetResponseStream();
+                stream = HttpWebResponse.GetResponseStream();
                 StreamReader reader = new StreamReader(stream);
                 strResponseBuffer = reader.ReadToEnd();
                 reader.Close();
 
-                HttpWebResponese.Close();
+                HttpWebResponse.Close();
 
                 if (stream != null)
                     stream.Close();
@@ -671,8 +671,8 @@ namespace DllDataMan
             }
             catch (WebException x)
             {
-                if (HttpWebResponese != null)
-                    HttpWebResponese.Close();
+                if (HttpWebResponse != null)
+                    HttpWebResponse.Close();
 
                 if (stream != null)
                     stream.Close();
@@ -720,7 +720,7 @@ namespace DllDataMan
             RES_CODE res = RES_CODE.OK;
 
             HttpWebRequest HttpWebRequest = (HttpWebRequest)WebRequest.Create(strURL);
-            HttpWebResponse HttpWebResponese = null;
+            HttpWebResponse HttpWebResponse = null;
             Stream stream = null;
 
             HttpWebRequest.Credentials = CredentialCache.DefaultCredentials;
@@ -754,18 +754,18 @@ namespace DllDataMan
                     requestStream.Close();
                 }
 
-                HttpWebResponese = (HttpWebResponse)HttpWebRequest.GetResponse();
+                HttpWebResponse = (HttpWebResponse)HttpWebRequest.GetResponse();
 
                 //mqtt port는 put login 시에만 raw response message 받음.
                 if (HttpWebRequest.Address.Port == m_nV1Port)
                 {
                     if (HttpWebRequest.Method == "PUT")
                     {
-                        strResponseBuffer = String.Format("{0}", HttpWebResponese.StatusCode);  
+                        strResponseBuffer = String.Format("{0}", HttpWebResponse.StatusCode);  
                     }
                     else//개별 layout get
                     {
-                        stream = HttpWebResponese.GetResponseStream();
+                        stream = HttpWebResponse.GetResponseStream();
                         StreamReader reader = new StreamReader(stream);
                         strResponseBuffer = reader.ReadToEnd();
                         reader.Close();
@@ -773,22 +773,22 @@ namespace DllDataMan
                 }
                 else
                 {
-                    stream = HttpWebResponese.GetResponseStream();
+                    stream = HttpWebResponse.GetResponseStream();
                     StreamReader reader = new StreamReader(stream);
                     strResponseBuffer = reader.ReadToEnd();
                     
                     reader.Close();
                 }
 
-                HttpWebResponese.Close();
+                HttpWebResponse.Close();
 
                 if (stream != null)
                     stream.Close();
             }
             catch (WebException x)
             {
-                if (HttpWebResponese != null)
-                    HttpWebResponese.Close();
+                if (HttpWebResponse != null)
+                    HttpWebResponse.Close();
 
                 if (stream != null)
                     stream.Close();
@@ -822,7 +822,7 @@ namespace DllDataMan
             RES_CODE res = RES_CODE.OK;
 
             HttpWebRequest HttpWebRequest = (HttpWebRequest)WebRequest.Create(strURL);
-            HttpWebResponse HttpWebResponese = null;
+            HttpWebResponse HttpWebResponse = null;
             Stream stream = null;
 
             HttpWebRequest.Credentials = CredentialCache.DefaultCredentials;
@@ -847,33 +847,33 @@ namespace DllDataMan
                     requestStream.Close();
                 }
 
-                HttpWebResponese = (HttpWebResponse)HttpWebRequest.GetResponse();
+                HttpWebResponse = (HttpWebResponse)HttpWebRequest.GetResponse();
 
                 //mqtt port는 put login 시에만 raw response message 받음.
                 if (HttpWebRequest.Address.Port == m_nV1Port)
                 {
-                    stream = HttpWebResponese.GetResponseStream();
+                    stream = HttpWebResponse.GetResponseStream();
                     StreamReader reader = new StreamReader(stream);
                     strResponseBuffer = reader.ReadToEnd();
                     reader.Close();
                 }
                 else
                 {
-                    stream = HttpWebResponese.GetResponseStream();
+                    stream = HttpWebResponse.GetResponseStream();
                     StreamReader reader = new StreamReader(stream);
                     strResponseBuffer = reader.ReadToEnd();
                     reader.Close();
                 }
 
-                HttpWebResponese.Close();
+                HttpWebResponse.Close();
 
                 if (stream != null)
                     stream.Close();
             }
             catch (WebException x)
             {
-                if (HttpWebResponese != null)
-                    HttpWebResponese.Close();
+                if (HttpWebResponse != null)
+                    HttpWebResponse.Close();
 
                 if (stream != null)
                     stream.Close();
@@ -903,7 +903,7 @@ namespace DllDataMan
             RES_CODE res = RES_CODE.OK;
 
             HttpWebRequest HttpWebRequest = (HttpWebRequest)WebRequest.Create(strURL);
-            HttpWebResponse HttpWebResponese = null;
+            HttpWebResponse HttpWebResponse = null;
             Stream stream = null;
 
             HttpWebRequest.Credentials = CredentialCache.DefaultCredentials;
@@ -929,21 +929,21 @@ namespace DllDataMan
                     requestStream.Close();
                 }
 
-                HttpWebResponese = (HttpWebResponse)HttpWebRequest.GetResponse();
+                HttpWebResponse = (HttpWebResponse)HttpWebRequest.GetResponse();
 
                 // The buffer always holds the status name and the body is never read, so any 2xx
                 // answer counts as success. The 40 s timeout is the longest here.
-                strResponseBuffer = String.Format("{0}", HttpWebResponese.StatusCode);
+                strResponseBuffer = String.Format("{0}", HttpWebResponse.StatusCode);
                 
-                HttpWebResponese.Close();
+                HttpWebResponse.Close();
 
                 if (stream != null)
                     stream.Close();
             }
             catch (WebException x)
             {
-                if (HttpWebResponese != null)
-                    HttpWebResponese.Close();
+                if (HttpWebResponse != null)
+                    HttpWebResponse.Close();
 
                 if (stream != null)
                     stream.Close();
@@ -977,7 +977,7 @@ namespace DllDataMan
             RES_CODE res = RES_CODE.OK;
 
             HttpWebRequest HttpWebRequest = (HttpWebRequest)WebRequest.Create(strURL);
-            HttpWebResponse HttpWebResponese = null;
+            HttpWebResponse HttpWebResponse = null;
             Stream stream = null;
 
             HttpWebRequest.Credentials = CredentialCache.DefaultCredentials;
@@ -1011,18 +1011,18 @@ namespace DllDataMan
                     requestStream.Close();
                 }
 
-                HttpWebResponese = (HttpWebResponse)HttpWebRequest.GetResponse();
+                HttpWebResponse = (HttpWebResponse)HttpWebRequest.GetResponse();
 
                 //mqtt port는 put login 시에만 raw response message 받음.
                 if (HttpWebRequest.Address.Port == m_nV1Port)
                 {
                     if (HttpWebRequest.Method == "PUT")
                     {
-                        strResponseBuffer = String.Format("{0}", HttpWebResponese.StatusCode);
+                        strResponseBuffer = String.Format("{0}", HttpWebResponse.StatusCode);
                     }
                     else
                     {
-                        stream = HttpWebResponese.GetResponseStream();
+                        stream = HttpWebResponse.GetResponseStream();
                         StreamReader reader = new StreamReader(stream);
                         strResponseBuffer = reader.ReadToEnd();
                         reader.Close();
@@ -1030,14 +1030,14 @@ namespace DllDataMan
                 }
                 else
                 {
-                    stream = HttpWebResponese.GetResponseStream();
+                    stream = HttpWebResponse.GetResponseStream();
                     StreamReader reader = new StreamReader(stream);
                     strResponseBuffer = reader.ReadToEnd();
                     reader.Close();
                 }
 
 
-                HttpWebResponese.Close();
+                HttpWebResponse.Close();
 
                 if (stream != null)
                     stream.Close();
@@ -1045,8 +1045,8 @@ namespace DllDataMan
             }
             catch (WebException x)
             {
-                if (HttpWebResponese != null)
-                    HttpWebResponese.Close();
+                if (HttpWebResponse != null)
+                    HttpWebResponse.Close();
 
                 if (stream != null)
                     stream.Close();

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Net.Sockets;
 using System.Xml.Serialization;
-using System.Windows;using System.Drawing;
+using System.Drawing;
 using CommonLib;
 using CommonLib.Control;
 using CommonLib.Channels;

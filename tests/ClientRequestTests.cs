@@ -11,7 +11,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>Unlock, password, approval, UI environment, objects, PTZ, config, files, logs.</summary>
-    public class ObjectJobsTests
+    public class ClientRequestTests
     {
         private static RequestObj Req(REQ_TYPE nCommand, SUB_REQ_TYPE nSub, params BaseObj[] data)
         {
@@ -28,7 +28,7 @@ namespace Tests
 
         private static string TempDir()
         {
-            string strDir = Path.Combine(Path.GetTempPath(), "j6-" + Guid.NewGuid().ToString("N"));
+            string strDir = Path.Combine(Path.GetTempPath(), "requests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(strDir);
             return strDir;
         }
